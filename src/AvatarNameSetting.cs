@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class AvatarNameSetting : MonoBehaviour
+{
+    GameObject mainCamera;
+    private Vector3 p;
+    Vector3 AvatarPos;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        mainCamera = GameObject.Find("VRCamera");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        p = mainCamera.transform.position;
+        p.y = this.transform.position.y;
+        this.transform.LookAt(p);
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class LookAtSetting : MonoBehaviour
+{
+    GameObject mainCamera;
+    Vector3 p;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        mainCamera = GameObject.Find("VRCamera");
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        p = mainCamera.transform.position;
+
+        this.transform.LookAt(p);
+
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+[RequireComponent(typeof(RectTransform))]
+[ExecuteAlways]
+public class SafeAreaPadding : MonoBehaviour
+{
+    DeviceOrientation postOrientation;
+
+    void Update()
+    {
+        if (Input.deviceOrientation != DeviceOrientation.Unknown &&
+            postOrientation == Input.deviceOrientation)
+        {
+            return;
+        }
+        postOrientation = Input.deviceOrientation;
+
+        var rectTransform = GetComponent<RectTransform>();
+        var safeArea = Screen.safeArea;
+        var resolution = Screen.currentResolution;
+
+        rectTransform.sizeDelta = Vector2.zero;
+        rectTransform.anchorMax = new Vector2(
+            safeArea.xMax / resolution.width,
+            safeArea.yMax / resolution.height
+        );
+        rectTransform.anchorMin = new Vector2(
+            safeArea.xMin / resolution.width,
+            safeArea.yMin / resolution.height
+        );
+    }
+}

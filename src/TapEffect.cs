@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class TapEffect : MonoBehaviour
+{
+    //タップ時に出るエフェクトのパーティクル
+
+    [SerializeField]
+    ParticleSystem tapEffect;
+
+    [SerializeField]
+    Camera _camera;
+    private void Update()
+    {
+        if (Input.GetMouseButtonDown(0))//タップ感知
+        {
+            Vector3 _tapPoint = _camera.ScreenToWorldPoint(Input.mousePosition + _camera.transform.forward * 10f);
+            tapEffect.transform.position = _tapPoint;
+            tapEffect.Emit(1); 
+        }
+    }
+}
