@@ -24,6 +24,7 @@ public class AvatarGamePlayer : MonoBehaviourPunCallbacks
         CCamera = GameObject.Find("VRCamera");
         GameObject MainCamera = CCamera.transform.Find("MainCamera").gameObject;
         animator = GetComponent<Animator>();
+        ChatInputField_PC = FindObjectOfType<ChatManager>(true).ChatInputField_PC.GetComponent<InputField>();
         AvatarPos = transform.position;
         AvatarPosY = AvatarPos.y;
 

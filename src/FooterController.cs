@@ -59,8 +59,8 @@ public class FooterController : MonoBehaviour
     /// Home, search and by-name searches post to the contents endpoint; only Favo uses the
     /// favourite endpoint.
     /// </summary>
-    private readonly string postURL_contents = "https://api.contents-app.example/contents/contents";
-    private readonly string postURL_favo = "https://api.contents-app.example/contents/favorite";
+    private readonly string postURL_contents = "https://api.contents-service.example/contents/contents";
+    private readonly string postURL_favo = "https://api.contents-service.example/contents/favorite";
     private string sort_item;
     private string sort_type;
     private string creator_name;

@@ -529,6 +529,7 @@ public class Generate : MonoBehaviour
         }
         if (isLoadSuccess)
         {
+            AvatarController.SetActive(true);
             StartCoroutine("RegistrationHistory");
         }
     }

@@ -223,7 +223,7 @@ public class Item : UIBehaviour
     }
 
     /// <summary>
-    /// "Mode" is the key for home. Unknown modes fall back to home, and both search modes share
+    /// "Home" is the key for home. Unknown modes fall back to home, and both search modes share
     /// jsonSear. The mode is read only when this runs, so a later mode change is not seen.
     /// </summary>
     public void GetInformation()
@@ -232,7 +232,7 @@ public class Item : UIBehaviour
 
         switch (Mode)
         {
-            case "Mode":
+            case "Home":
                 json = ContentController.jsonHome;
                 break;
             case "Favo":

@@ -124,6 +124,9 @@ public class MenuController : MonoBehaviour
         {
             Controller_Xbox.isOn = true;
         }
+        Controller_Xbox.onValueChanged.AddListener(on => { if (on) PlayerPrefs.SetString(displayName + "ControllerSetting", "Xbox"); });
+        Controller_Sony4.onValueChanged.AddListener(on => { if (on) PlayerPrefs.SetString(displayName + "ControllerSetting", "Sony4"); });
+        Controller_Sony5.onValueChanged.AddListener(on => { if (on) PlayerPrefs.SetString(displayName + "ControllerSetting", "Sony5"); });
     }
 
     IEnumerator get_usericon()
