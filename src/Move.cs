@@ -5,7 +5,8 @@ using UnityEngine.UI;
 /// Keyboard and gamepad walking of the "VRCamera" rig through its CharacterController, along the
 /// view's heading: "Horizontal"/"Vertical" walk, the right stick of the layout saved under
 /// displayName + "ControllerSetting" turns ("TurnXbox" or "TurnSony"). Nothing moves while the
-/// chat field has focus. In third person the own avatar walks along.
+/// chat field has focus, and the rig moves once a frame however many are enabled. In third
+/// person the own avatar walks along.
 /// </summary>
 public class Move : MonoBehaviour
 {
@@ -18,6 +19,8 @@ public class Move : MonoBehaviour
     string ControllerName;
     Transform avatar;
     bool isThirdParsonView;
+    //MainCameraとVRCamGroupの両方で有効なとき、1フレームに1回だけ動かす
+    static int movedFrame = -1;
 
     void Awake()
     {
@@ -38,10 +41,11 @@ public class Move : MonoBehaviour
 
     void Update()
     {
-        if (Chat_InputField.isFocused)
+        if (Chat_InputField.isFocused || movedFrame == Time.frameCount)
         {
             return;
         }
+        movedFrame = Time.frameCount;
 
         float turn = Input.GetAxis(ControllerName == "Xbox" ? "TurnXbox" : "TurnSony");
         CCamera.transform.rotation = Quaternion.Euler(0.0f, turn * turnSpeed * Time.deltaTime, 0.0f) * CCamera.transform.rotation;

@@ -49,11 +49,11 @@ namespace Player
             foreach (var (n, p) in new[] { ("Node2", list), ("Tag", tag), ("BlockUserListNode", blockNode), ("NodeVR", nodeVR), ("ContentVRParent", vrParent), ("LoadMoreVR", more), ("NullObject", nullObj) })
                 Reg(n, p);
             Go("EventSystem", null, typeof(EventSystem));
-            Go("MainCamera", null, typeof(Camera)).tag = "MainCamera";
             Go("target");
             var cc = Go("ContentController").AddComponent<ContentController>();
             var menu = Go("MenuController").AddComponent<MenuController>();
             var r2 = Go("02_ROOT", Go("ROOT"));
+            Go("MainCamera", r2, typeof(Camera)).tag = "MainCamera";
             var nm = Ui("NormalMode", r2, typeof(Canvas), typeof(CanvasScaler));
             var vr = Off(Ui("VRModeRoot", r2, typeof(Canvas)));
             var ray = Off(Go("RayController", r2)).AddComponent<RayController>();

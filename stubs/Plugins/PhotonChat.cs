@@ -1,6 +1,7 @@
 // Stand-in replacement for the Photon Chat library (and DebugLevel of ExitGames.Client.Photon): a ChatClient of the local chat relay (base URL = Headless.Hosts["chat"]).
 // HTTP calls run one after another on background tasks; their results reach the listener only from Service(), on the main thread.
 // Subscribers and messages arrive by polling the relay (every 100 ms while connected); Disconnect calls OnDisconnected at once.
+// A channel the relay found full is still known to TryGetChannel (with its subscribers), but OnSubscribed reports false for it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -68,7 +69,7 @@ namespace Photon.Chat
         readonly Dictionary<string, ChatChannel> channels = new Dictionary<string, ChatChannel>();
         Task chain = Task.CompletedTask;
         ChatState state = ChatState.Uninitialized;
-        string baseUrl, session;
+        string baseUrl, session, userId;
         int generation;
         bool polling;
         DateTime nextPoll;
@@ -80,13 +81,14 @@ namespace Photon.Chat
             if (state == ChatState.ConnectingToFrontEnd || state == ChatState.ConnectedToFrontEnd) return false;
             generation++;
             polling = false;
+            userId = authValues?.UserId ?? "";
             SetState(ChatState.ConnectingToFrontEnd);
             if (!Headless.Hosts.TryGetValue("chat", out baseUrl) || string.IsNullOrEmpty(baseUrl))
             {
                 inbox.Enqueue(() => Fail("no chat relay configured (host map key \"chat\")"));
                 return false;
             }
-            Send("connect", new Dictionary<string, string> { ["appId"] = appId ?? "", ["user"] = authValues?.UserId ?? "" }, r =>
+            Send("connect", new Dictionary<string, string> { ["appId"] = appId ?? "", ["user"] = userId }, r =>
             {
                 session = r["session"];
                 if (string.IsNullOrEmpty(session)) { Fail("the relay gave no session"); return; }
@@ -116,7 +118,7 @@ namespace Photon.Chat
                 JSONArray users = r["subscribers"].AsArray;
                 for (int i = 0; i < users.Count; i++) ch.Subscribers.Add(users[i]);
                 channels[channel] = ch;
-                listener.OnSubscribed(new[] { channel }, new[] { true });
+                listener.OnSubscribed(new[] { channel }, new[] { ch.Subscribers.Contains(userId) });
             });
             return true;
         }

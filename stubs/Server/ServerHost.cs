@@ -28,9 +28,7 @@ namespace Server
         public Host(int port, string dataDir)
         {
             api = new Api(new Store(dataDir));
-            // The managed listener matches prefixes by Host header; "*" answers any host name the app's
-            // URLs carry. Requests from other machines are refused in Serve.
-            listener.Prefixes.Add($"http://*:{port}/");
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             Task.Run(Loop);
         }
@@ -51,8 +49,7 @@ namespace Server
             var res = ctx.Response;
             try
             {
-                Reply r = !IPAddress.IsLoopback(ctx.Request.RemoteEndPoint.Address) ? Reply.Text(403, "local clients only")
-                    : ctx.Request.Url.AbsolutePath.StartsWith("/chat/") ? chat.Handle(new Req(ctx.Request))
+                Reply r = ctx.Request.Url.AbsolutePath.StartsWith("/chat/") ? chat.Handle(new Req(ctx.Request))
                     : api.Handle(new Req(ctx.Request));
                 res.StatusCode = r.Status;
                 res.ContentType = r.Type;

@@ -108,6 +108,9 @@ namespace UnityEngine
                     .Select(nm => mats.TryGetValue(nm, out var m) ? m : mats[nm] = new Material((Shader)null) { name = nm }).ToArray();
             if (Flag(n, "collider")) go.AddComponent<BoxCollider>();
             if (Flag(n, "animator")) go.AddComponent<Animator>();
+            if (n.TryGetProperty("components", out var cs) && cs.ValueKind == JsonValueKind.Array)
+                foreach (var c in cs.EnumerateArray())
+                    go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.GetString())).First(x => x != null));
             if (n.TryGetProperty("children", out var ch) && ch.ValueKind == JsonValueKind.Array)
                 foreach (var c in ch.EnumerateArray()) Node(c, mats, t);
             return go;
