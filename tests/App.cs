@@ -17,9 +17,10 @@ public sealed class App : IDisposable
     public readonly Driver Driver = new Driver { Out = new StringWriter(), Err = new StringWriter() };
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "vrviewer-test-" + Guid.NewGuid().ToString("N"));
     public readonly string ServerDir;
-    readonly IDisposable server;
+    IDisposable server;
 
-    public App(bool withServer = true, string dir = null)
+    // data, when given, edits the copy of the server's data (settings.json etc.) before the server starts.
+    public App(bool withServer = true, string dir = null, Action<string> data = null)
     {
         if (dir != null) Dir = dir;
         Headless.Reset();
@@ -31,6 +32,7 @@ public sealed class App : IDisposable
         ServerDir = Path.Combine(Dir, "server");
         int port = FreePort();
         if (!Directory.Exists(ServerDir)) Copy(Path.Combine(AppContext.BaseDirectory, "data"), ServerDir);
+        data?.Invoke(ServerDir);
         if (withServer) server = Server.ServerHost.Start(port, ServerDir);
         foreach (var h in Program.Hosts.Append("chat")) Headless.Hosts[h] = "http://127.0.0.1:" + port;
         Scenes.Register();
@@ -72,6 +74,25 @@ public sealed class App : IDisposable
         Do("type mail " + mail, "type pass " + pass, "click LoginButton");
         Until(() => SceneManager.GetActiveScene().name == "02_Home2_PC", "home scene");
         return this;
+    }
+
+    // The app started again over the same folder (PlayerPrefs, server data), as after quitting it.
+    public App Restart()
+    {
+        Application.Quit();
+        server?.Dispose();
+        server = null;
+        return new App(dir: Dir);
+    }
+
+    // A form POST to the server stand-in (as the app sends it to any of its hosts); returns the reply text.
+    public static string Post(string path, params string[] nameValue)
+    {
+        var form = new System.Collections.Generic.Dictionary<string, string>();
+        for (int i = 0; i + 1 < nameValue.Length; i += 2) form[nameValue[i]] = nameValue[i + 1];
+        using var http = new System.Net.Http.HttpClient();
+        var url = Headless.Hosts["api.contents-service.example"] + path;
+        return http.PostAsync(url, new System.Net.Http.FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
     }
 
     public void Dispose()

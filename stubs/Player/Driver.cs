@@ -112,7 +112,8 @@ namespace Player
             foreach (var u in Headless.OpenedUrls) Out.WriteLine("opened " + u);
         }
 
-        static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
+        static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", N(v.x), N(v.y), N(v.z));
+        static string N(float f) { var r = Math.Round(f, 2); return (r == 0 ? 0 : r).ToString(CultureInfo.InvariantCulture); }
 
         static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
@@ -123,7 +124,7 @@ namespace Player
             var g = t.gameObject;
             if (g.GetComponent<Text>() is Text tx && tx.text.Length > 0) b.Append(" \"" + tx.text.Replace("\n", "\\n") + "\"");
             if (g.GetComponent<TextMesh>() is TextMesh tm && tm.text.Length > 0) b.Append(" \"" + tm.text + "\"");
-            if (g.GetComponent<InputField>() is InputField f) b.Append(" [input" + (f.isFocused ? " focused" : "") + "] \"" + f.text + "\"");
+            if (g.GetComponent<InputField>() is InputField f) b.Append(" [input" + (f.isFocused ? " focused" : "") + "] \"" + (f.contentType == InputField.ContentType.Password ? new string('*', f.text.Length) : f.text) + "\"");
             if (g.GetComponent<Toggle>() is Toggle tg) b.Append(tg.isOn ? " [on]" : " [off]");
             if (g.GetComponent<Dropdown>() is Dropdown dd) b.Append(" [dropdown] " + dd.captionText?.text);
             if (g.GetComponent<Slider>() is Slider sl) b.Append(" [slider " + sl.value.ToString("0.00", CultureInfo.InvariantCulture) + "]");

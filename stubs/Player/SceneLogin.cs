@@ -18,8 +18,8 @@ namespace Player
 
             // the form, in Tab order
             Inp("mail", ui, lc, "NextFocus");
-            Inp("pass", ui, lc, "LoginFocus");
-            Tgl(ui, null, null, "recoedToggle", label: "ログイン情報を保存");
+            Inp("pass", ui, lc, "LoginFocus").contentType = InputField.ContentType.Password;
+            Tgl(ui, null, null, "recoedToggle");
             Btn(ui, lc, "exec_login", "LoginButton");
             Btn(ui, lc, "OnClick_ShowPassword");
             Btn(ui, lc, "OnClick_woLogin");
@@ -34,7 +34,7 @@ namespace Player
 
             var term = Panel("TermPanel_PC", ui);
             Txt("Term_PC", term);
-            Tgl(term, lc, "Bool_TermAgreement", label: "次回以降表示しない");
+            Tgl(term, lc, "Bool_TermAgreement");
             Btn(term, lc, "OnClick_Close");
 
             Btn(Panel("CodePanel", ui), lc, "OnClick_CloseCodePanel");

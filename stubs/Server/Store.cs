@@ -42,6 +42,8 @@ namespace Server
         public Dictionary<string, List<Visit>> History = new Dictionary<string, List<Visit>>();
         public Dictionary<string, int> Views = new Dictionary<string, int>();
         public List<Report> Reports = new List<Report>();
+        // Each user's secret key (and the guests' under "guest"), kept across sessions and restarts: the app caches encrypted bundles.
+        public Dictionary<string, string> Keys = new Dictionary<string, string>();
     }
 
     sealed class Session { public string Token, Sid, Key; public User User; }
@@ -62,8 +64,8 @@ namespace Server
         public readonly JsonObject Bundles;
         public readonly State State;
         public readonly Dictionary<string, Session> Tokens = new Dictionary<string, Session>(), Sids = new Dictionary<string, Session>();
-        // Guests send no token with their downloads, so every guest shares this run's guest key.
-        public readonly Session Guest = new Session { Sid = "guest", Key = NewKey() };
+        // Guests send no token with their downloads, so every guest shares the guest key.
+        public readonly Session Guest;
 
         public Store(string dataDir)
         {
@@ -79,6 +81,7 @@ namespace Server
                 State = new State();
                 foreach (var u in Users) { State.Favorites[u.Id] = new List<string>(u.Favorites); State.History[u.Id] = new List<Visit>(u.History); }
             }
+            Guest = new Session { Sid = "guest", Key = KeyOf("guest") };
             Sids[Guest.Sid] = Guest;
         }
 
@@ -91,11 +94,17 @@ namespace Server
             File.Move(path + ".tmp", path, true);
         }
 
-        static string NewKey() => RandomNumberGenerator.GetString(KeyChars, 32) + "/" + RandomNumberGenerator.GetString(KeyChars, 16);
+        string KeyOf(string id)
+        {
+            if (State.Keys.TryGetValue(id, out var k)) return k;
+            State.Keys[id] = k = RandomNumberGenerator.GetString(KeyChars, 32) + "/" + RandomNumberGenerator.GetString(KeyChars, 16);
+            Save();
+            return k;
+        }
 
         public Session NewSession(User u)
         {
-            var s = new Session { Token = RandomNumberGenerator.GetHexString(40, true), Sid = RandomNumberGenerator.GetHexString(16, true), Key = NewKey(), User = u };
+            var s = new Session { Token = RandomNumberGenerator.GetHexString(40, true), Sid = RandomNumberGenerator.GetHexString(16, true), Key = KeyOf(u.Id), User = u };
             Tokens[s.Token] = s;
             Sids[s.Sid] = s;
             return s;
