@@ -1,22 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// Turns the object each frame to face "VRCamera" about the vertical axis only.
+/// Turns the object each frame to face "VRCamera" about the vertical axis only, as the avatar's name label does.
 /// </summary>
-public class BillBoard : MonoBehaviour
+public class BillBoard : AvatarNameSetting
 {
-    GameObject mainCamera;
-    Vector3 p;
-
-    void Start()
-    {
-        mainCamera = GameObject.Find("VRCamera");
-    }
-
-    void Update()
-    {
-        p = mainCamera.transform.position;
-        p.y = this.transform.position.y;
-        this.transform.LookAt(p);
-    }
 }

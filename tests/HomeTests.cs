@@ -8,6 +8,9 @@ using Xunit;
 
 static class Lists
 {
+    // The home list (newest first).
+    public const string All = "1010 1007 1004 1009 1006 1003 1008 1002 1005 1001 1012 1011";
+
     // The content ids a list shows filled in (the controller label is the last one an entry fills), in order.
     public static string Ids(this App app, string list) =>
         string.Join(" ", Regex.Matches(app.Show(list), @"Content\(Clone\)/(\w+)/controller ").Select(m => m.Groups[1].Value));
@@ -31,7 +34,7 @@ static class Lists
 // The jobs of 02_Home2_PC: lists, search, sort, reload, detail, favourites, block, report, picture quality, controller, menu.
 public class HomeTests
 {
-    const string All = "1010 1007 1004 1009 1006 1003 1008 1002 1005 1001 1012 1011";
+    const string All = Lists.All;
 
     static App Home() => new App().Login().UntilList("HomeContent", All);
 

@@ -80,7 +80,7 @@ public class RulesTests
     [Fact]
     public void EmptySearchWord()
     {
-        using var app = new App().Login();
+        using var app = new App().Login().UntilList("HomeContent", Lists.All); // a search before the home list arrives gets the home entries
         app.Do("click Search", "type SearchBox room", "key Return").UntilList("SearchContent", "1007");
         app.Do("type SearchBox ", "key Return", "wait 1");
         Assert.Equal("", app.Ids("SearchContent"));
@@ -99,7 +99,7 @@ public class RulesTests
         app.Do("click Search", "type SearchBox o", "key Return").UntilList("SearchContent", "1007");
         // the lists are the user's own: another user sees everything
         app.Do("click OnClick_Menu", "click exec_logout");
-        app.Login("ben@example.com", "benpass2").UntilList("HomeContent", "1010 1007 1004 1009 1006 1003 1008 1002 1005 1001 1012 1011");
+        app.Login("ben@example.com", "benpass2").UntilList("HomeContent", Lists.All);
     }
 
     [Fact]
@@ -147,9 +147,8 @@ public class RulesTests
         var parts = key.Split('/');
         Assert.True(SecureBinary.Decode(bundle, out var plain, Encoding.ASCII.GetBytes(parts[0]), Encoding.ASCII.GetBytes(parts[1])));
         Assert.True(JsonNode.DeepEquals(JsonNode.Parse(File.ReadAllText(Path.Combine(app.ServerDir, "bundles.json")))["10001"], JsonNode.Parse(plain)));
-        // another session's secret (a guest's) doesn't open it
-        var guest = (string)JsonNode.Parse(App.Post("/auth/auth_no_login", "key", new string('a', 64)))["result"]["secret_key"];
-        Assert.Equal("", new AES(guest).Decode(doc));
+        // another secret doesn't open it
+        Assert.Equal("", new AES(new string('k', 32) + "/" + new string('v', 16)).Decode(doc));
     }
 
     [Fact]

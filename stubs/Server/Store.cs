@@ -42,8 +42,8 @@ namespace Server
         public Dictionary<string, List<Visit>> History = new Dictionary<string, List<Visit>>();
         public Dictionary<string, int> Views = new Dictionary<string, int>();
         public List<Report> Reports = new List<Report>();
-        // Each user's secret key (and the guests' under "guest"), kept across sessions and restarts: the app caches encrypted bundles.
-        public Dictionary<string, string> Keys = new Dictionary<string, string>();
+        // The service's secret key, kept across restarts: the app caches encrypted bundles for every account on the device.
+        public string SecretKey;
     }
 
     sealed class Session { public string Token, Sid, Key; public User User; }
@@ -81,7 +81,7 @@ namespace Server
                 State = new State();
                 foreach (var u in Users) { State.Favorites[u.Id] = new List<string>(u.Favorites); State.History[u.Id] = new List<Visit>(u.History); }
             }
-            Guest = new Session { Sid = "guest", Key = KeyOf("guest") };
+            Guest = new Session { Sid = "guest", Key = Secret() };
             Sids[Guest.Sid] = Guest;
         }
 
@@ -94,17 +94,17 @@ namespace Server
             File.Move(path + ".tmp", path, true);
         }
 
-        string KeyOf(string id)
+        string Secret()
         {
-            if (State.Keys.TryGetValue(id, out var k)) return k;
-            State.Keys[id] = k = RandomNumberGenerator.GetString(KeyChars, 32) + "/" + RandomNumberGenerator.GetString(KeyChars, 16);
+            if (State.SecretKey != null) return State.SecretKey;
+            State.SecretKey = RandomNumberGenerator.GetString(KeyChars, 32) + "/" + RandomNumberGenerator.GetString(KeyChars, 16);
             Save();
-            return k;
+            return State.SecretKey;
         }
 
         public Session NewSession(User u)
         {
-            var s = new Session { Token = RandomNumberGenerator.GetHexString(40, true), Sid = RandomNumberGenerator.GetHexString(16, true), Key = KeyOf(u.Id), User = u };
+            var s = new Session { Token = RandomNumberGenerator.GetHexString(40, true), Sid = RandomNumberGenerator.GetHexString(16, true), Key = Secret(), User = u };
             Tokens[s.Token] = s;
             Sids[s.Sid] = s;
             return s;
