@@ -2897,6 +2897,7 @@ public class ContentController : MonoBehaviour
     //WebGL詳細パネルのお気に入り登録クリック時の処理
     public void OnClick_regF()
     {
+        if (FavoPush == false) return;
         VRCheck();
 
         if(isVR == false)
@@ -2911,10 +2912,12 @@ public class ContentController : MonoBehaviour
 
         if (Favomode == true)
         {
+            Favocontentlist.Add(contentId);
             StartCoroutine(regFavo());
         }
         else
         {
+            Favocontentlist.Remove(contentId);
             StartCoroutine(removeFavo());
         }
     }

@@ -512,6 +512,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         Camera camera = MainCamera.GetComponent<Camera>() as Camera;
         camera.fieldOfView = 60;
 
+        contentId = Id;
         ViewerController.GetComponent<Generate>().TransitionScene(Id);
     }
 

@@ -324,7 +324,7 @@ public class MenuController : MonoBehaviour
     {
         // Every toggle is cleared before the default is set, so each open starts from the first
         // choice rather than the last one picked.
-        foreach (var tgl in BCtoggle.GetComponentsInChildren<Toggle>())
+        foreach (var tgl in BCtoggle.GetComponentsInChildren<Toggle>(true))
         {
             if (tgl.isOn)
             {
@@ -352,7 +352,7 @@ public class MenuController : MonoBehaviour
         ReportMenu.transform.Find("ScrollArea").gameObject.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
         // Scroll and toggles are reset, so each open starts at the top with the spam choice
         // selected.
-        foreach (var tgl in REtoggle.GetComponentsInChildren<Toggle>())
+        foreach (var tgl in REtoggle.GetComponentsInChildren<Toggle>(true))
         {
             if (tgl.isOn)
             {

@@ -98,6 +98,11 @@ public class ContentTests
         Assert.DoesNotContain("10002_1", s);
         Assert.DoesNotContain("10004_1", s);
         app.Until(() => Views(app, "1001") == 1, "visit of 1001 registered");
+        // a reload rebuilds the content moved to, not the first one
+        app.Do("click OpenMenu", "click ReloadButton");
+        s = Built(app).Show();
+        Assert.Contains("30001_poster.png/Plane [mesh Plane (Instance) 1024x768]", s);
+        Assert.DoesNotContain("10004_1", s);
     }
 
     [Theory]

@@ -103,6 +103,42 @@ public class RulesTests
     }
 
     [Fact]
+    public void BlockAndReportMenusOpenOnTheirDefault()
+    {
+        using var app = new App().Login().UntilList("HomeContent", Lists.All);
+        app.Detail("1011").Do("click ContentMenuButton", "click OnClick_BlockMenuOpen", "click User", "click OnClick_Block")
+            .UntilList("HomeContent", "1007 1004 1009 1006 1003 1008 1002 1005 1001 1012");
+        app.Detail("1008").Do("click ContentMenuButton", "click OnClick_BlockMenuOpen");
+        var s = app.Show("BlockMenu");
+        Assert.Contains("Content [on]", s);
+        Assert.Contains("User [off]", s);
+        app.Do("click User", "click OnClick_Block").UntilList("HomeContent", "1007 1004 1006 1003 1002 1005 1001 1012");
+        app.Detail("1001").Do("click ContentMenuButton", "click OnClick_ReportMenuOpen", "click Copyright", "click OnClick_ReportMenuClose",
+            "click ContentMenuButton", "click OnClick_ReportMenuOpen");
+        s = app.Show("ReportMenu");
+        Assert.Contains("Spam [on]", s);
+        Assert.Contains("Copyright [off]", s);
+        app.Do("click OnClick_Report");
+        app.Until(() => App.Active("ReportConfirmationPanel"), "report confirmation");
+        Assert.Equal("8", (string)app.State()["reports"].AsArray().Single()["report_sbt"]);
+    }
+
+    [Fact]
+    public void ReopenedDetailKeepsTheFavourite()
+    {
+        using var app = new App().Login().UntilList("HomeContent", Lists.All);
+        string Favos() => File.Exists(Path.Combine(app.ServerDir, "state.json")) ? app.State()["favorites"]["aki"].ToJsonString() : "";
+        app.Detail("1008").Do("click FavoButton");
+        app.Until(() => Favos() == "[\"1008\",\"1009\",\"1001\"]", "1008 a favourite");
+        app.Do("click Onclick_DetailedPanelClose").Detail("1008").Do("wait 1");
+        Assert.Contains("FavoButton [on]", app.Show("DetailedPanel"));
+        Assert.Equal("[\"1008\",\"1009\",\"1001\"]", Favos());
+        app.Do("click FavoButton", "wait 1", "click Onclick_DetailedPanelClose").Detail("1008").Do("wait 1");
+        Assert.Contains("FavoButton [off]", app.Show("DetailedPanel"));
+        Assert.Equal("[\"1009\",\"1001\"]", Favos());
+    }
+
+    [Fact]
     public void ContentsSizeDecoding()
     {
         using var app = new App(data: d => Edit(Path.Combine(d, "contents.json"), cs =>
