@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -169,6 +171,29 @@ public class ContentTests
         Assert.Equal("OFF", PlayerPrefs.GetString("ThirdParsonView"));
         Assert.Equal(0, cam.cullingMask & 1 << 16);
         Assert.True(Vector3.Distance(avatar.position with { y = 1.6f }, rig.position) < 0.01f, "back at the avatar's eyes");
+    }
+
+    // A vector `show` prints after key ("at", "rot") on the line of path.
+    static Vector3 Shown(string screen, string path, string key)
+    {
+        var v = Line(screen, path).Split(key + " (")[1].Split(')')[0].Split(", ").Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+        return new Vector3(v[0], v[1], v[2]);
+    }
+
+    // 夕焼けの部屋: a panel whose picture loads from a URL, a shape spinning, one swaying and a cube facing the camera.
+    [Fact]
+    public void BundleComponents_SpinSwayLookAtAndLoadTexture()
+    {
+        using var app = Open(new App().Login(), "1006");
+        app.UntilShown("Instantiate/10005_1 [mesh panel (Instance) 64x36] at (0, 1.5, 2)");
+        var s = app.Show();
+        var ys = new List<float>();
+        for (int i = 0; i < 10; i++) ys.Add(Shown(app.Do("wait 0.2").Show(), "10005_1/floater", "at").y);
+        Assert.NotEqual(Shown(s, "10005_1/spinner", "rot"), Shown(app.Show(), "10005_1/spinner", "rot"));
+        Assert.True(ys.Max() - ys.Min() > 0.1f && ys.All(y => Mathf.Abs(y - 1.5f) < 0.21f), "sways within 0.2: " + string.Join(" ", ys));
+        var cube = Shown(s, "Instantiate/10002_1", "at");
+        var facing = Quaternion.Euler(Shown(s, "Instantiate/10002_1", "rot")) * Vector3.forward;
+        Assert.True(Vector3.Angle(facing, Shown(s, "Instantiate/VRCamera", "at") - cube) < 1, "cube faces the camera");
     }
 
     // A content placing the small behaviours: a video that faces the camera, a text turning about y only, a model with a

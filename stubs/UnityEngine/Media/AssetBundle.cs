@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (headless): asset bundles in the stand-in's plain JSON bundle format and their load requests
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using UnityEngine.Video;
 
@@ -110,7 +112,19 @@ namespace UnityEngine
             if (Flag(n, "animator")) go.AddComponent<Animator>();
             if (n.TryGetProperty("components", out var cs) && cs.ValueKind == JsonValueKind.Array)
                 foreach (var c in cs.EnumerateArray())
-                    go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.GetString())).First(x => x != null));
+                {
+                    // A type name, or {"type": name, field: value, ...} setting public or [SerializeField] fields.
+                    string type = c.ValueKind == JsonValueKind.String ? c.GetString() : Str(c, "type");
+                    var comp = go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type)).First(x => x != null));
+                    if (c.ValueKind == JsonValueKind.Object)
+                        foreach (var f in c.EnumerateObject().Where(f => f.Name != "type"))
+                        {
+                            var fi = comp.GetType().GetField(f.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                            if (fi == null || !fi.IsPublic && !fi.IsDefined(typeof(SerializeField))) { Debug.LogError($"AssetBundle: {type} has no field {f.Name}"); continue; }
+                            object v = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString() : f.Value.ValueKind == JsonValueKind.Number ? f.Value.GetDouble() : f.Value.GetBoolean();
+                            fi.SetValue(comp, Convert.ChangeType(v, fi.FieldType, CultureInfo.InvariantCulture));
+                        }
+                }
             if (n.TryGetProperty("children", out var ch) && ch.ValueKind == JsonValueKind.Array)
                 foreach (var c in ch.EnumerateArray()) Node(c, mats, t);
             return go;
