@@ -29,6 +29,25 @@ public class ChatTests
 
     static string Chat(App app) => string.Join("\n", app.Show("ChatArea").Split('\n').Where(l => l.Contains("\"")));
 
+    // Dragging the chat window or its scroll bar holds the camera still; the window stays where it is dropped, the bar goes back.
+    [Fact]
+    public void ChatWindowDrag()
+    {
+        using var app = ContentTests.Open(new App().Login(), "1001");
+        var eye = App.Go("MainCamera");
+        bool CameraFree() => eye.GetComponent<SceneViewCamera>().enabled && eye.GetComponent<ObjCtrl>().enabled;
+        app.Do("drag ChatScreen 400 300 hold");
+        Assert.False(CameraFree());
+        app.Do("release");
+        Assert.True(CameraFree());
+        Assert.Contains("ChatScreen [image] pos (400, 300)", app.Show("ChatScreen"));
+        app.Do("drag ChatScrollBar 500 500 hold");
+        Assert.False(CameraFree());
+        app.Do("release");
+        Assert.True(CameraFree());
+        Assert.DoesNotContain("ChatScrollBar [image] pos", app.Show("ChatScreen"));
+    }
+
     [Fact]
     public void ChatBetweenTwoClients_ThenBlockTheSender()
     {

@@ -144,13 +144,39 @@ public class ContentTests
         app.Do("click Onclick_Down", "wait 0.3", "click Leaveclick");
         Assert.True(Y() < y1 - 0.1f, $"down: {y1} -> {Y()}");
         float y2 = Y();
-        for (int i = 0; i < 10; i++) app.Do("key UpArrow");
-        Assert.True(Y() > y2 + 0.05f, $"key up: {y2} -> {Y()}");
+        app.Do("hold 0.3 UpArrow");
+        Assert.True(Y() > y2 + 0.1f, $"key up: {y2} -> {Y()}");
+        float yPad = Y();
+        app.Do("hold 0.3 ArrowKey7=-1"); // the gamepad's pad (Xbox layout)
+        Assert.True(Y() < yPad - 0.1f, $"pad down: {yPad} -> {Y()}");
         // not while the menu is open
         app.Do("click OpenMenu");
         float y3 = Y();
         app.Do("click Onclick_Up", "wait 0.3", "click Leaveclick");
         Assert.Equal(y3, Y(), 3);
+    }
+
+    [Fact]
+    public void HeldInput_WalkTurnLookAndZoom()
+    {
+        using var app = Open(new App().Login(), "1006");
+        app.Until(() => App.Go("Participants_Root/あき") != null, "own avatar");
+        Transform rig = App.Go("VRCamera").transform, eye = App.Go("MainCamera").transform;
+        var avatar = App.Go("Participants_Root/あき").GetComponent<Animator>();
+        bool walking = false;
+        Headless.OnFrame += () => walking |= avatar.GetBool("Move");
+        var p = rig.position;
+        app.Do("hold 0.5 W");
+        Assert.True(rig.position.z > p.z + 0.3f && walking && !avatar.GetBool("Move"), $"walked: {p} -> {rig.position}");
+        app.Do("hold 0.3 TurnXbox=1");
+        Assert.True(rig.eulerAngles.y > 5, "turned: " + rig.eulerAngles);
+        float yaw = rig.eulerAngles.y;
+        app.Do("hold 0.3 Mouse X=1, Mouse Y=-1");
+        Assert.Equal(yaw, rig.eulerAngles.y, 3); // looking needs the button
+        app.Do("hold 0.3 Mouse0, Mouse X=1, Mouse Y=-1");
+        Assert.True(rig.eulerAngles.y > yaw + 5 && eye.localEulerAngles.x > 5, $"looked: {rig.eulerAngles} {eye.localEulerAngles}");
+        app.Do("hold 0.3 Mouse ScrollWheel=1");
+        Assert.True(eye.GetComponent<Camera>().fieldOfView < 60, "zoomed in");
     }
 
     [Fact]
@@ -194,6 +220,28 @@ public class ContentTests
         var cube = Shown(s, "Instantiate/10002_1", "at");
         var facing = Quaternion.Euler(Shown(s, "Instantiate/10002_1", "rot")) * Vector3.forward;
         Assert.True(Vector3.Angle(facing, Shown(s, "Instantiate/VRCamera", "at") - cube) < 1, "cube faces the camera");
+    }
+
+    // The scenes' small behaviours: the login error shakes, the home lists keep to the safe area, a tap in a content
+    // emits a particle where it lands, and the touch pads tell where they are pushed.
+    [Fact]
+    public void SceneBehaviours_ShakingTextSafeAreaTapAndTouchPads()
+    {
+        using var app = new App();
+        app.UntilShown("LoginButton");
+        app.Do("type mail aki@example.com", "type pass wrong", "click LoginButton");
+        app.UntilShown("PC_ErrorMessage \"");
+        var glyph = Line(app.Show(), "PC_ErrorMessage");
+        app.Until(() => Line(app.Show(), "PC_ErrorMessage") != glyph, "the message shakes");
+        app.Login();
+        Assert.Contains("NormalMode/Lists pos (0, 0) anchors (0, 0)-(1, 1)", app.Show());
+        Open(app, "1001").Do("click 30001_poster.png");
+        Assert.Contains("[particles 1]", app.Show("TapEffect"));
+        Assert.True(App.Go("TapParticle").transform.position.z > 1, "the particle lands in front of the camera");
+        app.Do("drag LeftTouchPad 250 150 hold");
+        Assert.Contains("LeftTouchText \"Left Touch:\\nx: 0.5\\ny: -0.5\"", app.Show("InfoTouches"));
+        app.Do("release");
+        Assert.Contains("LeftTouchText \"Left Touch:\\nx: 0\\ny: 0\"", app.Show("InfoTouches"));
     }
 
     // A content placing the small behaviours: a video that faces the camera, a text turning about y only, a model with a

@@ -51,6 +51,8 @@ public class HomeTests
         Assert.Contains("1009/date_detailed \"2024/12/24 23:00\"", s);
         Assert.Contains("ModeName \"Home\"", app.Show("Header"));
         app.Until(() => !App.Active("LoadingPanel2"), "loading panel closed");
+        app.Do("scroll HomeContent 0.3", "click HeaderWClick"); // the header scrolls back to the top
+        Assert.Contains("HomeContent [scroll 1]", app.Show("Lists"));
     }
 
     [Fact]
@@ -164,7 +166,9 @@ public class HomeTests
         app.UntilShown("BlockUserListNode(Clone)/Text \"Ben's Cube Lab\"");
         app.Do("click Select_BlockUserList");
         app.UntilShown("BlockUserListNode(Clone)/Text \"ちか\"");
-        app.Do("click Select_AllBlockContentClear", "click yes_button", "click Select_BlockUserList");
+        app.Do("click Select_AllBlockContentClear", "click yes_button");
+        Assert.False(App.Active("BlockContents_ConfirmPanel"));
+        app.Do("click Select_BlockUserList");
         app.UntilShown("BlockUserListNode(Clone)/Text \"ブロックしているユーザーは存在しません\"");
         app.Do("click CloseMenu", "click ReloadButton").UntilList("HomeContent", All);
     }

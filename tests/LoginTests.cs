@@ -1,8 +1,9 @@
 using System.IO;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The jobs of 01_Login: version and maintenance check, log in, guest entry, remembered login, show password, terms.
+// The jobs of 01_Login: version and maintenance check, log in, guest entry, remembered login, show password, terms, Tab, the mobile data notice, links.
 public class LoginTests
 {
     static bool AtHome() => SceneManager.GetActiveScene().name == "02_Home2_PC";
@@ -54,7 +55,7 @@ public class LoginTests
         app.Do("click recoedToggle");
         app.Login("ben@example.com", "benpass2");
         using var again = app.Restart();
-        again.UntilShown("mail [input] \"ben@example.com\"");
+        again.UntilShown("mail [input focused] \"ben@example.com\""); // the form starts at the mail field
         Assert.Contains("recoedToggle [on]", again.Show());
         Assert.Contains("pass [input] \"********\"", again.Show());
         Assert.DoesNotContain("benpass2", File.ReadAllText(Path.Combine(again.Dir, "persistent", "playerprefs.json")));
@@ -63,7 +64,7 @@ public class LoginTests
         again.Until(AtHome, "home scene");
         using var third = again.Restart();
         third.UntilShown("recoedToggle [off]");
-        Assert.Contains("mail [input] \"\"", third.Show());
+        Assert.Contains("mail [input focused] \"\"", third.Show());
     }
 
     [Fact]
@@ -77,6 +78,34 @@ public class LoginTests
         Assert.Contains("pass [input focused] \"akipass1\"", app.Show());
         app.Do("click OnClick_ShowPassword");
         Assert.Contains("pass [input focused] \"********\"", app.Show());
+    }
+
+    [Fact]
+    public void TabMovesToTheNextField()
+    {
+        using var app = new App();
+        app.UntilShown("mail [input focused]");
+        app.Do("key Tab");
+        Assert.Contains("pass [input focused]", app.Show());
+    }
+
+    [Fact]
+    public void MobileDataNotice()
+    {
+        using var app = new App(data: _ => Headless.Reachability = NetworkReachability.ReachableViaCarrierDataNetwork);
+        app.UntilShown("WiFiConnectionPanel");
+        app.Do("click OnClick_WiFiConnectionClose");
+        Assert.False(App.Active("WiFiConnectionPanel"));
+    }
+
+    [Fact]
+    public void LinkBeforeLogin_OpensTheContent()
+    {
+        using var app = new App();
+        app.UntilShown("LoginButton");
+        app.Do("send LoginController FromURL_Login 1002"); // as the OS passes a link
+        ContentTests.Built(app.Do("type mail aki@example.com", "type pass akipass1", "click LoginButton"));
+        Assert.Contains("NormalMode/contentTitle \"クリックで動く部屋\"", app.Show());
     }
 
     [Fact]

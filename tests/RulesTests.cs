@@ -192,7 +192,7 @@ public class RulesTests
     {
         using var app = new App();
         app.UntilShown("LoginButton");
-        App.Go("LoginController").GetComponent<LoginController>().FromURL_Login("9999"); // as the OS passes a link
+        app.Do("send LoginController FromURL_Login 9999");
         app.Login();
         app.UntilShown("ContentErrorPanel/CPanel/ErrorCode \"Error code: 0000\"");
         Assert.Contains("CPanel/Text \"このコンテンツは削除されているか、", app.Show("ContentErrorPanel"));

@@ -1,5 +1,6 @@
-// Stand-in for the Unity player and scene files: acts on typed commands as a user would (click, type, key, select, pull, wait, show, quit).
+// Stand-in for the Unity player and scene files: acts on typed commands as a user would (click, type, key, hold, drag, scroll, select, pull, send, wait, show, quit).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -7,8 +8,10 @@ using System.Text;
 using PullToRefresh;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using UnityEngine.Video;
+using VRM;
 
 namespace Player
 {
@@ -35,6 +38,15 @@ namespace Player
                     case "key": Key(rest); break;
                     case "select": Select(Find(first), second); break;
                     case "pull": Need<UIRefreshControl>(Find(rest)).Pull(); break;
+                    case "scroll": Need<ScrollRect>(Find(first)).verticalNormalizedPosition = Num(second); break;
+                    case "send":
+                        var m = second.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (m.Length == 0) throw new Usage("send OBJECT METHOD [ARGUMENT]");
+                        Find(first).SendMessage(m[0], m.Length > 1 ? m[1] : null);
+                        break;
+                    case "hold": Hold(first, second); break;
+                    case "drag": Drag(Find(first), second); break;
+                    case "release": Release(); break;
                     case "wait":
                         if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s)) throw new Usage("can't parse: " + line);
                         Headless.Run(s);
@@ -50,6 +62,8 @@ namespace Player
         }
 
         sealed class Usage : Exception { public Usage(string m) : base(m) { } }
+
+        static float Num(string s) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : throw new Usage("not a number: " + s);
 
         static GameObject Find(string nameOrPath)
         {
@@ -95,6 +109,61 @@ namespace Player
             else throw new Usage("no key named");
         }
 
+        // hold SECONDS KEY|AXIS=VALUE[, ...]: keys (or mouse buttons) held down and axes set while the frames of that time run.
+        static void Hold(string seconds, string items)
+        {
+            float s = Num(seconds);
+            var undo = new List<Action>();
+            if (items.Length == 0) throw new Usage("hold SECONDS KEY|AXIS=VALUE[, ...]");
+            try
+            {
+                foreach (var item in items.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                {
+                    int i = item.IndexOf('=');
+                    if (i > 0) { var axis = item.Substring(0, i).Trim(); Headless.SetAxis(axis, Num(item.Substring(i + 1).Trim())); undo.Add(() => Headless.SetAxis(axis, 0)); }
+                    else if (Enum.TryParse<KeyCode>(item, true, out var k) && !int.TryParse(item, out _)) { Headless.HoldKey(k, true); undo.Add(() => Headless.HoldKey(k, false)); }
+                    else { Headless.HoldKey(item, true); undo.Add(() => Headless.HoldKey(item, false)); }
+                }
+                Headless.Run(s);
+            }
+            finally { foreach (var u in undo) u(); }
+        }
+
+        // drag OBJECT X Y [hold]: the pointer presses the object at its place (the raycast answers it), moves to the screen
+        // point through its begin-drag and drag handlers, a frame a step, then lets go (drop, end-drag) unless held for `release`.
+        GameObject dragged;
+        PointerEventData dragData;
+
+        void Drag(GameObject g, string to)
+        {
+            var a = to.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length < 2) throw new Usage("drag OBJECT X Y [hold]");
+            Release();
+            var es = EventSystem.current;
+            Vector2 from = g.transform.position, end = new Vector2(Num(a[0]), Num(a[1]));
+            dragged = g;
+            dragData = new PointerEventData(es) { position = from, button = PointerEventData.InputButton.Left };
+            if (es != null) es.PointerTarget = g;
+            foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IBeginDragHandler>()) h.OnBeginDrag(dragData);
+            for (int i = 1; i <= 5; i++)
+            {
+                dragData.position = Vector2.Lerp(from, end, i / 5f);
+                foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IDragHandler>()) h.OnDrag(dragData);
+                Headless.Run(0);
+            }
+            if (a.Length < 3 || a[2] != "hold") Release();
+        }
+
+        void Release()
+        {
+            if (dragged == null) return;
+            var g = dragged;
+            dragged = null;
+            foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IDropHandler>()) h.OnDrop(dragData);
+            foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IEndDragHandler>()) h.OnEndDrag(dragData);
+            if (EventSystem.current != null) EventSystem.current.PointerTarget = null;
+        }
+
         static void Select(GameObject g, string option)
         {
             var d = Need<Dropdown>(g);
@@ -104,15 +173,23 @@ namespace Player
             d.RefreshShownValue();
         }
 
-        // Every active object under root (or in all loaded scenes) that shows something, one a line, then the opened URLs.
+        // Every active object under root (or in all loaded scenes) that shows something, one a line, then the opened URLs;
+        // for the whole screen also the lighting settings and the quality level.
         void Show(GameObject root)
         {
             if (root != null) Show(root.transform, Path(root.transform));
             else foreach (var s in Headless.LoadedScenes) foreach (var g in s.GetRootGameObjects()) Show(g.transform, g.name);
             foreach (var u in Headless.OpenedUrls) Out.WriteLine("opened " + u);
+            if (root != null) return;
+            Out.WriteLine("lighting sky " + (RenderSettings.skybox != null ? RenderSettings.skybox.name : "none") + " ambient " + RenderSettings.ambientMode
+                + (RenderSettings.ambientMode == UnityEngine.Rendering.AmbientMode.Trilight ? $" {C(RenderSettings.ambientSkyColor)} {C(RenderSettings.ambientEquatorColor)} {C(RenderSettings.ambientGroundColor)}" : "")
+                + " reflection " + RenderSettings.defaultReflectionMode);
+            Out.WriteLine("quality " + QualitySettings.level);
         }
 
         static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", N(v.x), N(v.y), N(v.z));
+        static string V(Vector2 v) => string.Format(CultureInfo.InvariantCulture, "({0}, {1})", N(v.x), N(v.y));
+        static string C(Color c) => string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", N(c.r), N(c.g), N(c.b));
         static string N(float f) { var r = Math.Round(f, 2); return (r == 0 ? 0 : r).ToString(CultureInfo.InvariantCulture); }
 
         static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
@@ -134,9 +211,30 @@ namespace Player
                 b.Append(" [mesh " + string.Join(",", r.sharedMaterials.Where(m => m != null).Select(m => m.name + (m.mainTexture != null ? $" {m.mainTexture.width}x{m.mainTexture.height}" : ""))) + "]");
             if (g.GetComponent<VideoPlayer>() is VideoPlayer vp) b.Append(vp.isPlaying ? " [video playing]" : " [video stopped]");
             if (g.GetComponent<AudioSource>() is AudioSource au && au.clip != null) b.Append(au.isPlaying ? " [audio playing]" : " [audio stopped]");
-            if (!(t is RectTransform) && (g.GetComponent<Renderer>() != null || g.GetComponent<Camera>() != null || g.GetComponent<CharacterController>() != null))
+            if (!(t is RectTransform) && (g.GetComponent<Renderer>() != null || g.GetComponent<Camera>() != null || g.GetComponent<CharacterController>() != null || g.GetComponent<ParticleSystem>() != null))
                 b.Append($" at {V(t.position)} rot {V(t.eulerAngles)} scale {V(t.localScale)}");
             if (g.GetComponent<Button>() is Button bt) b.Append(bt.IsInteractable() && bt.enabled ? " [button]" : " [button disabled]");
+            if (g.GetComponent<ScrollRect>() is ScrollRect sr) b.Append(" [scroll " + N(sr.verticalNormalizedPosition) + "]");
+            if (g.GetComponent<Graphic>() is Graphic gr && g.GetComponent<BaseMeshEffect>() != null && gr.mesh.Count > 0) b.Append(" [first glyph at " + V((Vector2)gr.mesh[0].position) + "]");
+            if (t is RectTransform rt && (rt.anchoredPosition != Vector2.zero || rt.anchorMin != new Vector2(0.5f, 0.5f) || rt.anchorMax != new Vector2(0.5f, 0.5f)))
+                b.Append($" pos {V(rt.anchoredPosition)} anchors {V(rt.anchorMin)}-{V(rt.anchorMax)}");
+            if (g.GetComponent<Camera>() is Camera cam)
+            {
+                var hidden = Enumerable.Range(0, 32).Where(i => (cam.cullingMask & (1 << i)) == 0).ToList();
+                var fx = g.GetComponents<MonoBehaviour>().Where(c => c.enabled && c.GetType().Namespace == "UnityStandardAssets.ImageEffects").Select(c => c.GetType().Name).ToList();
+                b.Append(" [camera fov " + N(cam.fieldOfView) + (hidden.Count > 0 ? " hides layers " + string.Join(",", hidden) : "") + (fx.Count > 0 ? " effects " + string.Join(",", fx) : "") + "]");
+            }
+            if (g.GetComponent<Light>() is Light li) b.Append($" [light {C(li.color)} intensity {N(li.intensity)} spot {N(li.spotAngle)}]");
+            if (g.GetComponent<Animator>() is Animator an)
+                b.Append(" [animator " + (an.runtimeAnimatorController != null ? an.runtimeAnimatorController.name : "none") + (an.enabled ? "" : " off")
+                    + string.Concat(an.flags.Where(f => f.Value).Select(f => " " + f.Key)) + "]");
+            if (g.GetComponent<VRMBlendShapeProxy>() is VRMBlendShapeProxy bs && bs.Values.Any(v => v.Value != 0))
+                b.Append(" [face " + string.Join(", ", bs.Values.Where(v => v.Value != 0).Select(v => v.Key.Name + " " + N(v.Value))) + "]");
+            if (g.GetComponent<ParticleSystem>() is ParticleSystem ps) b.Append(" [particles " + ps.particleCount + "]");
+            if (g.GetComponent<PostProcessVolume>() is PostProcessVolume pv && pv.profile != null)
+                foreach (var e in pv.profile.settings.Where(e => e.enabled.value))
+                    b.Append(" [" + e.name + string.Concat(e.GetType().GetFields().Where(f => f.Name != "enabled" && f.GetValue(e) is object p && (bool)p.GetType().GetField("overrideState").GetValue(p))
+                        .Select(f => { var v = f.GetValue(e); v = v.GetType().GetField("value").GetValue(v); return " " + f.Name + " " + (v is float x ? N(x) : v is Color c ? C(c) : v is Vector2 v2 ? V(v2) : v.ToString()); })) + "]");
             if (b.Length > 0) Out.WriteLine(path + b);
             for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), path + "/" + t.GetChild(i).name);
         }

@@ -24,11 +24,13 @@ namespace Player
         public static readonly string[] Hosts = { "www.viewer-portal.example", "api.viewer-portal.example", "api.service.example", "support.service.example",
             "api.contents-service.example", "stg-api.contents-service.example", "new-api.contents-service.example" };
 
-        // dotnet run --project stubs/Player -- [--data DIR] [--server PORT]
+        // dotnet run --project stubs/Player -- [--data DIR] [--server PORT] [--carrier]
         public static int Main(string[] args)
         {
             string data = "player-data";
             int port = 0;
+            // --carrier: the device is on a mobile data network (Application.internetReachability).
+            if (Array.IndexOf(args, "--carrier") >= 0) Headless.Reachability = NetworkReachability.ReachableViaCarrierDataNetwork;
             for (int i = 0; i + 1 < args.Length; i++)
                 if (args[i] == "--data") data = args[++i];
                 else if (args[i] == "--server" && !int.TryParse(args[++i], out port)) { Console.Error.WriteLine("--server takes a port"); return 2; }
@@ -48,6 +50,7 @@ namespace Player
 
             Scenes.Register();
             SceneManager.LoadScene("01_Login");
+            Headless.Run(0); // the first frame loads the scene before any command is read
             var lines = new ConcurrentQueue<string>();
             bool eof = false;
             new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Enqueue(l); eof = true; }) { IsBackground = true }.Start();

@@ -78,6 +78,8 @@ namespace Player
             Go("VRCamGroup", vrc, typeof(Move));
             Go("NoVRCamGroup", vrc);
             Go("Dlight", inst, typeof(Light));
+            var tap = Go("TapEffect").AddComponent<TapEffect>();
+            Go("TapParticle", tap.gameObject, typeof(ParticleSystem));
 
             var ac = Off(Go("ActionController")).AddComponent<ActionController>();
             var c3 = Go("ContentController_03", null, typeof(Transforming), typeof(ObjMotion)).AddComponent<ContentController_03>();
@@ -138,6 +140,12 @@ namespace Player
             foreach (var n in new[] { "Onclick_Up", "Onclick_Down", "Leaveclick" }) Btn(udc, ud, n);
             Ui("UpDown", nm);
             Ui("JoyController", nm);
+            // two touch pads and the texts that tell where each is pushed
+            var pads = Ui("InfoTouches", nm).AddComponent<InfoTouches>();
+            Txt("LeftTouchText", pads.gameObject);
+            Txt("RightTouchText", pads.gameObject);
+            Panel("LeftTouchPad", pads.gameObject, true, typeof(SimpleTouchController)).GetComponent<RectTransform>().anchoredPosition = new Vector2(200, 200);
+            Panel("RightTouchPad", pads.gameObject, true, typeof(SimpleTouchController)).GetComponent<RectTransform>().anchoredPosition = new Vector2(1720, 200);
 
             // chat
             Btn(nm, chat, "OpenChatPanel", "ChatButton_PC");
@@ -184,6 +192,8 @@ namespace Player
             Wire(ud, "CCamera=VRCamera", "Chtat_Inputfiled=ChatInputField_PC");
             Wire(csp);
             Wire(sbp);
+            Wire(pads, "leftText=LeftTouchText", "rightText=RightTouchText", "leftController=LeftTouchPad", "rightController=RightTouchPad");
+            Wire(tap, "tapEffect=TapParticle", "_camera=MainCamera");
         }
     }
 }

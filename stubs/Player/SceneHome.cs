@@ -74,7 +74,7 @@ namespace Player
             Btn(sbh, foot, "OnClick_ReturnDetailedPanel");
 
             // the five lists: a panel each, brought to the front with SetSiblingIndex(4); the list body goes in its content
-            var lists = Ui("Lists", nm);
+            var lists = Ui("Lists", nm, typeof(SafeAreaPadding));
             foreach (var n in new[] { "Home", "Favo", "History", "Search", "SearchByName" })
                 Ui(n + "Content", Ui(n + "ContentPanel", lists), typeof(ScrollRect), typeof(UIRefreshControl));
             Panel("SearchPanel", nm, false);
@@ -151,7 +151,7 @@ namespace Player
             Btn(sp, menu, "OnClick_PanelClose");
             Ui("BlockListArea", Panel("BlockListPanel", sp, false));
             var bcp = Panel("BlockContents_ConfirmPanel", sp, false);
-            Btn(bcp, null, null, "yes_button");
+            Btn(bcp, cc, "Close_BlockContents_ConfirmPanel", "yes_button");
             Btn(bcp, cc, "Close_BlockContents_ConfirmPanel");
             var cl = Panel("ControllerList", sp, false).AddComponent<ToggleGroup>();
             foreach (var n in new[] { "Controller_Xbox", "Controller_Sony4", "Controller_Sony5" }) Tgl(cl.gameObject, null, null, n, group: cl);

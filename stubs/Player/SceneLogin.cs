@@ -11,13 +11,13 @@ namespace Player
         static void Login()
         {
             Begin();
-            Go("EventSystem", null, typeof(EventSystem));
+            var es = Go("EventSystem", null, typeof(EventSystem)).GetComponent<EventSystem>();
             var lc = Go("LoginController").AddComponent<LoginController>();
             lc.gameObject.AddComponent<NavigationController>();
             var ui = Ui("scaler", null, typeof(Canvas), typeof(CanvasScaler));
 
             // the form, in Tab order
-            Inp("mail", ui, lc, "NextFocus");
+            es.firstSelectedGameObject = Inp("mail", ui, lc, "NextFocus").gameObject;
             Inp("pass", ui, lc, "LoginFocus").contentType = InputField.ContentType.Password;
             Tgl(ui, null, null, "recoedToggle");
             Btn(ui, lc, "exec_login", "LoginButton");
@@ -28,7 +28,7 @@ namespace Player
             Btn(ui, lc, "OnClick_OpenCodePanel");
             Btn(ui, lc, "CachePanelOpen");
             Btn(ui, lc, "OnClick_TermAgreementRest");
-            Txt("PC_ErrorMessage", ui);
+            Txt("PC_ErrorMessage", ui).gameObject.AddComponent<TextController>(); // the message shakes
             Panel("loadUICircle", ui, false);
             Ui("slider", Panel("loadUI", ui, false), typeof(Slider));
 

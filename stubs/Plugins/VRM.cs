@@ -21,5 +21,6 @@ namespace VRM
             weights = new Dictionary<BlendShapeKey, float>(weights) { [key] = value };
 
         public float GetValue(BlendShapeKey key) => weights.TryGetValue(key, out float v) ? v : 0f;
+        public IReadOnlyDictionary<BlendShapeKey, float> Values => weights; // stand-in hook: the weights set, for the host
     }
 }

@@ -107,6 +107,9 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode k) => Input.Press(Input.Name(k));
         public static void PressKey(string name) => Input.Press(name);
+        // Holds a key (or mouse button) down from the next frame until released.
+        public static void HoldKey(KeyCode k, bool on) => Input.Hold(Input.Name(k), on);
+        public static void HoldKey(string name, bool on) => Input.Hold(name, on);
         public static void SetAxis(string name, float v) => Input.SetAxis(name, v);
         public static void Click(Vector3 mousePos) => Input.Click(mousePos);
 
@@ -163,6 +166,7 @@ namespace UnityEngine
             Screen.Reset();
             Debug.unityLogger.logEnabled = true;
             JoystickNames = new string[0];
+            Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }
 }

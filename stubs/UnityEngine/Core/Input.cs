@@ -27,8 +27,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        static HashSet<string> queued = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>(), pressedLast = new HashSet<string>();
-        static readonly HashSet<string> held = new HashSet<string>();
+        static HashSet<string> queued = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+        static readonly HashSet<string> held = new HashSet<string>(), holding = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static HashSet<string> activeButtons = new HashSet<string>(), buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
         static Vector3 mousePos, queuedMousePos;
@@ -53,21 +53,23 @@ namespace UnityEngine
         static string Norm(string name) => (name ?? "").Trim().ToLowerInvariant();
 
         internal static void Press(string name) { lock (queued) queued.Add(Norm(name)); }
+        internal static void Hold(string name, bool on) { lock (queued) { if (on) holding.Add(Norm(name)); else holding.Remove(Norm(name)); } }
         internal static void SetAxis(string name, float v) { lock (queued) axes[name] = v; }
         internal static void Click(Vector3 pos) { lock (queued) { queued.Add("mouse 0"); queuedMousePos = pos; } }
         internal static void Reset()
         {
-            lock (queued) { queued.Clear(); down.Clear(); up.Clear(); pressedLast.Clear(); held.Clear(); axes.Clear(); activeButtons.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
+            lock (queued) { queued.Clear(); down.Clear(); up.Clear(); holding.Clear(); held.Clear(); axes.Clear(); activeButtons.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
         }
 
-        // Frame step: queued presses go down (held for this frame), last frame's presses come up.
+        // Frame step: queued presses (held for this frame) and the keys the host holds are down this frame, the rest come up.
         internal static void NextFrame()
         {
             lock (queued)
             {
-                up = pressedLast; held.ExceptWith(up);
-                down = queued; held.UnionWith(down);
-                pressedLast = new HashSet<string>(down);
+                var pressed = new HashSet<string>(queued); pressed.UnionWith(holding);
+                down = new HashSet<string>(pressed); down.ExceptWith(held);
+                up = new HashSet<string>(held); up.ExceptWith(pressed);
+                held.Clear(); held.UnionWith(pressed);
                 queued = new HashSet<string>();
                 if (down.Contains("mouse 0")) mousePos = queuedMousePos;
                 var now = new HashSet<string>();

@@ -87,6 +87,19 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.FindActive(name);
 
+        // Calls the method of that name (taking the value, or nothing) on every script of the object.
+        public void SendMessage(string methodName, object value)
+        {
+            bool found = false;
+            foreach (var c in comps.ToArray())
+                if (c is MonoBehaviour && !c.destroyed && Engine.FindMethod(c.GetType(), methodName, value) is MethodInfo m)
+                {
+                    found = true;
+                    Engine.Call(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
+                }
+            if (!found) Debug.LogError($"SendMessage {methodName} has no receiver!");
+        }
+
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T[] GetComponents<T>() { var r = new List<T>(); foreach (var c in comps) if (c is T t) r.Add(t); return r.ToArray(); }

@@ -125,6 +125,7 @@ namespace UnityEngine.SceneManagement
             var s = op.scene;
             var old = active;
             if (op.mode == LoadSceneMode.Single) foreach (var l in loaded.ToArray()) Unload(l, false);
+            RenderSettings.Reset();
             s.building = true;
             Engine.suspend++;
             var prevBuilding = Engine.building;

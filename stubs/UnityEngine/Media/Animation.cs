@@ -10,6 +10,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public string lastTrigger { get; private set; } // stand-in hook: the last trigger set, for the host and tests
+        public IReadOnlyDictionary<string, bool> flags => bools; // stand-in hook: the bools and triggers set, for the host
 
         // Copy on write: Instantiate shares non-engine references between the copies.
         void Set(string name, bool value) => bools = new Dictionary<string, bool>(bools) { [name] = value };

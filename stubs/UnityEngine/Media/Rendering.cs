@@ -106,13 +106,21 @@ namespace UnityEngine
         public void Emit(int count) { particleCount += count; }
     }
 
+    // The lighting settings of the loaded scene: each scene load starts from the defaults.
     public static class RenderSettings
     {
         public static Material skybox;
-        public static Rendering.AmbientMode ambientMode = Rendering.AmbientMode.Skybox;
+        public static Rendering.AmbientMode ambientMode;
         public static Color ambientSkyColor, ambientEquatorColor, ambientGroundColor;
-        public static Rendering.DefaultReflectionMode defaultReflectionMode = Rendering.DefaultReflectionMode.Skybox;
+        public static Rendering.DefaultReflectionMode defaultReflectionMode;
         public static Texture customReflection;
+
+        internal static void Reset()
+        {
+            skybox = null; customReflection = null;
+            ambientMode = Rendering.AmbientMode.Skybox; defaultReflectionMode = Rendering.DefaultReflectionMode.Skybox;
+            ambientSkyColor = ambientEquatorColor = ambientGroundColor = default;
+        }
     }
 }
 

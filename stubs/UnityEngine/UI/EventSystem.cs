@@ -52,10 +52,11 @@ namespace UnityEngine.EventSystems
 
         GameObject selected;
         bool selecting;
-        public GameObject PointerTarget;
+        public GameObject PointerTarget, firstSelectedGameObject;
         public GameObject currentSelectedGameObject => selected;
 
         protected override void OnEnable() { base.OnEnable(); if (!systems.Contains(this)) systems.Add(this); }
+        protected override void Start() { base.Start(); if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject); }
         protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }
 
         public void SetSelectedGameObject(GameObject go) => SetSelectedGameObject(go, new BaseEventData(this));
