@@ -232,8 +232,8 @@ namespace Player
                 b.Append(" [face " + string.Join(", ", bs.Values.Where(v => v.Value != 0).Select(v => v.Key.Name + " " + N(v.Value))) + "]");
             if (g.GetComponent<ParticleSystem>() is ParticleSystem ps) b.Append(" [particles " + ps.particleCount + "]");
             if (g.GetComponent<PostProcessVolume>() is PostProcessVolume pv && pv.profile != null)
-                foreach (var e in pv.profile.settings.Where(e => e.enabled.value))
-                    b.Append(" [" + e.name + string.Concat(e.GetType().GetFields().Where(f => f.Name != "enabled" && f.GetValue(e) is object p && (bool)p.GetType().GetField("overrideState").GetValue(p))
+                foreach (var e in pv.profile.settings.Where(e => e.active && e.enabled.value))
+                    b.Append(" [" + e.name + string.Concat(e.GetType().GetFields().Where(f => f.Name != "enabled" && f.FieldType.GetField("value") != null)
                         .Select(f => { var v = f.GetValue(e); v = v.GetType().GetField("value").GetValue(v); return " " + f.Name + " " + (v is float x ? N(x) : v is Color c ? C(c) : v is Vector2 v2 ? V(v2) : v.ToString()); })) + "]");
             if (b.Length > 0) Out.WriteLine(path + b);
             for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), path + "/" + t.GetChild(i).name);
