@@ -104,10 +104,13 @@ namespace Player
 
         static void Key(string name)
         {
-            if (Enum.TryParse<KeyCode>(name, true, out var k) && !int.TryParse(name, out _)) Headless.PressKey(k);
+            if (KeyCodeNamed(name, out var k)) Headless.PressKey(k);
             else if (name.Length > 0) Headless.PressKey(name);
             else throw new Usage("no key named");
         }
+
+        // A KeyCode name (not a number, which Unity's key names use for the digit keys).
+        static bool KeyCodeNamed(string name, out KeyCode k) => Enum.TryParse(name, true, out k) && !int.TryParse(name, out _);
 
         // hold SECONDS KEY|AXIS=VALUE[, ...]: keys (or mouse buttons) held down and axes set while the frames of that time run.
         static void Hold(string seconds, string items)
@@ -121,7 +124,7 @@ namespace Player
                 {
                     int i = item.IndexOf('=');
                     if (i > 0) { var axis = item.Substring(0, i).Trim(); Headless.SetAxis(axis, Num(item.Substring(i + 1).Trim())); undo.Add(() => Headless.SetAxis(axis, 0)); }
-                    else if (Enum.TryParse<KeyCode>(item, true, out var k) && !int.TryParse(item, out _)) { Headless.HoldKey(k, true); undo.Add(() => Headless.HoldKey(k, false)); }
+                    else if (KeyCodeNamed(item, out var k)) { Headless.HoldKey(k, true); undo.Add(() => Headless.HoldKey(k, false)); }
                     else { Headless.HoldKey(item, true); undo.Add(() => Headless.HoldKey(item, false)); }
                 }
                 Headless.Run(s);
