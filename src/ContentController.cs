@@ -971,7 +971,6 @@ public class ContentController : MonoBehaviour
                                                             {
                                                                 // エラー発生であれば、ログ出力を行う
                                                                 Debug.Log(wwwPath.error);
-                                                                yield break;
                                                             }
                                                             else
                                                             {
@@ -1368,7 +1367,6 @@ public class ContentController : MonoBehaviour
                                                             {
                                                                 // エラー発生であれば、ログ出力を行う
                                                                 Debug.Log(wwwPath.error);
-                                                                yield break;
                                                             }
                                                             else
                                                             {
@@ -1759,7 +1757,6 @@ public class ContentController : MonoBehaviour
                                                             {
                                                                 // エラー発生であれば、ログ出力を行う
                                                                 Debug.Log(wwwPath.error);
-                                                                yield break;
                                                             }
                                                             else
                                                             {
@@ -2014,7 +2011,6 @@ public class ContentController : MonoBehaviour
                                                     {
                                                         // エラー発生であれば、ログ出力を行う
                                                         Debug.Log(wwwPath.error);
-                                                        yield break;
                                                     }
                                                     else
                                                     {
@@ -3105,6 +3101,12 @@ public class ContentController : MonoBehaviour
         Footer.GetComponent<FooterController>().fromVRmode();
     }
 
+    // シーン変更イベント解除
+    void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= ChangedActiveScene;
+    }
+
     private void OnApplicationQuit()
     {
         PlayerPrefs.SetString("nowWidth", Screen.width.ToString());
@@ -3467,6 +3469,7 @@ public class ContentController : MonoBehaviour
             {
                 string m_contentId = BlockList[i];
                 string type = "contentId";
+                Block_contentName = "";
 
                 WWWForm form = new WWWForm();
                 if (token_val != null)

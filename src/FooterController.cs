@@ -313,6 +313,7 @@ public class FooterController : MonoBehaviour
                 }
 
                 if (fromURL) {
+                    OnClick_Reload();
                     fromURL = false;
                 }
 

@@ -175,8 +175,8 @@ public class Item : UIBehaviour
                             string contents_size_int = contents_size_num.Substring(2);
 
                             // Example: 3100 leaves the tail "00", which is 0, so the label shows
-                            // 0.01 MB instead of 0.
-                            if (float.Parse(contents_size_int) == 0f)
+                            // 0.01 MB instead of 0; a two-digit value, with no tail, shows the same.
+                            if (contents_size_int == "" || float.Parse(contents_size_int) == 0f)
                             {
                                 // 0埋めで0.01表示になってしまうため追加処理で判定
                                 contentsize.text = "サイズ：0.01 MB";

@@ -187,14 +187,13 @@ public class LoginController : MonoBehaviour
         headers.Add("User-Agent", SystemInfo.operatingSystem);
         Debug.Log("Use-Agent" + SystemInfo.operatingSystem);
 
-        key = System.Guid.NewGuid().ToString("N").Substring(0, 32);
+        // The key of saved logins comes from this device and is not saved beside them.
+        key = BitConverter.ToString(new SHA256CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier))).Replace("-", "").Substring(0, 32);
 
         loginID = PlayerPrefs.GetString("loginID", "");
         loginPW = PlayerPrefs.GetString("loginPW", "");
         recordLoginInfo = PlayerPrefs.GetString("record", "");
-        key = PlayerPrefs.GetString("loginInfo", key);
-
-        AES aes = new AES(key);
+        AES aes = new AES(PlayerPrefs.GetString("loginInfo", key));
         mail.text = aes.Decode(loginID);
         pass.text = aes.Decode(loginPW);
 
@@ -295,9 +294,12 @@ public class LoginController : MonoBehaviour
         {
             loadUICircle.SetActive(true);
 
-            FileStream fs = new FileStream(Application.dataPath + "/Managed/Assembly-CSharp.dll", FileMode.Open, FileAccess.Read);
-            var sha256 = new SHA256CryptoServiceProvider();
-            var ComData = sha256.ComputeHash(fs); //ハッシュ値を算出する
+            byte[] ComData;
+            using (FileStream fs = new FileStream(Application.dataPath + "/Managed/Assembly-CSharp.dll", FileMode.Open, FileAccess.Read))
+            {
+                var sha256 = new SHA256CryptoServiceProvider();
+                ComData = sha256.ComputeHash(fs); //ハッシュ値を算出する
+            }
 
             var result = BitConverter.ToString(ComData).Replace("-", "").ToLower();
             XXXId = result;
@@ -577,7 +579,7 @@ public class LoginController : MonoBehaviour
                             PlayerPrefs.SetString("loginID", aes.Encode(mail.text));
                             PlayerPrefs.SetString("loginPW", aes.Encode(pass.text));
                             PlayerPrefs.SetString("record", "save");
-                            PlayerPrefs.SetString("loginInfo", key);
+                            PlayerPrefs.DeleteKey("loginInfo");
                         }
                         else
                         {
@@ -749,7 +751,12 @@ public class LoginController : MonoBehaviour
         Debug.Log(bundleVersion);
         var words = bundleVersion.Split(delimiterChars);
 
-        int int_words = int.Parse(words[0] + words[1] + words[2]);
+        // each part counts as a number below 1000, a missing part as 0
+        int int_words = 0;
+        for (int i = 0; i < 3; i++)
+        {
+            int_words = int_words * 1000 + (i < words.Length ? int.Parse(words[i]) : 0);
+        }
 
         return int_words;
 
@@ -769,6 +776,7 @@ public class LoginController : MonoBehaviour
             {
                 ConnectionErrorPanel.SetActive(true);
                 Debug.Log("error");
+                yield break;
             }
 
 
@@ -794,6 +802,10 @@ public class LoginController : MonoBehaviour
             Debug.Log(versionData);
 
             checkedCallback(CheckLatestVersion(versionData));
+            if (maintenanceStatus == "true")
+            {
+                VerCK = false;
+            }
 
         }
 

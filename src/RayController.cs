@@ -26,6 +26,7 @@ public class RayController : MonoBehaviour
 
     float timeCount;
     float timeCount3;
+    GameObject dwellTarget;     // the tagged object the countdowns run for
 
     public Text Date;
 
@@ -150,7 +151,7 @@ public class RayController : MonoBehaviour
         Target.SetActive(true);
         normaltarget.SetActive(true);
         DateTime dt = DateTime.Now;
-        Date.text = DateTime.Now.ToString("yyyy/MM/dd hh:mm");
+        Date.text = DateTime.Now.ToString("yyyy/MM/dd HH:mm");
         GetSkybox();
         if (ThreeColumns.HasChild() == false)
         {
@@ -191,6 +192,13 @@ public class RayController : MonoBehaviour
             normaltarget.SetActive(false);
             circlegauge.SetActive(true);
             gaugeCtrl = circlegauge.GetComponent<Image>();
+            if (hit.collider.gameObject != dwellTarget)
+            {
+                // a new target waits its whole dwell time
+                dwellTarget = hit.collider.gameObject;
+                timeCount = MaxTime;
+                timeCount3 = MaxTime3;
+            }
             timeCount -= Time.deltaTime;
             timeCount3 -= Time.deltaTime;
             if (loop == true)

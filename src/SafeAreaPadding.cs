@@ -17,7 +17,8 @@ public class SafeAreaPadding : MonoBehaviour
 
         var rectTransform = GetComponent<RectTransform>();
         var safeArea = Screen.safeArea;
-        var resolution = Screen.currentResolution;
+        // the safe area is in the window's pixels
+        var resolution = new Resolution { width = Screen.width, height = Screen.height };
 
         rectTransform.sizeDelta = Vector2.zero;
         rectTransform.anchorMax = new Vector2(

@@ -13,7 +13,7 @@ public class TapEffect : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))//タップ感知
         {
-            Vector3 _tapPoint = _camera.ScreenToWorldPoint(Input.mousePosition + _camera.transform.forward * 10f);
+            Vector3 _tapPoint = _camera.ScreenToWorldPoint(Input.mousePosition + Vector3.forward * 10f);
             tapEffect.transform.position = _tapPoint;
             tapEffect.Emit(1); 
         }

@@ -15,18 +15,20 @@ public class TextureLoader : MonoBehaviour
 
     IEnumerator GetTexture()
     {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture(url);
-        yield return www.SendWebRequest();
-
-        if (www.isNetworkError || www.isHttpError)
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(url))
         {
+            yield return www.SendWebRequest();
 
-        }
+            if (www.isNetworkError || www.isHttpError)
+            {
+                Debug.Log(www.error);
+            }
 
-        else
-        {
-            Texture myTexture = ((DownloadHandlerTexture)www.downloadHandler).texture;
-            this.GetComponent<Renderer>().material.mainTexture = myTexture;
+            else
+            {
+                Texture myTexture = ((DownloadHandlerTexture)www.downloadHandler).texture;
+                this.GetComponent<Renderer>().material.mainTexture = myTexture;
+            }
         }
     }
 }

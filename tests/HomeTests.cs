@@ -71,6 +71,9 @@ public class HomeTests
         var s = app.Show("Header");
         Assert.Contains("ModeName \"閲覧履歴\"", s);
         Assert.DoesNotContain("SortButton", s);
+        // a content opened from a link is at the top of the history on return
+        app.Do("click Home", "send ContentController FromURL2 1002");
+        ContentTests.Built(app).Do("key Escape").UntilList("HistoryContent", "1002 1001 1004");
     }
 
     [Fact]

@@ -8,11 +8,18 @@ public class LoginTests
 {
     static bool AtHome() => SceneManager.GetActiveScene().name == "02_Home2_PC";
 
-    [Fact]
-    public void VersionAndMaintenanceCheck()
+    [Theory]
+    [InlineData("1.0.0", "1.0.1")]
+    [InlineData("1.2.10", "1.3.0")] // each part compares as a number
+    [InlineData("1.0.0", "1.1")]    // a missing part counts as 0
+    public void VersionAndMaintenanceCheck(string version, string store)
     {
-        using var app = new App(data: d => File.WriteAllText(Path.Combine(d, "settings.json"),
-            "{\"version\": \"1.0.1\", \"maintenance\": true, \"maintenance_message\": \"只今メンテナンス中\"}"));
+        using var app = new App(data: d =>
+        {
+            Headless.Version = version;
+            File.WriteAllText(Path.Combine(d, "settings.json"),
+                "{\"version\": \"" + store + "\", \"maintenance\": true, \"maintenance_message\": \"只今メンテナンス中\"}");
+        });
         app.UntilShown("MaintenanceNotificationPanel/Window/Message \"只今メンテナンス中\"");
         Assert.True(App.Active("UpdateNotificationPanel"));
         // a newer version in the store blocks the login
@@ -58,7 +65,9 @@ public class LoginTests
         again.UntilShown("mail [input focused] \"ben@example.com\""); // the form starts at the mail field
         Assert.Contains("recoedToggle [on]", again.Show());
         Assert.Contains("pass [input] \"********\"", again.Show());
-        Assert.DoesNotContain("benpass2", File.ReadAllText(Path.Combine(again.Dir, "persistent", "playerprefs.json")));
+        var prefs = File.ReadAllText(Path.Combine(again.Dir, "persistent", "playerprefs.json"));
+        Assert.DoesNotContain("benpass2", prefs);
+        Assert.DoesNotContain("loginInfo", prefs); // nor the key that opens it
         // the saved password logs in; with the toggle off the login is forgotten
         again.Do("click recoedToggle", "click LoginButton");
         again.Until(AtHome, "home scene");

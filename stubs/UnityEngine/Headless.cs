@@ -167,6 +167,7 @@ namespace UnityEngine
             Debug.unityLogger.logEnabled = true;
             JoystickNames = new string[0];
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Version = null;
         }
     }
 }

@@ -28,7 +28,8 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        // the display's mode: a windowed SetResolution sizes the window alone
+        public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen, 0);
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate)
         {
@@ -63,6 +64,8 @@ namespace UnityEngine
     {
         public static string operatingSystem => "Windows 10 (10.0.0) 64bit";
         public static string deviceName => Environment.MachineName;
+        // stable for this machine and user, as the device's id is
+        public static string deviceUniqueIdentifier => Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
     }
 
     public static class QualitySettings
