@@ -46,7 +46,7 @@ namespace Player
                         break;
                     case "hold": Hold(first, second); break;
                     case "drag": Drag(Find(first), second); break;
-                    case "release": Release(); break;
+                    case "release": Release(rest); break;
                     case "wait":
                         if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s)) throw new Usage("can't parse: " + line);
                         Headless.Run(s);
@@ -132,8 +132,9 @@ namespace Player
             finally { foreach (var u in undo) u(); }
         }
 
-        // drag OBJECT X Y [hold]: the pointer presses the object at its place (the raycast answers it), moves to the screen
-        // point through its begin-drag and drag handlers, a frame a step, then lets go (drop, end-drag) unless held for `release`.
+        // drag OBJECT X Y [hold]: the pointer presses the object at its place (the raycast answers it); as in Unity the drag goes
+        // to the object or its nearest ancestor with a drag handler (none: nothing is dragged), through its begin-drag and drag
+        // handlers to the screen point, a frame a step, then lets go unless held for `release`.
         GameObject dragged;
         PointerEventData dragData;
 
@@ -141,30 +142,56 @@ namespace Player
         {
             var a = to.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (a.Length < 2) throw new Usage("drag OBJECT X Y [hold]");
-            Release();
+            Release("");
             var es = EventSystem.current;
             Vector2 from = g.transform.position, end = new Vector2(Num(a[0]), Num(a[1]));
-            dragged = g;
+            dragged = Handler<IDragHandler>(g);
+            if (dragged == null) return;
             dragData = new PointerEventData(es) { position = from, button = PointerEventData.InputButton.Left };
             if (es != null) es.PointerTarget = g;
-            foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IBeginDragHandler>()) h.OnBeginDrag(dragData);
+            foreach (var h in dragged.GetComponents<MonoBehaviour>().OfType<IBeginDragHandler>()) h.OnBeginDrag(dragData);
             for (int i = 1; i <= 5; i++)
             {
                 dragData.position = Vector2.Lerp(from, end, i / 5f);
-                foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IDragHandler>()) h.OnDrag(dragData);
+                foreach (var h in dragged.GetComponents<MonoBehaviour>().OfType<IDragHandler>()) h.OnDrag(dragData);
                 Headless.Run(0);
             }
-            if (a.Length < 3 || a[2] != "hold") Release();
+            if (a.Length < 3 || a[2] != "hold") Release("");
         }
 
-        void Release()
+        // release [X Y]: lets go where the drag got to, or at the screen point X Y (moved to and let go in one frame, so with no
+        // drag step). As in Unity the drop goes to what lies under the pointer (the pressed object or an ancestor the raycast
+        // answers, whose rect holds the point) or its nearest ancestor with a drop handler; the dragged object ends its drag.
+        void Release(string at)
         {
             if (dragged == null) return;
             var g = dragged;
             dragged = null;
-            foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IDropHandler>()) h.OnDrop(dragData);
+            var a = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length >= 2) dragData.position = new Vector2(Num(a[0]), Num(a[1]));
+            var hits = new List<RaycastResult>();
+            EventSystem.current?.RaycastAll(dragData, hits);
+            var over = hits.Select(r => r.gameObject).FirstOrDefault(o => Holds(o, dragData.position));
+            if (Handler<IDropHandler>(over) is GameObject d)
+                foreach (var h in d.GetComponents<MonoBehaviour>().OfType<IDropHandler>()) h.OnDrop(dragData);
             foreach (var h in g.GetComponents<MonoBehaviour>().OfType<IEndDragHandler>()) h.OnEndDrag(dragData);
             if (EventSystem.current != null) EventSystem.current.PointerTarget = null;
+        }
+
+        // The object or its nearest ancestor carrying a handler of T (Unity's ExecuteEvents.GetEventHandler).
+        static GameObject Handler<T>(GameObject g)
+        {
+            for (var t = g != null ? g.transform : null; t != null; t = t.parent)
+                if (t.GetComponents<MonoBehaviour>().OfType<T>().Any()) return t.gameObject;
+            return null;
+        }
+
+        // Whether a UI object's rect (its size about its pivot, scaled as it is shown) holds the screen point.
+        static bool Holds(GameObject g, Vector2 p)
+        {
+            if (!(g.transform is RectTransform r)) return false;
+            Vector2 size = Vector2.Scale(r.sizeDelta, r.lossyScale), min = (Vector2)r.position - Vector2.Scale(size, r.pivot);
+            return p.x >= min.x && p.y >= min.y && p.x <= min.x + size.x && p.y <= min.y + size.y;
         }
 
         static void Select(GameObject g, string option)
