@@ -129,7 +129,7 @@ public class AvatarController : MonoBehaviourPunCallbacks
     public override void OnDisconnected(DisconnectCause cause)
     {
         PhotonNetwork.Disconnect();
-        Debug.LogWarningFormat("OnDisconnected()", cause);
+        Debug.LogWarningFormat("OnDisconnected() {0}", cause);
     }
 
     public override void OnJoinRoomFailed(short returnCode, string message)

@@ -128,6 +128,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
                 return;
             }
 
+            if (chatClient != null) chatClient.Disconnect();
             chatClient = new ChatClient(this);
 
             chatClient.Connect(
@@ -205,7 +206,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         // inputfieldに入力されており、空ではない場合に送信
         if (inputField.text != null && inputField.text != "")
         {
-            if (inputField.text.IndexOf("\n") != -1) inputField.text.Replace("\n", "");
+            if (inputField.text.IndexOf("\n") != -1) inputField.text = inputField.text.Replace("\n", "");
 
             //　Enterキー押した場合にメッセージ送信
             if (Input.GetKeyDown(KeyCode.Return))
@@ -340,7 +341,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
           );
             }
 
-            if (channel.Subscribers.Count > JoinMaxNum - 5)
+            if (channel != null && channel.Subscribers.Count > JoinMaxNum - 5)
             {
                 //満室のエラー表示
                 ChatErrorPanel.SetActive(true);

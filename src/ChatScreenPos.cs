@@ -42,7 +42,8 @@ public class ChatScreenPos : MonoBehaviour, IDragHandler,IBeginDragHandler, IEnd
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        
+        MainCamera.GetComponent<ObjCtrl>().enabled = true;
+        MainCamera.GetComponent<SceneViewCamera>().enabled = true;
     }
 
     public void OnDrop(PointerEventData eventData)

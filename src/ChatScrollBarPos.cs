@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class ChatScrollBarPos : MonoBehaviour, IBeginDragHandler,IDropHandler {
+public class ChatScrollBarPos : MonoBehaviour, IBeginDragHandler,IDragHandler, IEndDragHandler, IDropHandler {
 
     Vector2 prevPos;
 
@@ -31,6 +31,16 @@ public class ChatScrollBarPos : MonoBehaviour, IBeginDragHandler,IDropHandler {
 
             Debug.Log(result.gameObject.tag);
         }
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        MainCamera.GetComponent<ObjCtrl>().enabled = true;
+        MainCamera.GetComponent<SceneViewCamera>().enabled = true;
     }
 
     public void OnDrop(PointerEventData eventData)

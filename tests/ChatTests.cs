@@ -29,7 +29,8 @@ public class ChatTests
 
     static string Chat(App app) => string.Join("\n", app.Show("ChatArea").Split('\n').Where(l => l.Contains("\"")));
 
-    // Dragging the chat window or its scroll bar holds the camera still; the window stays where it is dropped, the bar goes back.
+    // Dragging the chat window or its scroll bar holds the camera still until let go, also outside them; the window stays
+    // where it is dropped, the bar (dragged by itself, not the window) stays put.
     [Fact]
     public void ChatWindowDrag()
     {
@@ -41,11 +42,15 @@ public class ChatTests
         app.Do("release");
         Assert.True(CameraFree());
         Assert.Contains("ChatScreen [image] pos (400, 300)", app.Show("ChatScreen"));
+        app.Do("drag ChatScreen 400 300 hold", "release 1500 900");
+        Assert.True(CameraFree());
         app.Do("drag ChatScrollBar 500 500 hold");
         Assert.False(CameraFree());
         app.Do("release");
         Assert.True(CameraFree());
-        Assert.DoesNotContain("ChatScrollBar [image] pos", app.Show("ChatScreen"));
+        var s = app.Show("ChatScreen");
+        Assert.Contains("ChatScreen [image] pos (400, 300)", s);
+        Assert.DoesNotContain("ChatScrollBar [image] pos", s);
     }
 
     [Fact]

@@ -197,6 +197,9 @@ public class ContentTests
         Assert.Equal("OFF", PlayerPrefs.GetString("ThirdParsonView"));
         Assert.Equal(0, cam.cullingMask & 1 << 16);
         Assert.True(Vector3.Distance(avatar.position with { y = 1.6f }, rig.position) < 0.01f, "back at the avatar's eyes");
+        var at = rig.position;
+        app.Do("hold 0.5 W");
+        Assert.True(Vector3.Distance(at, rig.position) > 0.5f && Vector3.Distance(avatar.position with { y = 1.6f }, rig.position) < 0.01f, "the avatar walks along");
     }
 
     // A vector `show` prints after key ("at", "rot") on the line of path.
