@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Video;
@@ -101,10 +102,10 @@ public class ActionController : MonoBehaviour
                 Debug.Log(OrderNParent);
                 if (OrderNParentInt != PreOrderParentInt)
                 {
-                    InvokeTime = float.Parse(time);
+                    InvokeTime = float.Parse(time, CultureInfo.InvariantCulture);
                     yield return new WaitForSeconds(InvokeTime);
                     Debug.Log(InvokeTime);
-
+                    PreTtime = 0f;
                 }
                 PreOrderParentInt = OrderNParentInt;
 
@@ -126,7 +127,7 @@ public class ActionController : MonoBehaviour
                         z = EachActionElements[4];
                         time = EachActionElements[5];
                         ContentController_03.GetComponent<ContentController_03>().Moving(obj, x, y, z, time, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
 
                         break;
 
@@ -134,14 +135,14 @@ public class ActionController : MonoBehaviour
                         obj = EachActionElements[1];
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().Appear(obj, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "disappear":
                         obj = EachActionElements[1];
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().DisAppear(obj, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "rotate":
@@ -152,7 +153,7 @@ public class ActionController : MonoBehaviour
                         z = EachActionElements[4];
                         time = EachActionElements[5];
                         ContentController_03.GetComponent<ContentController_03>().Rotating(obj, x, y, z, time, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "scale":
@@ -163,7 +164,7 @@ public class ActionController : MonoBehaviour
                         z = EachActionElements[4];
                         time = EachActionElements[5];
                         ContentController_03.GetComponent<ContentController_03>().Transforming(obj, x, y, z, time, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
 
                         break;
                     case "animate":
@@ -172,7 +173,7 @@ public class ActionController : MonoBehaviour
                         motion = EachActionElements[2];
                         time = EachActionElements[3];
                         ContentController_03.GetComponent<ContentController_03>().Animation(obj, motion, time);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
                     case "sound":
                         obj = EachActionElements[1];
@@ -181,7 +182,7 @@ public class ActionController : MonoBehaviour
                         loop = EachActionElements[2];
                         time = EachActionElements[3];
                         ContentController_03.GetComponent<ContentController_03>().SoundEffect(obj, loop, time, Itime);
-                        if (loop == "False") Ttime = float.Parse(time) + float.Parse(Itime);
+                        if (loop == "False") Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         else Ttime = 0f;
                         break;
 
@@ -189,17 +190,20 @@ public class ActionController : MonoBehaviour
                         ContentName = EachActionElements[1];
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().Transition(ContentName, Itime);
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
                     default:
                         Debug.Log("break???");
                         break;
                 }
-
+                //グループ内で一番長い再生時間
+                if (PreTtime > Ttime) Ttime = PreTtime;
+                else PreTtime = Ttime;
             }
 
         }
         PreOrderParentInt = 1;
+        PreTtime = 0f;
         if (Action2 == false) StartCoroutine(ReaddTriggerList(Ttime));
         yield return null;
     }
@@ -238,7 +242,7 @@ public class ActionController : MonoBehaviour
                         Itime = EachActionElements[6];
                         ContentController_03.GetComponent<ContentController_03>().Moving(obj, x, y, z, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "appear":
@@ -247,7 +251,7 @@ public class ActionController : MonoBehaviour
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().Appear(obj, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "disappear":
@@ -256,7 +260,7 @@ public class ActionController : MonoBehaviour
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().DisAppear(obj, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "rotate":
@@ -270,7 +274,7 @@ public class ActionController : MonoBehaviour
                         Debug.Log("Test" + EachActionElements.Count);
                         ContentController_03.GetComponent<ContentController_03>().Rotating(obj, x, y, z, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "scale":
@@ -283,7 +287,7 @@ public class ActionController : MonoBehaviour
                         Itime = EachActionElements[6];
                         ContentController_03.GetComponent<ContentController_03>().Transforming(obj, x, y, z, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
 
                     case "animate":
@@ -295,7 +299,7 @@ public class ActionController : MonoBehaviour
 
                         ContentController_03.GetComponent<ContentController_03>().Animation_2(obj, motion, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         Debug.Log("TTime:" + Ttime);
                         break;
 
@@ -308,7 +312,7 @@ public class ActionController : MonoBehaviour
                         Itime = EachActionElements[5];
                         ContentController_03.GetComponent<ContentController_03>().BlendShape(obj, element, value, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
 
                         break;
                     case "sound":
@@ -320,7 +324,7 @@ public class ActionController : MonoBehaviour
                         Itime = EachActionElements[4];
                         ContentController_03.GetComponent<ContentController_03>().SoundEffect(obj, loop, time, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        if (loop == "False") Ttime = float.Parse(time) + float.Parse(Itime);
+                        if (loop == "False") Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         else Ttime = 0f;
                         break;
 
@@ -330,7 +334,7 @@ public class ActionController : MonoBehaviour
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().Transition(ContentName, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
                     case "link":
                         ContentUrl = EachActionElements[1];
@@ -338,7 +342,7 @@ public class ActionController : MonoBehaviour
                         time = "0";
                         ContentController_03.GetComponent<ContentController_03>().Open_Link(ContentUrl, Itime);
                         //2.0　Ttime=分岐時間+再生時間
-                        Ttime = float.Parse(time) + float.Parse(Itime);
+                        Ttime = float.Parse(time, CultureInfo.InvariantCulture) + float.Parse(Itime, CultureInfo.InvariantCulture);
                         break;
                     default:
                         Debug.Log("break???");

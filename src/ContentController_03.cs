@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -271,9 +272,9 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Appear(string obj, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(true);
         }
@@ -286,18 +287,18 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_DisAppear(string obj, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(false);
         }
 
-        if (Tobj.GetComponent<VideoController>() != null) {
+        if (Tobj != null && Tobj.GetComponent<VideoController>() != null) {
             Tobj.transform.Find("Plane").gameObject.GetComponent<VideoPlayer>().Stop();
         }
 
-        if (Tobj.GetComponent<S_VideoController>()) {
+        if (Tobj != null && Tobj.GetComponent<S_VideoController>()) {
             GameObject Plane = Tobj.transform.Find("360").gameObject;
             VideoPlayer vp = Plane.GetComponent<VideoPlayer>();
         }
@@ -308,10 +309,10 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     public void Moving(string obj, string x, string y, string z, string time, string Itime) {
         GameObject Tobj;
         float posx, posy, posz;
-        posx = float.Parse(x);
-        posy = float.Parse(y);
-        posz = float.Parse(z);
-        float Time = float.Parse(time);
+        posx = float.Parse(x, CultureInfo.InvariantCulture);
+        posy = float.Parse(y, CultureInfo.InvariantCulture);
+        posz = float.Parse(z, CultureInfo.InvariantCulture);
+        float Time = float.Parse(time, CultureInfo.InvariantCulture);
         if (obj == "VRCamera") {
             if (PlayerPrefs.GetString("ThirdParsonView") == "ON") {
                 Tobj = Ccamera;
@@ -340,7 +341,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Movement(GameObject Tobj, float Posx, float Posy, float Posz, float time, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (Tobj.name == "VRCamera") {
             VRCameraMoving = true;
@@ -369,10 +370,11 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
                     UpDownController.SetActive(true);
                     JoyController.SetActive(false);
                     UpDown.SetActive(false);
-                    if (isTempViewChange) {
-                        AvatarController.GetComponent<AvatarController>().ThirdPersonView(true);
-                        isTempViewChange = false;
-                    }
+                }
+
+                if (isTempViewChange) {
+                    AvatarController.GetComponent<AvatarController>().ThirdPersonView(true);
+                    isTempViewChange = false;
                 }
 
                 NRResetButton.GetComponent<Button>().interactable = true;
@@ -392,11 +394,11 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Rotation(GameObject Tobj, string obj, string x, string y, string z, string time, string Itime) {
-        float Rotx = float.Parse(x);
-        float Roty = float.Parse(y);
-        float Rotz = float.Parse(z);
-        float Time = float.Parse(time);
-        float Intime = float.Parse(Itime);
+        float Rotx = float.Parse(x, CultureInfo.InvariantCulture);
+        float Roty = float.Parse(y, CultureInfo.InvariantCulture);
+        float Rotz = float.Parse(z, CultureInfo.InvariantCulture);
+        float Time = float.Parse(time, CultureInfo.InvariantCulture);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (obj == "VRCamera") {
             if (PlayerPrefs.GetString("ThirdParsonView") == "ON") {
@@ -456,7 +458,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Transforming(string obj, string x, string y, string z, string time, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         GameObject Tobj = G4.transform.Find(obj).gameObject;
 
@@ -474,7 +476,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_SoundEffect(string obj, string loop, string time, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         GameObject Tobj = G4.transform.Find(obj).gameObject;
 
@@ -492,7 +494,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Transition(string Id, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
 
         ActionController.SetActive(false);
@@ -523,7 +525,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Open_Link(string Url, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         StopActions();
         OpenLink(Url);
@@ -547,7 +549,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_Animation_2(GameObject Tobj, string motion, string time, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().Animation_2(Tobj, motion, time);
@@ -564,7 +566,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     IEnumerator Ex_BlendShape(GameObject Tobj, string element, string value, string time, string Itime) {
-        float Intime = float.Parse(Itime);
+        float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().BlendShape(Tobj, element, value, time);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
@@ -615,6 +616,7 @@ public class Generate : MonoBehaviour
             {
                 ErrorCode = "url Empty";
                 OnClick_toHome();
+                yield break;
             }
 
             TotalNum = json.Count;
@@ -705,7 +707,7 @@ public class Generate : MonoBehaviour
                                     preDLStatus = downloaded.ToString();
                                 }));
 
-                                if (!File.Exists(Application.persistentDataPath + "/Caches/" + sozaiId))
+                                if (encryptedData != null && !File.Exists(Application.persistentDataPath + "/Caches/" + sozaiId))
                                 {
                                     if (!Directory.Exists(Application.persistentDataPath + "/Caches"))
                                     {
@@ -888,7 +890,7 @@ public class Generate : MonoBehaviour
                                 autoexposure.minLuminance.value = (float)item.Value["autoexposure"]["minluminance"];
                                 autoexposure.maxLuminance.value = (float)item.Value["autoexposure"]["maxluminance"];
                                 autoexposure.keyValue.value = (float)item.Value["autoexposure"]["keyvalue"];
-                                autoexposure.eyeAdaptation.overrideState = item.Value["autoexposure"]["eyeadaptation"];
+                                autoexposure.eyeAdaptation.Override(item.Value["autoexposure"]["eyeadaptation"] == "Fixed" ? EyeAdaptation.Fixed : EyeAdaptation.Progressive);
 
                                 if (item.Value["autoexposure"]["eyeadaptation"] == "Progressive")
                                 {
@@ -1595,7 +1597,7 @@ public class Generate : MonoBehaviour
                                 }
                                 else if (childrenPhase && item.Value["sozai_id"] == "null")
                                 {
-                                    newObject = newObject.transform.Find(modelNameOri).gameObject;
+                                    newObject = PObj.transform.Find(modelNameOri).gameObject;
                                     newObject.transform.position = new Vector3(mPositionX, mPositionY, mPositionZ);
                                     newObject.transform.rotation = Quaternion.Euler(mRotationX, mRotationY, mRotationZ);
                                 }
@@ -1740,6 +1742,9 @@ public class Generate : MonoBehaviour
                                 else
                                 {
                                     Debug.Log("素材DLerror");
+                                    ErrorCode = "Network Error(1)";
+                                    OnClick_toHome();
+                                    yield break;
                                 }
                                 //Cache確認ここまで
 
@@ -2016,7 +2021,7 @@ public class Generate : MonoBehaviour
                                     AudioClip audioclip = request.asset as AudioClip;
 
                                     AudioSource m_audioSource = newObject.GetComponent<AudioSource>();
-                                    float bgmvolume = float.Parse(Svolume);
+                                    float bgmvolume = float.Parse(Svolume, CultureInfo.InvariantCulture);
                                     m_audioSource.volume = bgmvolume;
 
                                     m_audioSource.clip = audioclip;
@@ -2205,7 +2210,7 @@ public class Generate : MonoBehaviour
                                                 if (Mname == mColorMaterial)
                                                 {
                                                     Debug.Log(childObject);
-                                                    childObject.GetComponent<Renderer>().material.color = new Color(mColorR, mColorG, mColorB, mColorA);
+                                                    mat.color = new Color(mColorR, mColorG, mColorB, mColorA);
 
                                                     yield return null;
                                                 }
@@ -2587,6 +2592,7 @@ public class Generate : MonoBehaviour
                 if (request.isHttpError || request.isNetworkError)
                 { //例外発生時
                     Debug.LogError(request.error);
+                    encryptedData = null;
                     break;
                 }
                 if (async.isDone)

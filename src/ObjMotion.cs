@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using VRM;
 
@@ -76,7 +77,7 @@ public class ObjMotion : MonoBehaviour
     public void SoundEffect(GameObject Tobj, string loop, string time)
     {
         AP = Tobj.GetComponent<AudioSource>();
-        float Dtime = float.Parse(time);
+        float Dtime = float.Parse(time, CultureInfo.InvariantCulture);
 
         if (loop == "True")
         {
@@ -106,15 +107,16 @@ public class ObjMotion : MonoBehaviour
     {
         animator = Tobj.GetComponent<Animator>();
         animator.enabled = true;
-        float Dtime = float.Parse(time);
+        float Dtime = float.Parse(time, CultureInfo.InvariantCulture);
         Debug.Log("PlayTIme: " + Dtime);
         animator.SetTrigger(motion);
-        StartCoroutine(StopMotion(motion, Dtime));
+        StartCoroutine(StopMotion(Tobj, motion, Dtime));
 
     }
-    IEnumerator StopMotion(string motion, float time)
+    IEnumerator StopMotion(GameObject Tobj, string motion, float time)
     {
         yield return new WaitForSeconds(time);
+        animator = Tobj.GetComponent<Animator>();
         animator.SetTrigger("back");
     }
 
@@ -127,7 +129,7 @@ public class ObjMotion : MonoBehaviour
         {
             StopCoroutine(AnimationCorutine);
         }
-        float Dtime = float.Parse(time);
+        float Dtime = float.Parse(time, CultureInfo.InvariantCulture);
         Debug.Log("PlayTIme: " + Dtime);
         GameObject New_Animation = Instantiate_Root.transform.Find(motion).gameObject;
         animator.runtimeAnimatorController = New_Animation.GetComponent<Animator>().runtimeAnimatorController;
@@ -151,8 +153,8 @@ public class ObjMotion : MonoBehaviour
     //表情替え
     public void BlendShape(GameObject Tobj, string element, string value, string time)
     {
-        float Dtime = float.Parse(time);
-        float Dvalue = float.Parse(value);
+        float Dtime = float.Parse(time, CultureInfo.InvariantCulture);
+        float Dvalue = float.Parse(value, CultureInfo.InvariantCulture);
         string Delement = element;
         Dvalue /= 100;
         vbsp = Tobj.gameObject.GetComponent<VRMBlendShapeProxy>();
@@ -169,7 +171,7 @@ public class ObjMotion : MonoBehaviour
 
 
                 NowAction1 = true;
-                BlendShapeCorutine1 = StartCoroutine(ChangeBlendShape1(Delement, Dvalue, Dtime));
+                BlendShapeCorutine1 = StartCoroutine(ChangeBlendShape1(vbsp, Delement, Dvalue, Dtime));
 
                 break;
 
@@ -182,7 +184,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction2 = true;
-                BlendShapeCorutine2 = StartCoroutine(ChangeBlendShape2(Delement, Dvalue, Dtime));
+                BlendShapeCorutine2 = StartCoroutine(ChangeBlendShape2(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "U":
@@ -193,7 +195,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction3 = true;
-                BlendShapeCorutine3 = StartCoroutine(ChangeBlendShape3(Delement, Dvalue, Dtime));
+                BlendShapeCorutine3 = StartCoroutine(ChangeBlendShape3(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "E":
@@ -204,7 +206,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction4 = true;
-                BlendShapeCorutine4 = StartCoroutine(ChangeBlendShape4(Delement, Dvalue, Dtime));
+                BlendShapeCorutine4 = StartCoroutine(ChangeBlendShape4(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "O":
@@ -215,7 +217,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction5 = true;
-                BlendShapeCorutine5 = StartCoroutine(ChangeBlendShape5(Delement, Dvalue, Dtime));
+                BlendShapeCorutine5 = StartCoroutine(ChangeBlendShape5(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Blink":
@@ -226,7 +228,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction6 = true;
-                BlendShapeCorutine6 = StartCoroutine(ChangeBlendShape6(Delement, Dvalue, Dtime));
+                BlendShapeCorutine6 = StartCoroutine(ChangeBlendShape6(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Joy":
@@ -237,7 +239,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction7 = true;
-                BlendShapeCorutine7 = StartCoroutine(ChangeBlendShape7(Delement, Dvalue, Dtime));
+                BlendShapeCorutine7 = StartCoroutine(ChangeBlendShape7(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Angry":
@@ -248,7 +250,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction8 = true;
-                BlendShapeCorutine8 = StartCoroutine(ChangeBlendShape8(Delement, Dvalue, Dtime));
+                BlendShapeCorutine8 = StartCoroutine(ChangeBlendShape8(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Sorrow":
@@ -259,7 +261,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction9 = true;
-                BlendShapeCorutine9 = StartCoroutine(ChangeBlendShape9(Delement, Dvalue, Dtime));
+                BlendShapeCorutine9 = StartCoroutine(ChangeBlendShape9(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Fun":
@@ -270,7 +272,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction10 = true;
-                BlendShapeCorutine10 = StartCoroutine(ChangeBlendShape10(Delement, Dvalue, Dtime));
+                BlendShapeCorutine10 = StartCoroutine(ChangeBlendShape10(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Blink_L":
@@ -281,7 +283,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction11 = true;
-                BlendShapeCorutine11 = StartCoroutine(ChangeBlendShape11(Delement, Dvalue, Dtime));
+                BlendShapeCorutine11 = StartCoroutine(ChangeBlendShape11(vbsp, Delement, Dvalue, Dtime));
                 break;
 
             case "Blink_R":
@@ -292,7 +294,7 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction12 = true;
-                BlendShapeCorutine12 = StartCoroutine(ChangeBlendShape12(Delement, Dvalue, Dtime));
+                BlendShapeCorutine12 = StartCoroutine(ChangeBlendShape12(vbsp, Delement, Dvalue, Dtime));
                 break;
             default:
                 if (NowAction0 == true)
@@ -302,16 +304,16 @@ public class ObjMotion : MonoBehaviour
                 }
 
                 NowAction0 = true;
-                BlendShapeCorutine0 = StartCoroutine(ChangeBlendShape0(Delement, Dvalue, Dtime));
+                BlendShapeCorutine0 = StartCoroutine(ChangeBlendShape0(vbsp, Delement, Dvalue, Dtime));
                 break;
         }
     }
 
-    IEnumerator ChangeBlendShape0(string element, float value, float time)
+    IEnumerator ChangeBlendShape0(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
-        if (NowAction0 == false)
+        if (NowAction0 == true)
         {
             while (NowAction0 == true)
             {
@@ -427,7 +429,7 @@ public class ObjMotion : MonoBehaviour
 
     }
 
-    IEnumerator ChangeBlendShape1(string element, float value, float time)
+    IEnumerator ChangeBlendShape1(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -447,7 +449,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape2(string element, float value, float time)
+    IEnumerator ChangeBlendShape2(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -467,7 +469,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape3(string element, float value, float time)
+    IEnumerator ChangeBlendShape3(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -487,7 +489,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape4(string element, float value, float time)
+    IEnumerator ChangeBlendShape4(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -507,7 +509,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape5(string element, float value, float time)
+    IEnumerator ChangeBlendShape5(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -527,7 +529,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape6(string element, float value, float time)
+    IEnumerator ChangeBlendShape6(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -547,7 +549,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape7(string element, float value, float time)
+    IEnumerator ChangeBlendShape7(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -567,7 +569,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape8(string element, float value, float time)
+    IEnumerator ChangeBlendShape8(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -587,7 +589,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape9(string element, float value, float time)
+    IEnumerator ChangeBlendShape9(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -607,7 +609,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape10(string element, float value, float time)
+    IEnumerator ChangeBlendShape10(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -627,7 +629,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape11(string element, float value, float time)
+    IEnumerator ChangeBlendShape11(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;
@@ -647,7 +649,7 @@ public class ObjMotion : MonoBehaviour
         }
 
     }
-    IEnumerator ChangeBlendShape12(string element, float value, float time)
+    IEnumerator ChangeBlendShape12(VRMBlendShapeProxy vbsp, string element, float value, float time)
     {
 
         float sumTime = 0;

@@ -123,7 +123,7 @@ public class UpDown : MonoBehaviour
             if (UpPush == true || UIUpPush == true)
             {
                 //上昇
-                moveDirection.y += step;
+                moveDirection.y = step;
                 moveDirection.x = 0;
                 moveDirection.z = 0;
                 moveDirection = transform.TransformDirection(moveDirection);
@@ -135,7 +135,7 @@ public class UpDown : MonoBehaviour
             if (DownPush == true || UIDownPush == true)
             {
 
-                moveDirection.y += step * -1;
+                moveDirection.y = step * -1;
                 moveDirection.x = 0;
                 moveDirection.z = 0;
                 moveDirection = transform.TransformDirection(moveDirection);

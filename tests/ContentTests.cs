@@ -145,7 +145,7 @@ public class ContentTests
         Assert.True(Y() < y1 - 0.1f, $"down: {y1} -> {Y()}");
         float y2 = Y();
         app.Do("hold 0.3 UpArrow");
-        Assert.True(Y() > y2 + 0.1f, $"key up: {y2} -> {Y()}");
+        Assert.True(Y() > y2 + 0.1f && Y() < y2 + 0.5f, $"key up at 1 m/s: {y2} -> {Y()}");
         float yPad = Y();
         app.Do("hold 0.3 ArrowKey7=-1"); // the gamepad's pad (Xbox layout)
         Assert.True(Y() < yPad - 0.1f, $"pad down: {yPad} -> {Y()}");
@@ -285,6 +285,87 @@ public class ContentTests
         app.Until(() => Mathf.Abs(arm.lossyScale.x - 2) < 0.01f, "arm at world size 2");
         Assert.Equal(1, arm.localScale.x, 2);
     }
+    // Actions with decimal places and times (a trigger's two groups), read alike where the decimal mark is a comma; motions
+    // started on hidden avatars each end on their own avatar.
+    const string Decimals = @"{
+  ""VRCamera"": {""position"": [0, 1.6, -4], ""rotation"": [0, 0, 0]},
+  ""10002_1"": {""sozai_id"": ""10002"", ""position"": [0, 0.5, 1], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+  ""10003_1"": {""sozai_id"": ""10003"", ""position"": [-1, 0, 2], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+  ""10003_2"": {""sozai_id"": ""10003"", ""position"": [1, 0, 2], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+  ""Trigger"": {""10002_1"": {
+    ""1_1"": {""type"": ""disappear"", ""obj"": ""10003_1""},
+    ""1_2"": {""type"": ""disappear"", ""obj"": ""10003_2""},
+    ""1_3"": {""type"": ""move"", ""obj"": ""10002_1"", ""position"": [""0"", ""1.5"", ""1""], ""time"": ""0.5""},
+    ""2_1"": {""type"": ""animate"", ""obj"": ""10003_1"", ""motion"": ""wave"", ""time"": ""0.2""},
+    ""2_2"": {""type"": ""animate"", ""obj"": ""10003_2"", ""motion"": ""wave"", ""time"": ""0.4""},
+    ""2_3"": {""type"": ""move"", ""obj"": ""10002_1"", ""position"": [""0"", ""0.5"", ""1.5""], ""time"": ""0.5""}}}
+}";
+
+    [Fact]
+    public void Actions_DecimalsInACommaCulture_MotionsOnHiddenAvatars()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using var app = new App().Login();
+            File.WriteAllText(Path.Combine(app.ServerDir, "docs", "gallery.json"), Decimals);
+            Open(app, "1005").Do("click 10002_1", "wait 1.5");
+            Assert.Contains("Instantiate/10002_1 [mesh cube] at (0, 0.5, 1.5)", app.Show("10002_1"));
+            Assert.False(App.Go("ActionController").GetComponent<ActionController>().Action, "the trigger is ready again");
+            Assert.Equal(("back", "back"), (App.Go("Instantiate/10003_1").GetComponent<Animator>().lastTrigger, App.Go("Instantiate/10003_2").GetComponent<Animator>().lastTrigger));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    // A timeline sets faces on two hidden avatars, one after the other; the second avatar's face fades again before the first fade ends.
+    const string Faces = @"{
+  ""Ver"": ""2.2.0"",
+  ""VRCamera"": {""position"": [0, 1.6, -4], ""rotation"": [0, 0, 0]},
+  ""10003_1"": {""sozai_id"": ""10003"", ""position"": [-1, 0, 2], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+  ""10003_2"": {""sozai_id"": ""10003"", ""position"": [1, 0, 2], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+  ""Trigger"": {""null"": {
+    ""0"": {""1"": {""type"": ""disappear"", ""obj"": ""10003_1""}, ""2"": {""type"": ""disappear"", ""obj"": ""10003_2""}},
+    ""0.5"": {""3"": {""type"": ""blendshape"", ""obj"": ""10003_1"", ""element"": ""Joy"", ""value"": ""100"", ""time"": ""1""}},
+    ""1"": {""4"": {""type"": ""blendshape"", ""obj"": ""10003_2"", ""element"": ""Surprised"", ""value"": ""100"", ""time"": ""2""}},
+    ""2"": {""5"": {""type"": ""blendshape"", ""obj"": ""10003_2"", ""element"": ""Surprised"", ""value"": ""50"", ""time"": ""2""}}}}
+}";
+
+    [Fact]
+    public void TimelineFaces_OnHiddenAvatars_EachEndsOnItsOwn()
+    {
+        using var app = new App().Login();
+        File.WriteAllText(Path.Combine(app.ServerDir, "docs", "gallery.json"), Faces);
+        Open(app, "1005").Do("wait 5");
+        VRM.VRMBlendShapeProxy a = App.Go("Instantiate/10003_1").GetComponent<VRM.VRMBlendShapeProxy>(), b = App.Go("Instantiate/10003_2").GetComponent<VRM.VRMBlendShapeProxy>();
+        var joy = VRM.BlendShapeKey.CreateFromPreset(VRM.BlendShapePreset.Joy);
+        Assert.Equal((1f, 0f), (a.GetValue(joy), b.GetValue(joy)));
+        Assert.Equal(0.5f, b.GetValue(VRM.BlendShapeKey.CreateUnknown("Surprised")), 3); // the later fade replaces the earlier one
+    }
+
+    // A model's child light without its own sozai id, placed after another child, and a colour for the second material of a part.
+    [Fact]
+    public void ModelChildren_LightAfterAnotherChild_ColourOfTheSecondMaterial()
+    {
+        using var app = new App(data: d =>
+        {
+            var b = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(d, "bundles.json")));
+            b["10001"]["assets"][0]["children"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(@"{""name"": ""Spotlight_1"", ""components"": [""UnityEngine.Light""]}"));
+            File.WriteAllText(Path.Combine(d, "bundles.json"), b.ToJsonString());
+        }).Login();
+        File.WriteAllText(Path.Combine(app.ServerDir, "docs", "gallery.json"), @"{
+  ""VRCamera"": {""position"": [0, 1.6, -4], ""rotation"": [0, 0, 0]},
+  ""10001_1"": {""sozai_id"": ""10001"", ""position"": [0, 0, 3], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1], ""color_body"": [""trim"", 1, 0, 0, 1],
+    ""children"": {""arm"": {""sozai_id"": ""null"", ""position"": [0.4, 1, 3], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1]},
+      ""Spotlight_1"": {""sozai_id"": null, ""color"": [0, 1, 0, 1], ""intensity"": 3, ""spotangle"": 20, ""position"": [0, 3, 3], ""rotation"": [90, 0, 0], ""scale"": [1, 1, 1]}}}
+}");
+        Open(app, "1005");
+        var light = App.Go("10001_1").GetComponentInChildren<Light>();
+        Assert.Equal((new Color(0, 1, 0, 1), 3f, new Vector3(0, 3, 3)), (light.color, light.intensity, light.transform.position));
+        var mats = App.Go("color_body").GetComponent<Renderer>().materials;
+        Assert.Equal((Color.white, Color.red), (mats[0].color, mats[1].color));
+    }
+
     // The bundles of a content are cached (encrypted) by sozai id; a later open, also after a restart, reads the cache and
     // downloads nothing: a cached picture replaced by another shows instead of the server's.
     [Fact]
@@ -321,14 +402,24 @@ public class ContentTests
         finally { app.Dispose(); }
     }
 
-    // The content document can't be fetched: back home with the error panel.
-    [Fact]
-    public void LoadError_DocumentUnavailable_ShowsTheErrorAtHome()
+    // The content document can't be fetched, or a picture's file (listed or not): back home with the error panel, nothing cached for it.
+    [Theory]
+    [InlineData("doc", "Network Error(2)", "ネットワーク接続ができません。")]
+    [InlineData("file", "Network Error(1)", "ダウンロードに失敗しました。")]
+    [InlineData("listing", "Network Error(1)", "ダウンロードに失敗しました。")]
+    public void LoadError_DocumentOrAssetUnavailable_ShowsTheErrorAtHome(string missing, string code, string message)
     {
-        using var app = new App().Login();
-        File.Delete(Path.Combine(app.ServerDir, "docs", "showcase.json"));
-        Play(app, "1001").UntilShown("ContentErrorPanel/CPanel/ErrorCode \"Error code: Network Error(2)\"");
-        Assert.Contains("CPanel/Text \"ネットワーク接続ができません。", app.Show("ContentErrorPanel"));
+        using var app = new App(data: d =>
+        {
+            var b = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(d, "bundles.json"))).AsObject();
+            if (missing == "file") b["30001"] = null; // listed for download, but the server has no file
+            if (missing == "listing") b.Remove("30001");
+            File.WriteAllText(Path.Combine(d, "bundles.json"), b.ToJsonString());
+        }).Login();
+        if (missing == "doc") File.Delete(Path.Combine(app.ServerDir, "docs", "showcase.json"));
+        Play(app, "1001").UntilShown("ContentErrorPanel/CPanel/ErrorCode \"Error code: " + code + "\"");
+        Assert.Contains("CPanel/Text \"" + message, app.Show("ContentErrorPanel"));
+        Assert.False(File.Exists(Path.Combine(Headless.PersistentDataPath, "Caches", "30001")));
         Assert.Null(App.Go("contentTitle"));
         Assert.Contains("ModeName \"Home\"", app.Show());
     }
