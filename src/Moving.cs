@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Moving : MonoBehaviour
@@ -23,10 +24,10 @@ public class Moving : MonoBehaviour
 
         float Dx, Dy, Dz, Dtime;
 
-        Dx = float.Parse(x);
-        Dy = float.Parse(y);
-        Dz = float.Parse(z);
-        Dtime = float.Parse(time);
+        Dx = float.Parse(x, CultureInfo.InvariantCulture);
+        Dy = float.Parse(y, CultureInfo.InvariantCulture);
+        Dz = float.Parse(z, CultureInfo.InvariantCulture);
+        Dtime = float.Parse(time, CultureInfo.InvariantCulture);
 
 
         if (NowAction == true)
