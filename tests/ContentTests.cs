@@ -350,12 +350,8 @@ public class ContentTests
     [Fact]
     public void ModelChildren_LightAfterAnotherChild_ColourOfTheSecondMaterial()
     {
-        using var app = new App(data: d =>
-        {
-            var b = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(d, "bundles.json")));
-            b["10001"]["assets"][0]["children"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(@"{""name"": ""Spotlight_1"", ""components"": [""UnityEngine.Light""]}"));
-            File.WriteAllText(Path.Combine(d, "bundles.json"), b.ToJsonString());
-        }).Login();
+        using var app = new App(data: d => RulesTests.Edit(Path.Combine(d, "bundles.json"), b =>
+            b["10001"]["assets"][0]["children"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(@"{""name"": ""Spotlight_1"", ""components"": [""UnityEngine.Light""]}")))).Login();
         File.WriteAllText(Path.Combine(app.ServerDir, "docs", "gallery.json"), @"{
   ""VRCamera"": {""position"": [0, 1.6, -4], ""rotation"": [0, 0, 0]},
   ""10001_1"": {""sozai_id"": ""10001"", ""position"": [0, 0, 3], ""rotation"": [0, 0, 0], ""scale"": [1, 1, 1], ""color_body"": [""trim"", 1, 0, 0, 1],
@@ -412,13 +408,11 @@ public class ContentTests
     [InlineData("listing", "Network Error(1)", "ダウンロードに失敗しました。")]
     public void LoadError_DocumentOrAssetUnavailable_ShowsTheErrorAtHome(string missing, string code, string message)
     {
-        using var app = new App(data: d =>
+        using var app = new App(data: d => RulesTests.Edit(Path.Combine(d, "bundles.json"), b =>
         {
-            var b = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(d, "bundles.json"))).AsObject();
             if (missing == "file") b["30001"] = null; // listed for download, but the server has no file
-            if (missing == "listing") b.Remove("30001");
-            File.WriteAllText(Path.Combine(d, "bundles.json"), b.ToJsonString());
-        }).Login();
+            if (missing == "listing") b.AsObject().Remove("30001");
+        })).Login();
         if (missing == "doc") File.Delete(Path.Combine(app.ServerDir, "docs", "showcase.json"));
         Play(app, "1001").UntilShown("ContentErrorPanel/CPanel/ErrorCode \"Error code: " + code + "\"");
         Assert.Contains("CPanel/Text \"" + message, app.Show("ContentErrorPanel"));

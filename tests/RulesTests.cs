@@ -17,7 +17,7 @@ public class RulesTests
     const string WrongPass = "ご登録のメールアドレス、またはパスワードが違います。";
     const string Locked = "ログインの失敗がセキュリティ保護規定の回数に達したため、このアカウントはロックされました。しばらくしてから再度ログインをお試しください。";
 
-    static void Edit(string file, System.Action<JsonNode> edit)
+    internal static void Edit(string file, System.Action<JsonNode> edit)
     {
         var n = JsonNode.Parse(File.ReadAllText(file));
         edit(n);

@@ -191,7 +191,7 @@ namespace Player
         {
             if (!(g.transform is RectTransform r)) return false;
             Vector2 size = Vector2.Scale(r.sizeDelta, r.lossyScale), min = (Vector2)r.position - Vector2.Scale(size, r.pivot);
-            return p.x >= min.x && p.y >= min.y && p.x <= min.x + size.x && p.y <= min.y + size.y;
+            return new Rect(min.x, min.y, size.x, size.y).Contains(p);
         }
 
         static void Select(GameObject g, string option)
