@@ -202,8 +202,7 @@ public class AvatarController : MonoBehaviourPunCallbacks
             Vector3 CamNewPos = Avatar.transform.position + (-Ccamera.transform.forward) * 3;
             CamNewPos.y = float.Parse(PlayerPrefs.GetString("IniCameraPosY"));
 
-            Vector3 AA = CamNewPos;
-            Debug.Log("CamPos:" + AA);
+            Debug.Log("CamPos:" + CamNewPos);
             Ccamera.transform.position = CamNewPos;
             MainCamera.GetComponent<Move>().ThirdParsonCK();
             MainCamera.GetComponent<SceneViewCamera>().ThirdParsonCK();

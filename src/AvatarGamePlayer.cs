@@ -76,9 +76,9 @@ public class AvatarGamePlayer : MonoBehaviourPunCallbacks
                 AvatarPos = transform.position;
                 AvatarPosY = AvatarPos.y;
 
-                Vector3 CameraPosY = CCamera.transform.position;
-                CameraPosY.y = AvatarPosY;
-                transform.position = CameraPosY;
+                Vector3 CameraPos = CCamera.transform.position;
+                CameraPos.y = AvatarPosY;
+                transform.position = CameraPos;
             }
 
 

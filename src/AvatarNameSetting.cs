@@ -3,7 +3,7 @@ using UnityEngine;
 public class AvatarNameSetting : MonoBehaviour
 {
     GameObject mainCamera;
-    private Vector3 p;
+    private Vector3 lookAtPos;
     Vector3 AvatarPos;
 
     // Start is called before the first frame update
@@ -15,8 +15,8 @@ public class AvatarNameSetting : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        p = mainCamera.transform.position;
-        p.y = this.transform.position.y;
-        this.transform.LookAt(p);
+        lookAtPos = mainCamera.transform.position;
+        lookAtPos.y = this.transform.position.y;
+        this.transform.LookAt(lookAtPos);
     }
 }
