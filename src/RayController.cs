@@ -150,7 +150,6 @@ public class RayController : MonoBehaviour
         timeCount3 = MaxTime3;
         Target.SetActive(true);
         normaltarget.SetActive(true);
-        DateTime dt = DateTime.Now;
         Date.text = DateTime.Now.ToString("yyyy/MM/dd HH:mm");
         GetSkybox();
         if (ThreeColumns.HasChild() == false)
@@ -892,9 +891,7 @@ public class RayController : MonoBehaviour
 
     public void GetSkybox()
     {
-        DateTime dt = DateTime.Now;
-        int hour = dt.Hour;
-        switch (hour.ToString())
+        switch (DateTime.Now.Hour.ToString())
         {
             case "5":
             case "6":
