@@ -98,7 +98,7 @@ public class RayController : MonoBehaviour
     GameObject Collumn3;
     GameObject Collumn4;
     int CollumnNun;
-    bool flag;
+    bool canScroll;
 
     public GameObject Reset;
     public Image Reset_Active;
@@ -132,7 +132,7 @@ public class RayController : MonoBehaviour
         deltaMoveX_L = iniposX.x + deltaMoveX;
         Arrow_L.SetActive(false);
         CollumnNun = -1;
-        flag = true;
+        canScroll = true;
         PictureLevel = 1;
     }
 
@@ -212,7 +212,7 @@ public class RayController : MonoBehaviour
             switch (hit.collider.gameObject.tag)
             {
                 case "tmbCollider":
-                flag = true;
+                canScroll = true;
                 Debug.Log(hit.collider.gameObject.tag);
                 N = hit.collider.gameObject.transform.parent.gameObject;
                 if (timeCount < 1f)
@@ -257,19 +257,19 @@ public class RayController : MonoBehaviour
                         Arrow_R_Active.fillAmount += 1 / timeCount3 * Time.deltaTime;
                         if (timeCount3 < 1f)
                         {
-                            if (flag == true)
+                            if (canScroll == true)
                             {
                                 CollumnNun++;
                                 Debug.Log("CCC" + CollumnNun);
                                 ContentsActive();
                                 ThreeColumns.GetComponent<RectTransform>().localPosition = new Vector3(deltaMoveX_R, 0, 0);
-                                flag = false;
+                                canScroll = false;
                                 Arrow_L.SetActive(true);
                             }
                             iniposX = ThreeColumns.GetComponent<RectTransform>().localPosition;
                             timeCount3 = MaxTime3;
                             Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
-                            flag = false;
+                            canScroll = false;
                         }
                     break;
 
@@ -281,12 +281,12 @@ public class RayController : MonoBehaviour
                         Arrow_L_Active.fillAmount += 1 / timeCount3 * Time.deltaTime;
                         if (timeCount3 < 1f)
                         {
-                            if (flag == true)
+                            if (canScroll == true)
                             {
                                 CollumnNun--;
                                 ContentsActive();
                                 ThreeColumns.GetComponent<RectTransform>().localPosition = new Vector3(deltaMoveX_L, 0, 0);
-                                flag = false;
+                                canScroll = false;
                                 if (ThreeColumns.GetComponent<RectTransform>().localPosition == SiniposX)
                                 {
                                     Arrow_L.SetActive(false);
@@ -295,7 +295,7 @@ public class RayController : MonoBehaviour
                             iniposX = ThreeColumns.GetComponent<RectTransform>().localPosition;
                             timeCount3 = MaxTime3;
                             Arrow_L_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
-                            flag = false;
+                            canScroll = false;
                             Arrow_R.SetActive(true);
                         }
                     break;
@@ -519,7 +519,7 @@ public class RayController : MonoBehaviour
                     default:
                         timeCount = MaxTime;
                         timeCount3 = MaxTime3;
-                        flag = true;
+                        canScroll = true;
                         Arrow_R_Active.fillAmount = 0f;
                         Arrow_L_Active.fillAmount = 0f;
                         Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
@@ -572,7 +572,7 @@ public class RayController : MonoBehaviour
             {
                 timeCount = MaxTime;
                 timeCount3 = MaxTime3;
-                flag = true;
+                canScroll = true;
                 Arrow_R_Active.fillAmount = 0f;
                 Arrow_L_Active.fillAmount = 0f;
                 Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
