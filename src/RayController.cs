@@ -67,7 +67,7 @@ public class RayController : MonoBehaviour
     float deltaMoveX_R;
     float deltaMoveX_L;
     public float deltaMoveX;
-    GameObject N;
+    GameObject gazedContent;
 
     RaycastHit hit;
 
@@ -214,7 +214,7 @@ public class RayController : MonoBehaviour
                 case "tmbCollider":
                 canScroll = true;
                 Debug.Log(hit.collider.gameObject.tag);
-                N = hit.collider.gameObject.transform.parent.gameObject;
+                gazedContent = hit.collider.gameObject.transform.parent.gameObject;
                 if (timeCount < 1f)
                 {
                         Debug.Log("OK!");
@@ -840,9 +840,9 @@ public class RayController : MonoBehaviour
         LoadingPanelVR.SetActive(false);
     }
 
-    public void ReloadCntents(GameObject N)
+    public void ReloadCntents(GameObject container)
     {
-        foreach (Transform child in N.transform)
+        foreach (Transform child in container.transform)
         {
             Destroy(child.gameObject);
         }
