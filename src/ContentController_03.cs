@@ -114,8 +114,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     private void Start() {
-        UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
-        Data.Instance.referer = scene.name;
+        Data.Instance.referer = SceneManager.GetActiveScene().name;
         ExitDialog.SetActive(false);
         contentName = ContentController.contentName;
         contentId = ContentController.contentId;
@@ -511,8 +510,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         RayController_03.SetActive(false);
         Info.SetActive(false);
 
-        Camera camera = MainCamera.GetComponent<Camera>() as Camera;
-        camera.fieldOfView = 60;
+        MainCamera.GetComponent<Camera>().fieldOfView = 60;
 
         contentId = Id;
         ViewerController.GetComponent<Generate>().TransitionScene(Id);
@@ -583,8 +581,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         ChatPanel.SetActive(false);
         MenuPanel.SetActive(false);
         MainCamera.GetComponent<SceneViewCamera>().enabled = true;
-        Camera camera = MainCamera.GetComponent<Camera>() as Camera;
-        camera.fieldOfView = 60;
+        MainCamera.GetComponent<Camera>().fieldOfView = 60;
         ActionController.SetActive(false);
         Dlight.transform.parent = InstantiateParent.transform;
         Ccamera.transform.parent = InstantiateParent.transform;
