@@ -31,7 +31,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     public GameObject InstantiateParent;
 
-    private GameObject G4;
+    private GameObject instantiateRoot;
     private AsyncOperation async;
 
     //Content
@@ -141,7 +141,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
             NormalMode.SetActive(false);
         }
 
-        G4 = InstantiateParent;
+        instantiateRoot = InstantiateParent;
 
         if (isVR) {
             PictureLevel = RayController.PictureLevel;
@@ -273,7 +273,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_Appear(string obj, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(true);
         }
@@ -288,7 +288,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_DisAppear(string obj, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(false);
         }
@@ -334,7 +334,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
             _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
         }
         else {
-            Tobj = G4.transform.Find(obj).gameObject;
+            Tobj = instantiateRoot.transform.Find(obj).gameObject;
             _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
         }
     }
@@ -388,7 +388,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     public void Rotating(string obj, string x, string y, string z, string time, string Itime) {
         GameObject Tobj;
 
-        Tobj = G4.transform.Find(obj).gameObject;
+        Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_Rotation = StartCoroutine(Ex_Rotation(Tobj, obj, x, y, z, time, Itime));
     }
 
@@ -459,7 +459,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_Transforming(string obj, string x, string y, string z, string time, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
 
         if (!Tobj.activeSelf) {
             GetComponent<Transforming>().TransformingAction(Tobj, x, y, z, time);
@@ -477,7 +477,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_SoundEffect(string obj, string loop, string time, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
 
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().SoundEffect(Tobj, loop, time);
@@ -531,7 +531,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //Animation
     public void Animation(string obj, string motion, string time) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().Animation(Tobj, motion, time);
         }
@@ -542,7 +542,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //Animation_2
     public void Animation_2(string obj, string motion, string time, string Itime) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_Animation_2 = StartCoroutine(Ex_Animation_2(Tobj, motion, time, Itime));
     }
 
@@ -559,7 +559,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //BlendShape
     public void BlendShape(string obj, string element, string value, string time, string Itime) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_BlendShape = StartCoroutine(Ex_BlendShape(Tobj, element, value, time, Itime));
     }
 
