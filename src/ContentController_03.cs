@@ -311,7 +311,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         posx = float.Parse(x, CultureInfo.InvariantCulture);
         posy = float.Parse(y, CultureInfo.InvariantCulture);
         posz = float.Parse(z, CultureInfo.InvariantCulture);
-        float Time = float.Parse(time, CultureInfo.InvariantCulture);
+        float duration = float.Parse(time, CultureInfo.InvariantCulture);
         if (obj == "VRCamera") {
             if (PlayerPrefs.GetString("ThirdParsonView") == "ON") {
                 Tobj = Ccamera;
@@ -331,11 +331,11 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
                 }
             }
 
-            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
+            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, duration, Itime));
         }
         else {
             Tobj = instantiateRoot.transform.Find(obj).gameObject;
-            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
+            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, duration, Itime));
         }
     }
 
@@ -396,7 +396,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         float Rotx = float.Parse(x, CultureInfo.InvariantCulture);
         float Roty = float.Parse(y, CultureInfo.InvariantCulture);
         float Rotz = float.Parse(z, CultureInfo.InvariantCulture);
-        float Time = float.Parse(time, CultureInfo.InvariantCulture);
+        float duration = float.Parse(time, CultureInfo.InvariantCulture);
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (obj == "VRCamera") {
@@ -420,17 +420,17 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
             MainCamera.GetComponent<TrackedPoseDriver>().enabled = false;
             MainCamera.GetComponent<SceneViewCamera>().enabled = false;
             NRResetButton.GetComponent<Button>().interactable = false;
-            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", Time));
+            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", duration));
 
             Debug.Log(Rotx);
             Debug.Log(Roty);
             Debug.Log(Rotz);
         }
         else {
-            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", Time));
+            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", duration));
         }
 
-        yield return new WaitForSeconds(Time);
+        yield return new WaitForSeconds(duration);
         VRCameraRotating = false;
 
         if (GyroSwitch.GetComponent<Toggle>().isOn) {
