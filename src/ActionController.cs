@@ -112,8 +112,7 @@ public class ActionController : MonoBehaviour
 
                 key = new Tuple<string, string>(TObjName, OrderN);
                 Debug.Log(ActionDetail[key] + "key");
-                string[] ActionElements = ActionDetail[key].Split(',');
-                EachActionElements = new List<string>(ActionElements);
+                EachActionElements = new List<string>(ActionDetail[key].Split(','));
                 Type = EachActionElements[0];
 
                 Debug.Log(Type + "bbbb");
@@ -220,8 +219,7 @@ public class ActionController : MonoBehaviour
                 Debug.Log("TObjName=" + TObjName);
                 key = new Tuple<string, string>(TObjName, OrderN);
                 Debug.Log(ActionDetail[key] + "key");
-                string[] ActionElements = ActionDetail[key].Split(',');
-                EachActionElements = new List<string>(ActionElements);
+                EachActionElements = new List<string>(ActionDetail[key].Split(','));
                 TriggerT = EachActionElements[EachActionElements.Count - 1];
                 Debug.Log("TimeTriggerT=" + TriggerT);
                 Type = EachActionElements[0];
