@@ -374,9 +374,9 @@ public class ActionController : MonoBehaviour
 
 
 
-    public void StartAction(string TON)
+    public void StartAction(string triggerObjName)
     {
-        TObjName = TON;
+        TObjName = triggerObjName;
         if (TriggerObjlist.Contains(TObjName))
         {
             ActionDetail = Generate.ActionDetail;
@@ -385,7 +385,7 @@ public class ActionController : MonoBehaviour
             StartCoroutine("ActionMethod");
         }
     }
-    public void StartAction_2(string TON)
+    public void StartAction_2(string triggerObjName)
     {
         //2.0
         Ttime = 0f;
@@ -397,7 +397,7 @@ public class ActionController : MonoBehaviour
         Action = true;
         RayController_03.GetComponent<RayController_03>().ActionReturn(Action);
 
-        TObjName = TON;
+        TObjName = triggerObjName;
         StartCoroutine("ActionMethod_2");
     }
 
