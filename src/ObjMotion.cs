@@ -7,7 +7,7 @@ using VRM;
 public class ObjMotion : MonoBehaviour
 {
     private Animator animator;
-    private AudioSource AP;
+    private AudioSource audioSource;
     private GameObject Instantiate_Root;
     private bool NowActionMotion;
     VRMBlendShapeProxy vbsp;
@@ -76,20 +76,20 @@ public class ObjMotion : MonoBehaviour
 
     public void SoundEffect(GameObject Tobj, string loop, string time)
     {
-        AP = Tobj.GetComponent<AudioSource>();
+        audioSource = Tobj.GetComponent<AudioSource>();
         float Dtime = float.Parse(time, CultureInfo.InvariantCulture);
 
         if (loop == "True")
         {
 
-            AP.loop = true;
-            AP.Play();
+            audioSource.loop = true;
+            audioSource.Play();
             return;
         }
 
         else
         {
-            AP.loop = true;
+            audioSource.loop = true;
             StartCoroutine(PlaySE(Dtime));
 
         }
@@ -97,9 +97,9 @@ public class ObjMotion : MonoBehaviour
     }
     IEnumerator PlaySE(float time)
     {
-        AP.Play();
+        audioSource.Play();
         yield return new WaitForSeconds(time);
-        AP.Stop();
+        audioSource.Stop();
     }
 
     //アニメーション
