@@ -112,8 +112,7 @@ public class ActionController : MonoBehaviour
 
                 key = new Tuple<string, string>(TObjName, OrderN);
                 Debug.Log(ActionDetail[key] + "key");
-                string[] ActionElements = ActionDetail[key].Split(',');
-                EachActionElements = new List<string>(ActionElements);
+                EachActionElements = new List<string>(ActionDetail[key].Split(','));
                 Type = EachActionElements[0];
 
                 Debug.Log(Type + "bbbb");
@@ -220,8 +219,7 @@ public class ActionController : MonoBehaviour
                 Debug.Log("TObjName=" + TObjName);
                 key = new Tuple<string, string>(TObjName, OrderN);
                 Debug.Log(ActionDetail[key] + "key");
-                string[] ActionElements = ActionDetail[key].Split(',');
-                EachActionElements = new List<string>(ActionElements);
+                EachActionElements = new List<string>(ActionDetail[key].Split(','));
                 TriggerT = EachActionElements[EachActionElements.Count - 1];
                 Debug.Log("TimeTriggerT=" + TriggerT);
                 Type = EachActionElements[0];
@@ -376,9 +374,9 @@ public class ActionController : MonoBehaviour
 
 
 
-    public void StartAction(string TON)
+    public void StartAction(string triggerObjName)
     {
-        TObjName = TON;
+        TObjName = triggerObjName;
         if (TriggerObjlist.Contains(TObjName))
         {
             ActionDetail = Generate.ActionDetail;
@@ -387,7 +385,7 @@ public class ActionController : MonoBehaviour
             StartCoroutine("ActionMethod");
         }
     }
-    public void StartAction_2(string TON)
+    public void StartAction_2(string triggerObjName)
     {
         //2.0
         Ttime = 0f;
@@ -399,7 +397,7 @@ public class ActionController : MonoBehaviour
         Action = true;
         RayController_03.GetComponent<RayController_03>().ActionReturn(Action);
 
-        TObjName = TON;
+        TObjName = triggerObjName;
         StartCoroutine("ActionMethod_2");
     }
 

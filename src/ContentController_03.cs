@@ -31,7 +31,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     public GameObject InstantiateParent;
 
-    private GameObject G4;
+    private GameObject instantiateRoot;
     private AsyncOperation async;
 
     //Content
@@ -114,8 +114,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     }
 
     private void Start() {
-        UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
-        Data.Instance.referer = scene.name;
+        Data.Instance.referer = SceneManager.GetActiveScene().name;
         ExitDialog.SetActive(false);
         contentName = ContentController.contentName;
         contentId = ContentController.contentId;
@@ -142,7 +141,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
             NormalMode.SetActive(false);
         }
 
-        G4 = InstantiateParent;
+        instantiateRoot = InstantiateParent;
 
         if (isVR) {
             PictureLevel = RayController.PictureLevel;
@@ -274,7 +273,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_Appear(string obj, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(true);
         }
@@ -289,7 +288,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_DisAppear(string obj, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj)?.gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj)?.gameObject;
         if (Tobj != null) {
             Tobj.SetActive(false);
         }
@@ -312,7 +311,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         posx = float.Parse(x, CultureInfo.InvariantCulture);
         posy = float.Parse(y, CultureInfo.InvariantCulture);
         posz = float.Parse(z, CultureInfo.InvariantCulture);
-        float Time = float.Parse(time, CultureInfo.InvariantCulture);
+        float duration = float.Parse(time, CultureInfo.InvariantCulture);
         if (obj == "VRCamera") {
             if (PlayerPrefs.GetString("ThirdParsonView") == "ON") {
                 Tobj = Ccamera;
@@ -332,11 +331,11 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
                 }
             }
 
-            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
+            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, duration, Itime));
         }
         else {
-            Tobj = G4.transform.Find(obj).gameObject;
-            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, Time, Itime));
+            Tobj = instantiateRoot.transform.Find(obj).gameObject;
+            _Movement = StartCoroutine(Movement(Tobj, posx, posy, posz, duration, Itime));
         }
     }
 
@@ -389,7 +388,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     public void Rotating(string obj, string x, string y, string z, string time, string Itime) {
         GameObject Tobj;
 
-        Tobj = G4.transform.Find(obj).gameObject;
+        Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_Rotation = StartCoroutine(Ex_Rotation(Tobj, obj, x, y, z, time, Itime));
     }
 
@@ -397,7 +396,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         float Rotx = float.Parse(x, CultureInfo.InvariantCulture);
         float Roty = float.Parse(y, CultureInfo.InvariantCulture);
         float Rotz = float.Parse(z, CultureInfo.InvariantCulture);
-        float Time = float.Parse(time, CultureInfo.InvariantCulture);
+        float duration = float.Parse(time, CultureInfo.InvariantCulture);
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
         if (obj == "VRCamera") {
@@ -421,17 +420,17 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
             MainCamera.GetComponent<TrackedPoseDriver>().enabled = false;
             MainCamera.GetComponent<SceneViewCamera>().enabled = false;
             NRResetButton.GetComponent<Button>().interactable = false;
-            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", Time));
+            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", duration));
 
             Debug.Log(Rotx);
             Debug.Log(Roty);
             Debug.Log(Rotz);
         }
         else {
-            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", Time));
+            iTween.RotateTo(Tobj, iTween.Hash("x", Rotx, "y", Roty, "z", Rotz, "easeType", "linear", "time", duration));
         }
 
-        yield return new WaitForSeconds(Time);
+        yield return new WaitForSeconds(duration);
         VRCameraRotating = false;
 
         if (GyroSwitch.GetComponent<Toggle>().isOn) {
@@ -460,7 +459,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_Transforming(string obj, string x, string y, string z, string time, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
 
         if (!Tobj.activeSelf) {
             GetComponent<Transforming>().TransformingAction(Tobj, x, y, z, time);
@@ -478,7 +477,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
     IEnumerator Ex_SoundEffect(string obj, string loop, string time, string Itime) {
         float Intime = float.Parse(Itime, CultureInfo.InvariantCulture);
         yield return new WaitForSeconds(Intime);
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
 
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().SoundEffect(Tobj, loop, time);
@@ -511,8 +510,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         RayController_03.SetActive(false);
         Info.SetActive(false);
 
-        Camera camera = MainCamera.GetComponent<Camera>() as Camera;
-        camera.fieldOfView = 60;
+        MainCamera.GetComponent<Camera>().fieldOfView = 60;
 
         contentId = Id;
         ViewerController.GetComponent<Generate>().TransitionScene(Id);
@@ -533,7 +531,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //Animation
     public void Animation(string obj, string motion, string time) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         if (!Tobj.activeSelf) {
             GetComponent<ObjMotion>().Animation(Tobj, motion, time);
         }
@@ -544,7 +542,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //Animation_2
     public void Animation_2(string obj, string motion, string time, string Itime) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_Animation_2 = StartCoroutine(Ex_Animation_2(Tobj, motion, time, Itime));
     }
 
@@ -561,7 +559,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
 
     //BlendShape
     public void BlendShape(string obj, string element, string value, string time, string Itime) {
-        GameObject Tobj = G4.transform.Find(obj).gameObject;
+        GameObject Tobj = instantiateRoot.transform.Find(obj).gameObject;
         _Ex_BlendShape = StartCoroutine(Ex_BlendShape(Tobj, element, value, time, Itime));
     }
 
@@ -583,8 +581,7 @@ public class ContentController_03 : MonoBehaviourPunCallbacks {
         ChatPanel.SetActive(false);
         MenuPanel.SetActive(false);
         MainCamera.GetComponent<SceneViewCamera>().enabled = true;
-        Camera camera = MainCamera.GetComponent<Camera>() as Camera;
-        camera.fieldOfView = 60;
+        MainCamera.GetComponent<Camera>().fieldOfView = 60;
         ActionController.SetActive(false);
         Dlight.transform.parent = InstantiateParent.transform;
         Ccamera.transform.parent = InstantiateParent.transform;

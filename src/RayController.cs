@@ -67,7 +67,7 @@ public class RayController : MonoBehaviour
     float deltaMoveX_R;
     float deltaMoveX_L;
     public float deltaMoveX;
-    GameObject N;
+    GameObject gazedContent;
 
     RaycastHit hit;
 
@@ -98,7 +98,7 @@ public class RayController : MonoBehaviour
     GameObject Collumn3;
     GameObject Collumn4;
     int CollumnNun;
-    bool flag;
+    bool canScroll;
 
     public GameObject Reset;
     public Image Reset_Active;
@@ -132,7 +132,7 @@ public class RayController : MonoBehaviour
         deltaMoveX_L = iniposX.x + deltaMoveX;
         Arrow_L.SetActive(false);
         CollumnNun = -1;
-        flag = true;
+        canScroll = true;
         PictureLevel = 1;
     }
 
@@ -150,7 +150,6 @@ public class RayController : MonoBehaviour
         timeCount3 = MaxTime3;
         Target.SetActive(true);
         normaltarget.SetActive(true);
-        DateTime dt = DateTime.Now;
         Date.text = DateTime.Now.ToString("yyyy/MM/dd HH:mm");
         GetSkybox();
         if (ThreeColumns.HasChild() == false)
@@ -213,9 +212,9 @@ public class RayController : MonoBehaviour
             switch (hit.collider.gameObject.tag)
             {
                 case "tmbCollider":
-                flag = true;
+                canScroll = true;
                 Debug.Log(hit.collider.gameObject.tag);
-                N = hit.collider.gameObject.transform.parent.gameObject;
+                gazedContent = hit.collider.gameObject.transform.parent.gameObject;
                 if (timeCount < 1f)
                 {
                         Debug.Log("OK!");
@@ -258,19 +257,19 @@ public class RayController : MonoBehaviour
                         Arrow_R_Active.fillAmount += 1 / timeCount3 * Time.deltaTime;
                         if (timeCount3 < 1f)
                         {
-                            if (flag == true)
+                            if (canScroll == true)
                             {
                                 CollumnNun++;
                                 Debug.Log("CCC" + CollumnNun);
                                 ContentsActive();
                                 ThreeColumns.GetComponent<RectTransform>().localPosition = new Vector3(deltaMoveX_R, 0, 0);
-                                flag = false;
+                                canScroll = false;
                                 Arrow_L.SetActive(true);
                             }
                             iniposX = ThreeColumns.GetComponent<RectTransform>().localPosition;
                             timeCount3 = MaxTime3;
                             Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
-                            flag = false;
+                            canScroll = false;
                         }
                     break;
 
@@ -282,12 +281,12 @@ public class RayController : MonoBehaviour
                         Arrow_L_Active.fillAmount += 1 / timeCount3 * Time.deltaTime;
                         if (timeCount3 < 1f)
                         {
-                            if (flag == true)
+                            if (canScroll == true)
                             {
                                 CollumnNun--;
                                 ContentsActive();
                                 ThreeColumns.GetComponent<RectTransform>().localPosition = new Vector3(deltaMoveX_L, 0, 0);
-                                flag = false;
+                                canScroll = false;
                                 if (ThreeColumns.GetComponent<RectTransform>().localPosition == SiniposX)
                                 {
                                     Arrow_L.SetActive(false);
@@ -296,7 +295,7 @@ public class RayController : MonoBehaviour
                             iniposX = ThreeColumns.GetComponent<RectTransform>().localPosition;
                             timeCount3 = MaxTime3;
                             Arrow_L_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
-                            flag = false;
+                            canScroll = false;
                             Arrow_R.SetActive(true);
                         }
                     break;
@@ -520,7 +519,7 @@ public class RayController : MonoBehaviour
                     default:
                         timeCount = MaxTime;
                         timeCount3 = MaxTime3;
-                        flag = true;
+                        canScroll = true;
                         Arrow_R_Active.fillAmount = 0f;
                         Arrow_L_Active.fillAmount = 0f;
                         Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
@@ -573,7 +572,7 @@ public class RayController : MonoBehaviour
             {
                 timeCount = MaxTime;
                 timeCount3 = MaxTime3;
-                flag = true;
+                canScroll = true;
                 Arrow_R_Active.fillAmount = 0f;
                 Arrow_L_Active.fillAmount = 0f;
                 Arrow_R_Active.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
@@ -841,9 +840,9 @@ public class RayController : MonoBehaviour
         LoadingPanelVR.SetActive(false);
     }
 
-    public void ReloadCntents(GameObject N)
+    public void ReloadCntents(GameObject container)
     {
-        foreach (Transform child in N.transform)
+        foreach (Transform child in container.transform)
         {
             Destroy(child.gameObject);
         }
@@ -892,9 +891,7 @@ public class RayController : MonoBehaviour
 
     public void GetSkybox()
     {
-        DateTime dt = DateTime.Now;
-        int hour = dt.Hour;
-        switch (hour.ToString())
+        switch (DateTime.Now.Hour.ToString())
         {
             case "5":
             case "6":
