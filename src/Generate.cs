@@ -1726,7 +1726,7 @@ public class Generate : MonoBehaviour
                         {
                             //尾がつく物(.Spotlight)以外は下記処理実施
 
-                            if (childrenPhase && childrenPhase && item.Value["sozai_id"] != "null" || !childrenPhase)
+                            if (childrenPhase && item.Value["sozai_id"] != "null" || !childrenPhase)
                             {
 
 
