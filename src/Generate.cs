@@ -1111,10 +1111,10 @@ public class Generate : MonoBehaviour
                                 GameObject TargetObject = InstantiateParent.transform.Find(TriggerObj).gameObject;
                                 if (TargetObject.tag != "PP_PV")
                                 { //プリプロセスボリュームを除く(Collider持っていない為)
-                                    Collider[] Column = TargetObject.GetComponents<Collider>();
-                                    if (Column != null)
+                                    Collider[] colliders = TargetObject.GetComponents<Collider>();
+                                    if (colliders != null)
                                     {
-                                        foreach (Collider c in Column)
+                                        foreach (Collider c in colliders)
                                         {
                                             c.enabled = true;
                                         }
@@ -1272,10 +1272,10 @@ public class Generate : MonoBehaviour
                                     if (TargetObject.tag != "PP_PV")
                                     {
                                         //プリプロセスボリュームを除く(Collider持っていない為)
-                                        Collider[] Column = TargetObject.GetComponents<Collider>();
-                                        if (Column != null)
+                                        Collider[] colliders = TargetObject.GetComponents<Collider>();
+                                        if (colliders != null)
                                         {
-                                            foreach (Collider c in Column)
+                                            foreach (Collider c in colliders)
                                             {
                                                 c.enabled = true;
                                             }
@@ -2173,10 +2173,10 @@ public class Generate : MonoBehaviour
                                     ClearCollider(newObject);
                                     if (modelName == "100522") //例外的に
                                     {
-                                        Collider[] Column = newObject.GetComponents<Collider>();
-                                        if (Column != null)
+                                        Collider[] colliders = newObject.GetComponents<Collider>();
+                                        if (colliders != null)
                                         {
-                                            foreach (Collider c in Column)
+                                            foreach (Collider c in colliders)
                                             {
                                                 c.enabled = true;
                                             }
@@ -2424,10 +2424,10 @@ public class Generate : MonoBehaviour
 
     public void ClearCollider(GameObject NO)
     {
-        Collider[] Column = NO.GetComponents<Collider>();
-        if (Column != null)
+        Collider[] colliders = NO.GetComponents<Collider>();
+        if (colliders != null)
         {
-            foreach (Collider c in Column)
+            foreach (Collider c in colliders)
             {
                 c.enabled = false;
             }
