@@ -2422,9 +2422,9 @@ public class Generate : MonoBehaviour
         TargetObj.SetActive(false);
     }
 
-    public void ClearCollider(GameObject NO)
+    public void ClearCollider(GameObject target)
     {
-        Collider[] colliders = NO.GetComponents<Collider>();
+        Collider[] colliders = target.GetComponents<Collider>();
         if (colliders != null)
         {
             foreach (Collider c in colliders)
