@@ -48,7 +48,7 @@ public class Generate : MonoBehaviour
 
     Scene loadScene;
     string Mname;
-    int modelNo;
+    int underscoreIndex;
     string modelName;
     string bgm;
     string bgmLoop;
@@ -1517,11 +1517,11 @@ public class Generate : MonoBehaviour
                         if (item.Value["sozai_id"] != "null" || item.Value["sozai_id"] == null)
                         {
                             //親ファイル名
-                            modelNo = modelName.LastIndexOf("_", StringComparison.Ordinal);
-                            if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && modelNo >= 0)
+                            underscoreIndex = modelName.LastIndexOf("_", StringComparison.Ordinal);
+                            if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && underscoreIndex >= 0)
                             {
                                 modelNameOri = modelName;
-                                modelName = modelName.Substring(0, modelNo);
+                                modelName = modelName.Substring(0, underscoreIndex);
                                 Debug.Log(modelName);
                             }
                             else
@@ -2716,11 +2716,11 @@ public class Generate : MonoBehaviour
                     }
                     else if (jsonVer == "undefined")
                     {
-                        modelNo = modelName.LastIndexOf("_", StringComparison.Ordinal);
+                        underscoreIndex = modelName.LastIndexOf("_", StringComparison.Ordinal);
 
-                        if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && modelNo >= 0)
+                        if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && underscoreIndex >= 0)
                         {
-                            sozaiId = modelName.Substring(0, modelNo);
+                            sozaiId = modelName.Substring(0, underscoreIndex);
 
                             switch (sozaiId)
                             {
