@@ -52,7 +52,7 @@ public class Generate : MonoBehaviour
     string modelName;
     string bgm;
     string bgmLoop;
-    string item;
+    string childName;
 
 
     string mColorMaterial;
@@ -2186,22 +2186,22 @@ public class Generate : MonoBehaviour
 
 
 
-                                    foreach (KeyValuePair<string, JSONNode> cc in (JSONObject)item.Value)
+                                    foreach (KeyValuePair<string, JSONNode> entry in (JSONObject)item.Value)
                                     {
                                         //モデルの記載素材の色や画像の変更
-                                        this.item = cc.Key;
+                                        childName = entry.Key;
 
-                                        if (this.item.StartsWith("color_"))
+                                        if (childName.StartsWith("color_"))
                                         {
 
-                                            mColorMaterial = (string)cc.Value[0];
+                                            mColorMaterial = (string)entry.Value[0];
 
-                                            mColorR = (float)cc.Value[1];
-                                            mColorG = (float)cc.Value[2];
-                                            mColorB = (float)cc.Value[3];
-                                            mColorA = (float)cc.Value[4];
+                                            mColorR = (float)entry.Value[1];
+                                            mColorG = (float)entry.Value[2];
+                                            mColorB = (float)entry.Value[3];
+                                            mColorA = (float)entry.Value[4];
 
-                                            childObject = newObject.transform.Find(this.item).gameObject;
+                                            childObject = newObject.transform.Find(childName).gameObject;
                                             mats = childObject.GetComponent<Renderer>().materials;
                                             for (int i = 0; i < mats.Length; i++)
                                             {
@@ -2217,16 +2217,16 @@ public class Generate : MonoBehaviour
                                             }
                                             continue;
                                         }
-                                        else if (this.item.StartsWith("texture_"))
+                                        else if (childName.StartsWith("texture_"))
                                         {
 
-                                            mTextureMaterial = (string)cc.Value[0];
+                                            mTextureMaterial = (string)entry.Value[0];
                                             Debug.Log(newObject);
                                             Debug.Log(mTextureMaterial);
 
 
 
-                                            childObject = newObject.transform.Find(this.item).gameObject;
+                                            childObject = newObject.transform.Find(childName).gameObject;
 
 
                                             GameObject TextureObject = childObject.transform.Find(mTextureMaterial).gameObject;
