@@ -2840,24 +2840,24 @@ public class Generate : MonoBehaviour
             if (jsonRes["code"] == "0000")
             {
 
-                int i = jsonRes["result"]["contents_info"].AsArray.Count;
-                Debug.Log(i);
-                if (i != 0)
+                int contentsCount = jsonRes["result"]["contents_info"].AsArray.Count;
+                Debug.Log(contentsCount);
+                if (contentsCount != 0)
                 {
-                    JSONObject tt = (JSONObject)jsonRes["result"]["contents_info"][0];
-                    int cc = (int)tt["contents_size"];
-                    string dd = cc.ToString();
-                    string ee;
-                    if (dd.Length > 1)
+                    JSONObject contentsInfo = (JSONObject)jsonRes["result"]["contents_info"][0];
+                    int contentsSize = (int)contentsInfo["contents_size"];
+                    string sizeDigits = contentsSize.ToString();
+                    string optionDigit;
+                    if (sizeDigits.Length > 1)
                     {
-                        ee = dd.Substring(1, 1);
+                        optionDigit = sizeDigits.Substring(1, 1);
                     }
                     else
                     {
-                        ee = dd;
+                        optionDigit = sizeDigits;
                     }
                     //コントローラーパネル表示選択
-                    if (ee == "1" || ee == "3")
+                    if (optionDigit == "1" || optionDigit == "3")
                     {
                         controller = true;
                     }
@@ -2866,7 +2866,7 @@ public class Generate : MonoBehaviour
                         controller = false;
                     }
                     //チャット有無選択
-                    if (ee == "2" || ee == "3")
+                    if (optionDigit == "2" || optionDigit == "3")
                     {
                         isChatFlagByContent = false;
                         if (ChatController.activeSelf)
@@ -2887,7 +2887,7 @@ public class Generate : MonoBehaviour
                     if (ContentController.fromURL != "0" || isTransition)
                     {
                         Debug.Log("Thumbnail loading");
-                        string cover = (string)tt["thumb_path"];
+                        string cover = (string)contentsInfo["thumb_path"];
                         using (UnityWebRequest wwwPath = new UnityWebRequest(cover))
                         {
                             DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
@@ -2904,10 +2904,10 @@ public class Generate : MonoBehaviour
                             else
                             {
 
-                                Texture2D t = texDl.texture;
-                                loadUI.GetComponent<RawImage>().texture = t;
+                                Texture2D thumbnail = texDl.texture;
+                                loadUI.GetComponent<RawImage>().texture = thumbnail;
                                 if (isVR) {
-                                    LoadingVRImage.GetComponent<RawImage>().texture = t;
+                                    LoadingVRImage.GetComponent<RawImage>().texture = thumbnail;
                                 }
                             }
                        }
