@@ -1619,30 +1619,26 @@ public class Generate : MonoBehaviour
 
                             case "picture":
                                 fileNameOri = (string)item.Value["file"];
-                                string[] n = fileNameOri.Split('_');
-                                modelName = n[0];
+                                modelName = fileNameOri.Split('_')[0];
                                 PPicture = true;
                                 break;
 
                             case "video":
                                 fileNameOri = (string)item.Value["file"];
-                                string[] j = fileNameOri.Split('_');
-                                modelName = j[0];
+                                modelName = fileNameOri.Split('_')[0];
                                 loop = (string)item.Value["loop"];
                                 PVideo = true;
                                 break;
 
                             case "360picture":
                                 fileNameOri = (string)item.Value["file"];
-                                string[] k = fileNameOri.Split('_');
-                                modelName = k[0];
+                                modelName = fileNameOri.Split('_')[0];
                                 SPicture = true;
                                 break;
 
                             case "360video":
                                 fileNameOri = (string)item.Value["file"];
-                                string[] l = fileNameOri.Split('_');
-                                modelName = l[0];
+                                modelName = fileNameOri.Split('_')[0];
                                 loop = (string)item.Value["loop"];
                                 SVideo = true;
                                 break;
@@ -1650,8 +1646,7 @@ public class Generate : MonoBehaviour
                             case "sound":
                                 Svolume = (string)item.Value["volume"];
                                 fileNameOri = (string)item.Value["file"];
-                                string[] o = fileNameOri.Split('_');
-                                modelName = o[0];
+                                modelName = fileNameOri.Split('_')[0];
                                 loop = (string)item.Value["loop"];
                                 Sound = true;
                                 break;
@@ -2726,32 +2721,27 @@ public class Generate : MonoBehaviour
                             {
                                 case "picture":
                                     fileNameOri = (string)item.Value["file"];
-                                    string[] n = fileNameOri.Split('_');
-                                    sozaiId = n[0];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "video":
                                     fileNameOri = (string)item.Value["file"];
-                                    string[] j = fileNameOri.Split('_');
-                                    sozaiId = j[0];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360picture":
                                     fileNameOri = (string)item.Value["file"];
-                                    string[] k = fileNameOri.Split('_');
-                                    sozaiId = k[0];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360video":
                                     fileNameOri = (string)item.Value["file"];
-                                    string[] l = fileNameOri.Split('_');
-                                    sozaiId = l[0];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "sound":
                                     fileNameOri = (string)item.Value["file"];
-                                    string[] o = fileNameOri.Split('_');
-                                    sozaiId = o[0];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
                             }
                         }
