@@ -1610,8 +1610,8 @@ public class Generate : MonoBehaviour
                                 newObject.GetComponent<Light>().spotAngle = spAngle;
 
                                 //Instantiateで生成時、名前のどこに_がついているのかを配列化し、_前を取得
-                                string[] m = modelNameOri.Split('_');
-                                newObject.name = (string)item.Value["sozai_id"] + "_" + m[1];
+                                string[] nameParts = modelNameOri.Split('_');
+                                newObject.name = (string)item.Value["sozai_id"] + "_" + nameParts[1];
 
                                 break;
 
@@ -1670,10 +1670,10 @@ public class Generate : MonoBehaviour
                                 Debug.Log("MOOOOOOtion" + modelName);
 
                                 fileNameOri= (string)item.Value["file"];
-                                string[] q = fileNameOri.Split('_'); //ファイル名から_と.anim切り取り
-                                childrenId = q[0]; //子要素のファイル名の取得
+                                string[] fileNameParts = fileNameOri.Split('_'); //ファイル名から_と.anim切り取り
+                                childrenId = fileNameParts[0]; //子要素のファイル名の取得
                                 Debug.Log(childrenId);
-                                modelName = q[0];
+                                modelName = fileNameParts[0];
                                 MotionObj = true;
                                 break;
                             case "SkyPaint":
