@@ -1421,8 +1421,7 @@ public class Generate : MonoBehaviour
                                                 ActP4 = (string)item4.Value["time"];
 
 
-                                                string[] judgeMotion = ActP11.Split('_');
-                                                ActP11 = judgeMotion[0];
+                                                ActP11 = ActP11.Split('_')[0];
 
 
                                                 ActionElements.Add(Type);
@@ -1748,8 +1747,7 @@ public class Generate : MonoBehaviour
                                 SecureBinary.Decode(encryptedData, out decryptedData, cryptKey, cryptIv);
                                 if (PVideo || SVideo)
                                 {
-                                    bool scene = modelName_Video == modelName;
-                                    if (!scene && !VideoObjectsName.Contains(modelName))
+                                    if (modelName_Video != modelName && !VideoObjectsName.Contains(modelName))
                                     {
                                         modelName_Video = modelName;
                                         AssetBundleCreateRequest createRequest = AssetBundle.LoadFromMemoryAsync(decryptedData);
@@ -2016,8 +2014,7 @@ public class Generate : MonoBehaviour
                                     AudioClip audioclip = request.asset as AudioClip;
 
                                     AudioSource m_audioSource = newObject.GetComponent<AudioSource>();
-                                    float bgmvolume = float.Parse(Svolume, CultureInfo.InvariantCulture);
-                                    m_audioSource.volume = bgmvolume;
+                                    m_audioSource.volume = float.Parse(Svolume, CultureInfo.InvariantCulture);
 
                                     m_audioSource.clip = audioclip;
 
