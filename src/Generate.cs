@@ -781,7 +781,7 @@ public class Generate : MonoBehaviour
 
 
                 float LoadingNum = TotalNum + childNum;
-                Persentage = (float)LoadedNum / LoadingNum;
+                Persentage = LoadedNum / LoadingNum;
                 if (Persentage < 1)
                 {
                     LoadingObjNumber.text = Persentage.ToString("P0");
