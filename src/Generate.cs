@@ -1139,17 +1139,17 @@ public class Generate : MonoBehaviour
                                     {
                                         case "move":
                                             string ActObj = (string)item3.Value["obj"];
-                                            string ActP1 = (string)item3.Value["position"][0];
-                                            string ActP2 = (string)item3.Value["position"][1];
-                                            string ActP3 = (string)item3.Value["position"][2];
-                                            string ActP4 = (string)item3.Value["time"];
+                                            string ActPosX = (string)item3.Value["position"][0];
+                                            string ActPosY = (string)item3.Value["position"][1];
+                                            string ActPosZ = (string)item3.Value["position"][2];
+                                            string ActTime = (string)item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP1);
-                                            ActionElements.Add(ActP2);
-                                            ActionElements.Add(ActP3);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActPosX);
+                                            ActionElements.Add(ActPosY);
+                                            ActionElements.Add(ActPosZ);
+                                            ActionElements.Add(ActTime);
 
                                             Total = String.Join(",", ActionElements);
                                             break;
@@ -1170,64 +1170,64 @@ public class Generate : MonoBehaviour
                                             break;
                                         case "rotate":
                                             ActObj = (string)item3.Value["obj"];
-                                            string ActP5 = (string)item3.Value["rotation"][0];
-                                            string ActP6 = (string)item3.Value["rotation"][1];
-                                            string ActP7 = (string)item3.Value["rotation"][2];
-                                            ActP4 = (string)item3.Value["time"];
+                                            string ActRotX = (string)item3.Value["rotation"][0];
+                                            string ActRotY = (string)item3.Value["rotation"][1];
+                                            string ActRotZ = (string)item3.Value["rotation"][2];
+                                            ActTime = (string)item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP5);
-                                            ActionElements.Add(ActP6);
-                                            ActionElements.Add(ActP7);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActRotX);
+                                            ActionElements.Add(ActRotY);
+                                            ActionElements.Add(ActRotZ);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
 
                                             break;
                                         case "scale":
                                             ActObj = (string)item3.Value["obj"];
-                                            string ActP8 = (string)item3.Value["scale"][0];
-                                            string ActP9 = (string)item3.Value["scale"][1];
-                                            string ActP10 = (string)item3.Value["scale"][2];
-                                            ActP4 = (string)item3.Value["time"];
+                                            string ActScaleX = (string)item3.Value["scale"][0];
+                                            string ActScaleY = (string)item3.Value["scale"][1];
+                                            string ActScaleZ = (string)item3.Value["scale"][2];
+                                            ActTime = (string)item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP8);
-                                            ActionElements.Add(ActP9);
-                                            ActionElements.Add(ActP10);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActScaleX);
+                                            ActionElements.Add(ActScaleY);
+                                            ActionElements.Add(ActScaleZ);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "animate":
                                             ActObj = (string)item3.Value["obj"];
-                                            string ActP11 = (string)item3.Value["motion"];
-                                            ActP4 = (string)item3.Value["time"];
+                                            string ActMotion = (string)item3.Value["motion"];
+                                            ActTime = (string)item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP11);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActMotion);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
                                         case "sound":
                                             ActObj = (string)item3.Value["obj"];
                                             loop = (string)item3.Value["loop"];
-                                            ActP4 = (string)item3.Value["time"];
+                                            ActTime = (string)item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
                                             ActionElements.Add(loop);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
                                         case "scene":
-                                            string ActP16 = (string)item3.Value["content"];
+                                            string ActContent = (string)item3.Value["content"];
 
                                             ActionElements.Add(Type);
-                                            ActionElements.Add(ActP16);
+                                            ActionElements.Add(ActContent);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
@@ -1315,17 +1315,17 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP1 = (string)item4.Value["position"][0];
-                                                string ActP2 = (string)item4.Value["position"][1];
-                                                string ActP3 = (string)item4.Value["position"][2];
-                                                string ActP4 = (string)item4.Value["time"];
+                                                string ActPosX = (string)item4.Value["position"][0];
+                                                string ActPosY = (string)item4.Value["position"][1];
+                                                string ActPosZ = (string)item4.Value["position"][2];
+                                                string ActTime = (string)item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP1);
-                                                ActionElements.Add(ActP2);
-                                                ActionElements.Add(ActP3);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActPosX);
+                                                ActionElements.Add(ActPosY);
+                                                ActionElements.Add(ActPosZ);
+                                                ActionElements.Add(ActTime);
 
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
@@ -1369,17 +1369,17 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP5 = (string)item4.Value["rotation"][0];
-                                                string ActP6 = (string)item4.Value["rotation"][1];
-                                                string ActP7 = (string)item4.Value["rotation"][2];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActRotX = (string)item4.Value["rotation"][0];
+                                                string ActRotY = (string)item4.Value["rotation"][1];
+                                                string ActRotZ = (string)item4.Value["rotation"][2];
+                                                ActTime = (string)item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP5);
-                                                ActionElements.Add(ActP6);
-                                                ActionElements.Add(ActP7);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActRotX);
+                                                ActionElements.Add(ActRotY);
+                                                ActionElements.Add(ActRotZ);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
@@ -1393,17 +1393,17 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP8 = (string)item4.Value["scale"][0];
-                                                string ActP9 = (string)item4.Value["scale"][1];
-                                                string ActP10 = (string)item4.Value["scale"][2];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActScaleX = (string)item4.Value["scale"][0];
+                                                string ActScaleY = (string)item4.Value["scale"][1];
+                                                string ActScaleZ = (string)item4.Value["scale"][2];
+                                                ActTime = (string)item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP8);
-                                                ActionElements.Add(ActP9);
-                                                ActionElements.Add(ActP10);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActScaleX);
+                                                ActionElements.Add(ActScaleY);
+                                                ActionElements.Add(ActScaleZ);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
@@ -1417,17 +1417,17 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP11 = (string)item4.Value["motion"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActMotion = (string)item4.Value["motion"];
+                                                ActTime = (string)item4.Value["time"];
 
 
-                                                ActP11 = ActP11.Split('_')[0];
+                                                ActMotion = ActMotion.Split('_')[0];
 
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP11);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActMotion);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
@@ -1439,14 +1439,14 @@ public class Generate : MonoBehaviour
                                                 Debug.Log(Element + "element");
 
                                                 string Value = (string)item4.Value["value"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                ActTime = (string)item4.Value["time"];
 
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
                                                 ActionElements.Add(Element);
                                                 ActionElements.Add(Value);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActTime);
 
                                                 ActionElements.Add(orderNo);
 
@@ -1463,21 +1463,21 @@ public class Generate : MonoBehaviour
                                                     Debug.Log(ActObj);
                                                 }
                                                 loop = (string)item4.Value["loop"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                ActTime = (string)item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
                                                 ActionElements.Add(loop);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
                                                 break;
 
                                             case "scene":
-                                                string ActP16 = (string)item4.Value["content"];
+                                                string ActContent = (string)item4.Value["content"];
 
                                                 ActionElements.Add(Type);
-                                                ActionElements.Add(ActP16);
+                                                ActionElements.Add(ActContent);
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
 
