@@ -574,11 +574,11 @@ public class Generate : MonoBehaviour
                     Debug.Log(jsonRes);
                     if ((string)jsonRes["code"] == "0000")
                     {
-                        url = (string)jsonRes["result"]["json_info"][0];
+                        url = jsonRes["result"]["json_info"][0];
                     }
                     else
                     {
-                        ErrorCode = (string)jsonRes["code"];
+                        ErrorCode = jsonRes["code"];
                         Debug.Log(ErrorCode);
                         OnClick_toHome();
                         yield break;
@@ -683,8 +683,8 @@ public class Generate : MonoBehaviour
                                 string preDLStatus = "0";
                                 float countup = 0.0f;
                                 Debug.Log("for！！！");
-                                assetBundleurl = (string)jsonRes["result"]["sozai_info"][i][1][0];
-                                sozaiId = (string)jsonRes["result"]["sozai_info"][i][0];
+                                assetBundleurl = jsonRes["result"]["sozai_info"][i][1][0];
+                                sozaiId = jsonRes["result"]["sozai_info"][i][0];
                                 Debug.Log(assetBundleurl);
                                 Debug.Log("Debuuuuuug!!!" + sozaiId);
 
@@ -802,7 +802,7 @@ public class Generate : MonoBehaviour
                 switch (modelName)
                 {
                     case "Ver":
-                        jsonVer = (string)item.Value;
+                        jsonVer = item.Value;
                         Debug.Log(jsonVer);
                         break;
                     case "DirectionalLight":
@@ -1062,7 +1062,7 @@ public class Generate : MonoBehaviour
                         break;
                     case "LightingSettings":
                         //Change Environment Lighting
-                        ELightingSource = (string)item.Value["source"];
+                        ELightingSource = item.Value["source"];
 
                         if (ELightingSource == "SkyBox")
                         {
@@ -1092,7 +1092,7 @@ public class Generate : MonoBehaviour
                         }
                         break;
                     case "assetName":
-                        assetName = (string)item.Value["assetName"];
+                        assetName = item.Value["assetName"];
                         break;
                     case "Trigger":
                         Debug.Log("trigeeeeer!!!!!!");
@@ -1130,7 +1130,7 @@ public class Generate : MonoBehaviour
                                     string orderNo = item3.Key;
 
 
-                                    string Type = (string)item3.Value["type"];
+                                    string Type = item3.Value["type"];
                                     Debug.Log(Type);
                                     Debug.Log(orderNo + "orderNo");
 
@@ -1138,11 +1138,11 @@ public class Generate : MonoBehaviour
                                     switch (Type)
                                     {
                                         case "move":
-                                            string ActObj = (string)item3.Value["obj"];
-                                            string ActPosX = (string)item3.Value["position"][0];
-                                            string ActPosY = (string)item3.Value["position"][1];
-                                            string ActPosZ = (string)item3.Value["position"][2];
-                                            string ActTime = (string)item3.Value["time"];
+                                            string ActObj = item3.Value["obj"];
+                                            string ActPosX = item3.Value["position"][0];
+                                            string ActPosY = item3.Value["position"][1];
+                                            string ActPosZ = item3.Value["position"][2];
+                                            string ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
@@ -1154,14 +1154,14 @@ public class Generate : MonoBehaviour
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "appear":
-                                            ActObj = (string)item3.Value["obj"];
+                                            ActObj = item3.Value["obj"];
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
 
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "disappear":
-                                            ActObj = (string)item3.Value["obj"];
+                                            ActObj = item3.Value["obj"];
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
                                             Total = String.Join(",", ActionElements);
@@ -1169,11 +1169,11 @@ public class Generate : MonoBehaviour
                                             Debug.Log(ActionDetail);
                                             break;
                                         case "rotate":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActRotX = (string)item3.Value["rotation"][0];
-                                            string ActRotY = (string)item3.Value["rotation"][1];
-                                            string ActRotZ = (string)item3.Value["rotation"][2];
-                                            ActTime = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActRotX = item3.Value["rotation"][0];
+                                            string ActRotY = item3.Value["rotation"][1];
+                                            string ActRotZ = item3.Value["rotation"][2];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
@@ -1185,11 +1185,11 @@ public class Generate : MonoBehaviour
 
                                             break;
                                         case "scale":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActScaleX = (string)item3.Value["scale"][0];
-                                            string ActScaleY = (string)item3.Value["scale"][1];
-                                            string ActScaleZ = (string)item3.Value["scale"][2];
-                                            ActTime = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActScaleX = item3.Value["scale"][0];
+                                            string ActScaleY = item3.Value["scale"][1];
+                                            string ActScaleZ = item3.Value["scale"][2];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
@@ -1200,9 +1200,9 @@ public class Generate : MonoBehaviour
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "animate":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActMotion = (string)item3.Value["motion"];
-                                            ActTime = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActMotion = item3.Value["motion"];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
@@ -1212,9 +1212,9 @@ public class Generate : MonoBehaviour
                                             break;
 
                                         case "sound":
-                                            ActObj = (string)item3.Value["obj"];
-                                            loop = (string)item3.Value["loop"];
-                                            ActTime = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            loop = item3.Value["loop"];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
@@ -1224,7 +1224,7 @@ public class Generate : MonoBehaviour
                                             break;
 
                                         case "scene":
-                                            string ActContent = (string)item3.Value["content"];
+                                            string ActContent = item3.Value["content"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActContent);
@@ -1297,7 +1297,7 @@ public class Generate : MonoBehaviour
                                         Debug.Log("3key=" + item4.Key);
                                         ActionElements.Clear();
 
-                                        string Type = (string)item4.Value["type"];
+                                        string Type = item4.Value["type"];
                                         Debug.Log(Type);
 
                                         string TimelineNo = "Timeline" + item2.Key  + "_" + item4.Key;
@@ -1307,7 +1307,7 @@ public class Generate : MonoBehaviour
                                         switch (Type)
                                         {
                                             case "move":
-                                                string ActObj = (string)item4.Value["obj"];
+                                                string ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1315,10 +1315,10 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActPosX = (string)item4.Value["position"][0];
-                                                string ActPosY = (string)item4.Value["position"][1];
-                                                string ActPosZ = (string)item4.Value["position"][2];
-                                                string ActTime = (string)item4.Value["time"];
+                                                string ActPosX = item4.Value["position"][0];
+                                                string ActPosY = item4.Value["position"][1];
+                                                string ActPosZ = item4.Value["position"][2];
+                                                string ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
@@ -1331,7 +1331,7 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "appear":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
                                                 {
@@ -1345,7 +1345,7 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "disappear":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
                                                 {
@@ -1361,7 +1361,7 @@ public class Generate : MonoBehaviour
                                                 Debug.Log(ActionDetail);
                                                 break;
                                             case "rotate":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1369,10 +1369,10 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActRotX = (string)item4.Value["rotation"][0];
-                                                string ActRotY = (string)item4.Value["rotation"][1];
-                                                string ActRotZ = (string)item4.Value["rotation"][2];
-                                                ActTime = (string)item4.Value["time"];
+                                                string ActRotX = item4.Value["rotation"][0];
+                                                string ActRotY = item4.Value["rotation"][1];
+                                                string ActRotZ = item4.Value["rotation"][2];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
@@ -1385,7 +1385,7 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "scale":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1393,10 +1393,10 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActScaleX = (string)item4.Value["scale"][0];
-                                                string ActScaleY = (string)item4.Value["scale"][1];
-                                                string ActScaleZ = (string)item4.Value["scale"][2];
-                                                ActTime = (string)item4.Value["time"];
+                                                string ActScaleX = item4.Value["scale"][0];
+                                                string ActScaleY = item4.Value["scale"][1];
+                                                string ActScaleZ = item4.Value["scale"][2];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
@@ -1409,7 +1409,7 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "animate":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1417,8 +1417,8 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActMotion = (string)item4.Value["motion"];
-                                                ActTime = (string)item4.Value["time"];
+                                                string ActMotion = item4.Value["motion"];
+                                                ActTime = item4.Value["time"];
 
 
                                                 ActMotion = ActMotion.Split('_')[0];
@@ -1433,13 +1433,13 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "blendshape":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(ActObj);
-                                                string Element = (string)item4.Value["element"];
+                                                string Element = item4.Value["element"];
                                                 Debug.Log(Element + "element");
 
-                                                string Value = (string)item4.Value["value"];
-                                                ActTime = (string)item4.Value["time"];
+                                                string Value = item4.Value["value"];
+                                                ActTime = item4.Value["time"];
 
 
                                                 ActionElements.Add(Type);
@@ -1454,7 +1454,7 @@ public class Generate : MonoBehaviour
                                                 break;
 
                                             case "sound":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1462,8 +1462,8 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                loop = (string)item4.Value["loop"];
-                                                ActTime = (string)item4.Value["time"];
+                                                loop = item4.Value["loop"];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
@@ -1474,7 +1474,7 @@ public class Generate : MonoBehaviour
                                                 break;
 
                                             case "scene":
-                                                string ActContent = (string)item4.Value["content"];
+                                                string ActContent = item4.Value["content"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActContent);
@@ -1484,7 +1484,7 @@ public class Generate : MonoBehaviour
                                                 break;
                                             case "link":
                                                 Debug.Log("link!!!");
-                                                string Url = (string)item4.Value["url"];
+                                                string Url = item4.Value["url"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(Url);
@@ -1617,47 +1617,47 @@ public class Generate : MonoBehaviour
 
 
                             case "picture":
-                                fileNameOri = (string)item.Value["file"];
+                                fileNameOri = item.Value["file"];
                                 modelName = fileNameOri.Split('_')[0];
                                 PPicture = true;
                                 break;
 
                             case "video":
-                                fileNameOri = (string)item.Value["file"];
+                                fileNameOri = item.Value["file"];
                                 modelName = fileNameOri.Split('_')[0];
-                                loop = (string)item.Value["loop"];
+                                loop = item.Value["loop"];
                                 PVideo = true;
                                 break;
 
                             case "360picture":
-                                fileNameOri = (string)item.Value["file"];
+                                fileNameOri = item.Value["file"];
                                 modelName = fileNameOri.Split('_')[0];
                                 SPicture = true;
                                 break;
 
                             case "360video":
-                                fileNameOri = (string)item.Value["file"];
+                                fileNameOri = item.Value["file"];
                                 modelName = fileNameOri.Split('_')[0];
-                                loop = (string)item.Value["loop"];
+                                loop = item.Value["loop"];
                                 SVideo = true;
                                 break;
 
                             case "sound":
-                                Svolume = (string)item.Value["volume"];
-                                fileNameOri = (string)item.Value["file"];
+                                Svolume = item.Value["volume"];
+                                fileNameOri = item.Value["file"];
                                 modelName = fileNameOri.Split('_')[0];
-                                loop = (string)item.Value["loop"];
+                                loop = item.Value["loop"];
                                 Sound = true;
                                 break;
 
                             case "100012":
-                                Ttext = (string)item.Value["text"];
+                                Ttext = item.Value["text"];
                                 mColorR = (float)item.Value["color"][0];
                                 mColorG = (float)item.Value["color"][1];
                                 mColorB = (float)item.Value["color"][2];
                                 mColorA = (float)item.Value["color"][3];
-                                Talignment = (string)item.Value["alignment"];
-                                Tstyle = (string)item.Value["style"];
+                                Talignment = item.Value["alignment"];
+                                Tstyle = item.Value["style"];
                                 TextObj = true;
                                 break;
                             case "100072":
@@ -1668,7 +1668,7 @@ public class Generate : MonoBehaviour
                             case "motion":
                                 Debug.Log("MOOOOOOtion" + modelName);
 
-                                fileNameOri= (string)item.Value["file"];
+                                fileNameOri = item.Value["file"];
                                 string[] fileNameParts = fileNameOri.Split('_'); //ファイル名から_と.anim切り取り
                                 childrenId = fileNameParts[0]; //子要素のファイル名の取得
                                 Debug.Log(childrenId);
@@ -1676,7 +1676,7 @@ public class Generate : MonoBehaviour
                                 MotionObj = true;
                                 break;
                             case "SkyPaint":
-                                skypaintNo = (string)item.Value["file"];
+                                skypaintNo = item.Value["file"];
 
                                 switch (skypaintNo)
                                 {
@@ -2186,7 +2186,7 @@ public class Generate : MonoBehaviour
                                         if (childName.StartsWith("color_"))
                                         {
 
-                                            mColorMaterial = (string)entry.Value[0];
+                                            mColorMaterial = entry.Value[0];
 
                                             mColorR = (float)entry.Value[1];
                                             mColorG = (float)entry.Value[2];
@@ -2212,7 +2212,7 @@ public class Generate : MonoBehaviour
                                         else if (childName.StartsWith("texture_"))
                                         {
 
-                                            mTextureMaterial = (string)entry.Value[0];
+                                            mTextureMaterial = entry.Value[0];
                                             Debug.Log(newObject);
                                             Debug.Log(mTextureMaterial);
 
@@ -2621,7 +2621,7 @@ public class Generate : MonoBehaviour
 
                 if (modelName == "Ver")
                 {
-                    jsonVer = (string)item.Value;
+                    jsonVer = item.Value;
                 }
 
                 Debug.Log(modelName + "dayo");
@@ -2631,7 +2631,7 @@ public class Generate : MonoBehaviour
 
                     if (item.Value["sozai_id"] != null && item.Value["sozai_id"] != "null")
                     {
-                        sozaiId = (string)item.Value["sozai_id"];
+                        sozaiId = item.Value["sozai_id"];
                         if (sozaiId != "720" && !File.Exists(Application.persistentDataPath + "/Caches/" + sozaiId))
                         {
                             if(!sozaiIdList.Contains(sozaiId))
@@ -2658,7 +2658,7 @@ public class Generate : MonoBehaviour
                     else if (modelName == "SkyPaint")
                     {
                         //スカイペイント
-                        sozaiId = (string)item.Value["file"];
+                        sozaiId = item.Value["file"];
                         if (sozaiId != "0")
                         {
                             switch (sozaiId)
@@ -2717,27 +2717,27 @@ public class Generate : MonoBehaviour
                             switch (sozaiId)
                             {
                                 case "picture":
-                                    fileNameOri = (string)item.Value["file"];
+                                    fileNameOri = item.Value["file"];
                                     sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "video":
-                                    fileNameOri = (string)item.Value["file"];
+                                    fileNameOri = item.Value["file"];
                                     sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360picture":
-                                    fileNameOri = (string)item.Value["file"];
+                                    fileNameOri = item.Value["file"];
                                     sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360video":
-                                    fileNameOri = (string)item.Value["file"];
+                                    fileNameOri = item.Value["file"];
                                     sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "sound":
-                                    fileNameOri = (string)item.Value["file"];
+                                    fileNameOri = item.Value["file"];
                                     sozaiId = fileNameOri.Split('_')[0];
                                     break;
                             }
@@ -2832,7 +2832,7 @@ public class Generate : MonoBehaviour
                 if (contentsCount != 0)
                 {
                     JSONObject contentsInfo = (JSONObject)jsonRes["result"]["contents_info"][0];
-                    int contentsSize = (int)contentsInfo["contents_size"];
+                    int contentsSize = contentsInfo["contents_size"];
                     string sizeDigits = contentsSize.ToString();
                     string optionDigit;
                     if (sizeDigits.Length > 1)
@@ -2874,7 +2874,7 @@ public class Generate : MonoBehaviour
                     if (ContentController.fromURL != "0" || isTransition)
                     {
                         Debug.Log("Thumbnail loading");
-                        string cover = (string)contentsInfo["thumb_path"];
+                        string cover = contentsInfo["thumb_path"];
                         using (UnityWebRequest wwwPath = new UnityWebRequest(cover))
                         {
                             DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
@@ -2905,13 +2905,13 @@ public class Generate : MonoBehaviour
                 }
                 else
                 {
-                    ErrorCode = (string)jsonRes["code"];
+                    ErrorCode = jsonRes["code"];
                     OnClick_toHome();
                 }
             }
             else
             {
-                ErrorCode = (string)jsonRes["code"];
+                ErrorCode = jsonRes["code"];
                 OnClick_toHome();
             }
 
