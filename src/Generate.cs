@@ -48,11 +48,11 @@ public class Generate : MonoBehaviour
 
     Scene loadScene;
     string Mname;
-    int modelNo;
+    int underscoreIndex;
     string modelName;
     string bgm;
     string bgmLoop;
-    string item;
+    string childName;
 
 
     string mColorMaterial;
@@ -574,11 +574,11 @@ public class Generate : MonoBehaviour
                     Debug.Log(jsonRes);
                     if ((string)jsonRes["code"] == "0000")
                     {
-                        url = (string)jsonRes["result"]["json_info"][0];
+                        url = jsonRes["result"]["json_info"][0];
                     }
                     else
                     {
-                        ErrorCode = (string)jsonRes["code"];
+                        ErrorCode = jsonRes["code"];
                         Debug.Log(ErrorCode);
                         OnClick_toHome();
                         yield break;
@@ -683,8 +683,8 @@ public class Generate : MonoBehaviour
                                 string preDLStatus = "0";
                                 float countup = 0.0f;
                                 Debug.Log("for！！！");
-                                assetBundleurl = (string)jsonRes["result"]["sozai_info"][i][1][0];
-                                sozaiId = (string)jsonRes["result"]["sozai_info"][i][0];
+                                assetBundleurl = jsonRes["result"]["sozai_info"][i][1][0];
+                                sozaiId = jsonRes["result"]["sozai_info"][i][0];
                                 Debug.Log(assetBundleurl);
                                 Debug.Log("Debuuuuuug!!!" + sozaiId);
 
@@ -781,7 +781,7 @@ public class Generate : MonoBehaviour
 
 
                 float LoadingNum = TotalNum + childNum;
-                Persentage = (float)LoadedNum / LoadingNum;
+                Persentage = LoadedNum / LoadingNum;
                 if (Persentage < 1)
                 {
                     LoadingObjNumber.text = Persentage.ToString("P0");
@@ -802,7 +802,7 @@ public class Generate : MonoBehaviour
                 switch (modelName)
                 {
                     case "Ver":
-                        jsonVer = (string)item.Value;
+                        jsonVer = item.Value;
                         Debug.Log(jsonVer);
                         break;
                     case "DirectionalLight":
@@ -1062,7 +1062,7 @@ public class Generate : MonoBehaviour
                         break;
                     case "LightingSettings":
                         //Change Environment Lighting
-                        ELightingSource = (string)item.Value["source"];
+                        ELightingSource = item.Value["source"];
 
                         if (ELightingSource == "SkyBox")
                         {
@@ -1092,7 +1092,7 @@ public class Generate : MonoBehaviour
                         }
                         break;
                     case "assetName":
-                        assetName = (string)item.Value["assetName"];
+                        assetName = item.Value["assetName"];
                         break;
                     case "Trigger":
                         Debug.Log("trigeeeeer!!!!!!");
@@ -1111,10 +1111,10 @@ public class Generate : MonoBehaviour
                                 GameObject TargetObject = InstantiateParent.transform.Find(TriggerObj).gameObject;
                                 if (TargetObject.tag != "PP_PV")
                                 { //プリプロセスボリュームを除く(Collider持っていない為)
-                                    Collider[] Column = TargetObject.GetComponents<Collider>();
-                                    if (Column != null)
+                                    Collider[] colliders = TargetObject.GetComponents<Collider>();
+                                    if (colliders != null)
                                     {
-                                        foreach (Collider c in Column)
+                                        foreach (Collider c in colliders)
                                         {
                                             c.enabled = true;
                                         }
@@ -1130,7 +1130,7 @@ public class Generate : MonoBehaviour
                                     string orderNo = item3.Key;
 
 
-                                    string Type = (string)item3.Value["type"];
+                                    string Type = item3.Value["type"];
                                     Debug.Log(Type);
                                     Debug.Log(orderNo + "orderNo");
 
@@ -1138,30 +1138,30 @@ public class Generate : MonoBehaviour
                                     switch (Type)
                                     {
                                         case "move":
-                                            string ActObj = (string)item3.Value["obj"];
-                                            string ActP1 = (string)item3.Value["position"][0];
-                                            string ActP2 = (string)item3.Value["position"][1];
-                                            string ActP3 = (string)item3.Value["position"][2];
-                                            string ActP4 = (string)item3.Value["time"];
+                                            string ActObj = item3.Value["obj"];
+                                            string ActPosX = item3.Value["position"][0];
+                                            string ActPosY = item3.Value["position"][1];
+                                            string ActPosZ = item3.Value["position"][2];
+                                            string ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP1);
-                                            ActionElements.Add(ActP2);
-                                            ActionElements.Add(ActP3);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActPosX);
+                                            ActionElements.Add(ActPosY);
+                                            ActionElements.Add(ActPosZ);
+                                            ActionElements.Add(ActTime);
 
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "appear":
-                                            ActObj = (string)item3.Value["obj"];
+                                            ActObj = item3.Value["obj"];
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
 
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "disappear":
-                                            ActObj = (string)item3.Value["obj"];
+                                            ActObj = item3.Value["obj"];
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
                                             Total = String.Join(",", ActionElements);
@@ -1169,65 +1169,65 @@ public class Generate : MonoBehaviour
                                             Debug.Log(ActionDetail);
                                             break;
                                         case "rotate":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActP5 = (string)item3.Value["rotation"][0];
-                                            string ActP6 = (string)item3.Value["rotation"][1];
-                                            string ActP7 = (string)item3.Value["rotation"][2];
-                                            ActP4 = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActRotX = item3.Value["rotation"][0];
+                                            string ActRotY = item3.Value["rotation"][1];
+                                            string ActRotZ = item3.Value["rotation"][2];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP5);
-                                            ActionElements.Add(ActP6);
-                                            ActionElements.Add(ActP7);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActRotX);
+                                            ActionElements.Add(ActRotY);
+                                            ActionElements.Add(ActRotZ);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
 
                                             break;
                                         case "scale":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActP8 = (string)item3.Value["scale"][0];
-                                            string ActP9 = (string)item3.Value["scale"][1];
-                                            string ActP10 = (string)item3.Value["scale"][2];
-                                            ActP4 = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActScaleX = item3.Value["scale"][0];
+                                            string ActScaleY = item3.Value["scale"][1];
+                                            string ActScaleZ = item3.Value["scale"][2];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP8);
-                                            ActionElements.Add(ActP9);
-                                            ActionElements.Add(ActP10);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActScaleX);
+                                            ActionElements.Add(ActScaleY);
+                                            ActionElements.Add(ActScaleZ);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
                                         case "animate":
-                                            ActObj = (string)item3.Value["obj"];
-                                            string ActP11 = (string)item3.Value["motion"];
-                                            ActP4 = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            string ActMotion = item3.Value["motion"];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
-                                            ActionElements.Add(ActP11);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActMotion);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
                                         case "sound":
-                                            ActObj = (string)item3.Value["obj"];
-                                            loop = (string)item3.Value["loop"];
-                                            ActP4 = (string)item3.Value["time"];
+                                            ActObj = item3.Value["obj"];
+                                            loop = item3.Value["loop"];
+                                            ActTime = item3.Value["time"];
 
                                             ActionElements.Add(Type);
                                             ActionElements.Add(ActObj);
                                             ActionElements.Add(loop);
-                                            ActionElements.Add(ActP4);
+                                            ActionElements.Add(ActTime);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
                                         case "scene":
-                                            string ActP16 = (string)item3.Value["content"];
+                                            string ActContent = item3.Value["content"];
 
                                             ActionElements.Add(Type);
-                                            ActionElements.Add(ActP16);
+                                            ActionElements.Add(ActContent);
                                             Total = String.Join(",", ActionElements);
                                             break;
 
@@ -1272,10 +1272,10 @@ public class Generate : MonoBehaviour
                                     if (TargetObject.tag != "PP_PV")
                                     {
                                         //プリプロセスボリュームを除く(Collider持っていない為)
-                                        Collider[] Column = TargetObject.GetComponents<Collider>();
-                                        if (Column != null)
+                                        Collider[] colliders = TargetObject.GetComponents<Collider>();
+                                        if (colliders != null)
                                         {
-                                            foreach (Collider c in Column)
+                                            foreach (Collider c in colliders)
                                             {
                                                 c.enabled = true;
                                             }
@@ -1297,7 +1297,7 @@ public class Generate : MonoBehaviour
                                         Debug.Log("3key=" + item4.Key);
                                         ActionElements.Clear();
 
-                                        string Type = (string)item4.Value["type"];
+                                        string Type = item4.Value["type"];
                                         Debug.Log(Type);
 
                                         string TimelineNo = "Timeline" + item2.Key  + "_" + item4.Key;
@@ -1307,7 +1307,7 @@ public class Generate : MonoBehaviour
                                         switch (Type)
                                         {
                                             case "move":
-                                                string ActObj = (string)item4.Value["obj"];
+                                                string ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1315,23 +1315,23 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP1 = (string)item4.Value["position"][0];
-                                                string ActP2 = (string)item4.Value["position"][1];
-                                                string ActP3 = (string)item4.Value["position"][2];
-                                                string ActP4 = (string)item4.Value["time"];
+                                                string ActPosX = item4.Value["position"][0];
+                                                string ActPosY = item4.Value["position"][1];
+                                                string ActPosZ = item4.Value["position"][2];
+                                                string ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP1);
-                                                ActionElements.Add(ActP2);
-                                                ActionElements.Add(ActP3);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActPosX);
+                                                ActionElements.Add(ActPosY);
+                                                ActionElements.Add(ActPosZ);
+                                                ActionElements.Add(ActTime);
 
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "appear":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
                                                 {
@@ -1345,7 +1345,7 @@ public class Generate : MonoBehaviour
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "disappear":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
                                                 {
@@ -1361,7 +1361,7 @@ public class Generate : MonoBehaviour
                                                 Debug.Log(ActionDetail);
                                                 break;
                                             case "rotate":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1369,23 +1369,23 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP5 = (string)item4.Value["rotation"][0];
-                                                string ActP6 = (string)item4.Value["rotation"][1];
-                                                string ActP7 = (string)item4.Value["rotation"][2];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActRotX = item4.Value["rotation"][0];
+                                                string ActRotY = item4.Value["rotation"][1];
+                                                string ActRotZ = item4.Value["rotation"][2];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP5);
-                                                ActionElements.Add(ActP6);
-                                                ActionElements.Add(ActP7);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActRotX);
+                                                ActionElements.Add(ActRotY);
+                                                ActionElements.Add(ActRotZ);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "scale":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1393,23 +1393,23 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP8 = (string)item4.Value["scale"][0];
-                                                string ActP9 = (string)item4.Value["scale"][1];
-                                                string ActP10 = (string)item4.Value["scale"][2];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActScaleX = item4.Value["scale"][0];
+                                                string ActScaleY = item4.Value["scale"][1];
+                                                string ActScaleZ = item4.Value["scale"][2];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP8);
-                                                ActionElements.Add(ActP9);
-                                                ActionElements.Add(ActP10);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActScaleX);
+                                                ActionElements.Add(ActScaleY);
+                                                ActionElements.Add(ActScaleZ);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "animate":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1417,37 +1417,36 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                string ActP11 = (string)item4.Value["motion"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string ActMotion = item4.Value["motion"];
+                                                ActTime = item4.Value["time"];
 
 
-                                                string[] judgeMotion = ActP11.Split('_');
-                                                ActP11 = judgeMotion[0];
+                                                ActMotion = ActMotion.Split('_')[0];
 
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
-                                                ActionElements.Add(ActP11);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActMotion);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
 
                                                 Total = String.Join(",", ActionElements);
                                                 break;
                                             case "blendshape":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 Debug.Log(ActObj);
-                                                string Element = (string)item4.Value["element"];
+                                                string Element = item4.Value["element"];
                                                 Debug.Log(Element + "element");
 
-                                                string Value = (string)item4.Value["value"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                string Value = item4.Value["value"];
+                                                ActTime = item4.Value["time"];
 
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
                                                 ActionElements.Add(Element);
                                                 ActionElements.Add(Value);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActTime);
 
                                                 ActionElements.Add(orderNo);
 
@@ -1455,7 +1454,7 @@ public class Generate : MonoBehaviour
                                                 break;
 
                                             case "sound":
-                                                ActObj = (string)item4.Value["obj"];
+                                                ActObj = item4.Value["obj"];
                                                 //importObj
                                                 Debug.Log(item4.Value["part"]);
                                                 if (item4.Value["part"] != null)
@@ -1463,29 +1462,29 @@ public class Generate : MonoBehaviour
                                                     ActObj = (string)item4.Value["obj"] + "/" + (string)item4.Value["part"];
                                                     Debug.Log(ActObj);
                                                 }
-                                                loop = (string)item4.Value["loop"];
-                                                ActP4 = (string)item4.Value["time"];
+                                                loop = item4.Value["loop"];
+                                                ActTime = item4.Value["time"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(ActObj);
                                                 ActionElements.Add(loop);
-                                                ActionElements.Add(ActP4);
+                                                ActionElements.Add(ActTime);
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
                                                 break;
 
                                             case "scene":
-                                                string ActP16 = (string)item4.Value["content"];
+                                                string ActContent = item4.Value["content"];
 
                                                 ActionElements.Add(Type);
-                                                ActionElements.Add(ActP16);
+                                                ActionElements.Add(ActContent);
                                                 ActionElements.Add(orderNo);
                                                 Total = String.Join(",", ActionElements);
 
                                                 break;
                                             case "link":
                                                 Debug.Log("link!!!");
-                                                string Url = (string)item4.Value["url"];
+                                                string Url = item4.Value["url"];
 
                                                 ActionElements.Add(Type);
                                                 ActionElements.Add(Url);
@@ -1517,11 +1516,11 @@ public class Generate : MonoBehaviour
                         if (item.Value["sozai_id"] != "null" || item.Value["sozai_id"] == null)
                         {
                             //親ファイル名
-                            modelNo = modelName.LastIndexOf("_", StringComparison.Ordinal);
-                            if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && modelNo >= 0)
+                            underscoreIndex = modelName.LastIndexOf("_", StringComparison.Ordinal);
+                            if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && underscoreIndex >= 0)
                             {
                                 modelNameOri = modelName;
-                                modelName = modelName.Substring(0, modelNo);
+                                modelName = modelName.Substring(0, underscoreIndex);
                                 Debug.Log(modelName);
                             }
                             else
@@ -1610,60 +1609,55 @@ public class Generate : MonoBehaviour
                                 newObject.GetComponent<Light>().spotAngle = spAngle;
 
                                 //Instantiateで生成時、名前のどこに_がついているのかを配列化し、_前を取得
-                                string[] m = modelNameOri.Split('_');
-                                newObject.name = (string)item.Value["sozai_id"] + "_" + m[1];
+                                string[] nameParts = modelNameOri.Split('_');
+                                newObject.name = (string)item.Value["sozai_id"] + "_" + nameParts[1];
 
                                 break;
 
 
 
                             case "picture":
-                                fileNameOri = (string)item.Value["file"];
-                                string[] n = fileNameOri.Split('_');
-                                modelName = n[0];
+                                fileNameOri = item.Value["file"];
+                                modelName = fileNameOri.Split('_')[0];
                                 PPicture = true;
                                 break;
 
                             case "video":
-                                fileNameOri = (string)item.Value["file"];
-                                string[] j = fileNameOri.Split('_');
-                                modelName = j[0];
-                                loop = (string)item.Value["loop"];
+                                fileNameOri = item.Value["file"];
+                                modelName = fileNameOri.Split('_')[0];
+                                loop = item.Value["loop"];
                                 PVideo = true;
                                 break;
 
                             case "360picture":
-                                fileNameOri = (string)item.Value["file"];
-                                string[] k = fileNameOri.Split('_');
-                                modelName = k[0];
+                                fileNameOri = item.Value["file"];
+                                modelName = fileNameOri.Split('_')[0];
                                 SPicture = true;
                                 break;
 
                             case "360video":
-                                fileNameOri = (string)item.Value["file"];
-                                string[] l = fileNameOri.Split('_');
-                                modelName = l[0];
-                                loop = (string)item.Value["loop"];
+                                fileNameOri = item.Value["file"];
+                                modelName = fileNameOri.Split('_')[0];
+                                loop = item.Value["loop"];
                                 SVideo = true;
                                 break;
 
                             case "sound":
-                                Svolume = (string)item.Value["volume"];
-                                fileNameOri = (string)item.Value["file"];
-                                string[] o = fileNameOri.Split('_');
-                                modelName = o[0];
-                                loop = (string)item.Value["loop"];
+                                Svolume = item.Value["volume"];
+                                fileNameOri = item.Value["file"];
+                                modelName = fileNameOri.Split('_')[0];
+                                loop = item.Value["loop"];
                                 Sound = true;
                                 break;
 
                             case "100012":
-                                Ttext = (string)item.Value["text"];
+                                Ttext = item.Value["text"];
                                 mColorR = (float)item.Value["color"][0];
                                 mColorG = (float)item.Value["color"][1];
                                 mColorB = (float)item.Value["color"][2];
                                 mColorA = (float)item.Value["color"][3];
-                                Talignment = (string)item.Value["alignment"];
-                                Tstyle = (string)item.Value["style"];
+                                Talignment = item.Value["alignment"];
+                                Tstyle = item.Value["style"];
                                 TextObj = true;
                                 break;
                             case "100072":
@@ -1674,15 +1668,15 @@ public class Generate : MonoBehaviour
                             case "motion":
                                 Debug.Log("MOOOOOOtion" + modelName);
 
-                                fileNameOri= (string)item.Value["file"];
-                                string[] q = fileNameOri.Split('_'); //ファイル名から_と.anim切り取り
-                                childrenId = q[0]; //子要素のファイル名の取得
+                                fileNameOri = item.Value["file"];
+                                string[] fileNameParts = fileNameOri.Split('_'); //ファイル名から_と.anim切り取り
+                                childrenId = fileNameParts[0]; //子要素のファイル名の取得
                                 Debug.Log(childrenId);
-                                modelName = q[0];
+                                modelName = fileNameParts[0];
                                 MotionObj = true;
                                 break;
                             case "SkyPaint":
-                                skypaintNo = (string)item.Value["file"];
+                                skypaintNo = item.Value["file"];
 
                                 switch (skypaintNo)
                                 {
@@ -1726,7 +1720,7 @@ public class Generate : MonoBehaviour
                         {
                             //尾がつく物(.Spotlight)以外は下記処理実施
 
-                            if (childrenPhase && childrenPhase && item.Value["sozai_id"] != "null" || !childrenPhase)
+                            if (childrenPhase && item.Value["sozai_id"] != "null" || !childrenPhase)
                             {
 
 
@@ -1753,8 +1747,7 @@ public class Generate : MonoBehaviour
                                 SecureBinary.Decode(encryptedData, out decryptedData, cryptKey, cryptIv);
                                 if (PVideo || SVideo)
                                 {
-                                    bool scene = modelName_Video == modelName;
-                                    if (!scene && !VideoObjectsName.Contains(modelName))
+                                    if (modelName_Video != modelName && !VideoObjectsName.Contains(modelName))
                                     {
                                         modelName_Video = modelName;
                                         AssetBundleCreateRequest createRequest = AssetBundle.LoadFromMemoryAsync(decryptedData);
@@ -2021,8 +2014,7 @@ public class Generate : MonoBehaviour
                                     AudioClip audioclip = request.asset as AudioClip;
 
                                     AudioSource m_audioSource = newObject.GetComponent<AudioSource>();
-                                    float bgmvolume = float.Parse(Svolume, CultureInfo.InvariantCulture);
-                                    m_audioSource.volume = bgmvolume;
+                                    m_audioSource.volume = float.Parse(Svolume, CultureInfo.InvariantCulture);
 
                                     m_audioSource.clip = audioclip;
 
@@ -2173,10 +2165,10 @@ public class Generate : MonoBehaviour
                                     ClearCollider(newObject);
                                     if (modelName == "100522") //例外的に
                                     {
-                                        Collider[] Column = newObject.GetComponents<Collider>();
-                                        if (Column != null)
+                                        Collider[] colliders = newObject.GetComponents<Collider>();
+                                        if (colliders != null)
                                         {
-                                            foreach (Collider c in Column)
+                                            foreach (Collider c in colliders)
                                             {
                                                 c.enabled = true;
                                             }
@@ -2186,22 +2178,22 @@ public class Generate : MonoBehaviour
 
 
 
-                                    foreach (KeyValuePair<string, JSONNode> cc in (JSONObject)item.Value)
+                                    foreach (KeyValuePair<string, JSONNode> entry in (JSONObject)item.Value)
                                     {
                                         //モデルの記載素材の色や画像の変更
-                                        this.item = cc.Key;
+                                        childName = entry.Key;
 
-                                        if (this.item.StartsWith("color_"))
+                                        if (childName.StartsWith("color_"))
                                         {
 
-                                            mColorMaterial = (string)cc.Value[0];
+                                            mColorMaterial = entry.Value[0];
 
-                                            mColorR = (float)cc.Value[1];
-                                            mColorG = (float)cc.Value[2];
-                                            mColorB = (float)cc.Value[3];
-                                            mColorA = (float)cc.Value[4];
+                                            mColorR = (float)entry.Value[1];
+                                            mColorG = (float)entry.Value[2];
+                                            mColorB = (float)entry.Value[3];
+                                            mColorA = (float)entry.Value[4];
 
-                                            childObject = newObject.transform.Find(this.item).gameObject;
+                                            childObject = newObject.transform.Find(childName).gameObject;
                                             mats = childObject.GetComponent<Renderer>().materials;
                                             for (int i = 0; i < mats.Length; i++)
                                             {
@@ -2217,16 +2209,16 @@ public class Generate : MonoBehaviour
                                             }
                                             continue;
                                         }
-                                        else if (this.item.StartsWith("texture_"))
+                                        else if (childName.StartsWith("texture_"))
                                         {
 
-                                            mTextureMaterial = (string)cc.Value[0];
+                                            mTextureMaterial = entry.Value[0];
                                             Debug.Log(newObject);
                                             Debug.Log(mTextureMaterial);
 
 
 
-                                            childObject = newObject.transform.Find(this.item).gameObject;
+                                            childObject = newObject.transform.Find(childName).gameObject;
 
 
                                             GameObject TextureObject = childObject.transform.Find(mTextureMaterial).gameObject;
@@ -2422,12 +2414,12 @@ public class Generate : MonoBehaviour
         TargetObj.SetActive(false);
     }
 
-    public void ClearCollider(GameObject NO)
+    public void ClearCollider(GameObject target)
     {
-        Collider[] Column = NO.GetComponents<Collider>();
-        if (Column != null)
+        Collider[] colliders = target.GetComponents<Collider>();
+        if (colliders != null)
         {
-            foreach (Collider c in Column)
+            foreach (Collider c in colliders)
             {
                 c.enabled = false;
             }
@@ -2629,7 +2621,7 @@ public class Generate : MonoBehaviour
 
                 if (modelName == "Ver")
                 {
-                    jsonVer = (string)item.Value;
+                    jsonVer = item.Value;
                 }
 
                 Debug.Log(modelName + "dayo");
@@ -2639,7 +2631,7 @@ public class Generate : MonoBehaviour
 
                     if (item.Value["sozai_id"] != null && item.Value["sozai_id"] != "null")
                     {
-                        sozaiId = (string)item.Value["sozai_id"];
+                        sozaiId = item.Value["sozai_id"];
                         if (sozaiId != "720" && !File.Exists(Application.persistentDataPath + "/Caches/" + sozaiId))
                         {
                             if(!sozaiIdList.Contains(sozaiId))
@@ -2666,7 +2658,7 @@ public class Generate : MonoBehaviour
                     else if (modelName == "SkyPaint")
                     {
                         //スカイペイント
-                        sozaiId = (string)item.Value["file"];
+                        sozaiId = item.Value["file"];
                         if (sozaiId != "0")
                         {
                             switch (sozaiId)
@@ -2716,42 +2708,37 @@ public class Generate : MonoBehaviour
                     }
                     else if (jsonVer == "undefined")
                     {
-                        modelNo = modelName.LastIndexOf("_", StringComparison.Ordinal);
+                        underscoreIndex = modelName.LastIndexOf("_", StringComparison.Ordinal);
 
-                        if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && modelNo >= 0)
+                        if (System.Text.RegularExpressions.Regex.IsMatch(modelName, "[0-9]$") && underscoreIndex >= 0)
                         {
-                            sozaiId = modelName.Substring(0, modelNo);
+                            sozaiId = modelName.Substring(0, underscoreIndex);
 
                             switch (sozaiId)
                             {
                                 case "picture":
-                                    fileNameOri = (string)item.Value["file"];
-                                    string[] n = fileNameOri.Split('_');
-                                    sozaiId = n[0];
+                                    fileNameOri = item.Value["file"];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "video":
-                                    fileNameOri = (string)item.Value["file"];
-                                    string[] j = fileNameOri.Split('_');
-                                    sozaiId = j[0];
+                                    fileNameOri = item.Value["file"];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360picture":
-                                    fileNameOri = (string)item.Value["file"];
-                                    string[] k = fileNameOri.Split('_');
-                                    sozaiId = k[0];
+                                    fileNameOri = item.Value["file"];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "360video":
-                                    fileNameOri = (string)item.Value["file"];
-                                    string[] l = fileNameOri.Split('_');
-                                    sozaiId = l[0];
+                                    fileNameOri = item.Value["file"];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
 
                                 case "sound":
-                                    fileNameOri = (string)item.Value["file"];
-                                    string[] o = fileNameOri.Split('_');
-                                    sozaiId = o[0];
+                                    fileNameOri = item.Value["file"];
+                                    sozaiId = fileNameOri.Split('_')[0];
                                     break;
                             }
                         }
@@ -2840,24 +2827,24 @@ public class Generate : MonoBehaviour
             if (jsonRes["code"] == "0000")
             {
 
-                int i = jsonRes["result"]["contents_info"].AsArray.Count;
-                Debug.Log(i);
-                if (i != 0)
+                int contentsCount = jsonRes["result"]["contents_info"].AsArray.Count;
+                Debug.Log(contentsCount);
+                if (contentsCount != 0)
                 {
-                    JSONObject tt = (JSONObject)jsonRes["result"]["contents_info"][0];
-                    int cc = (int)tt["contents_size"];
-                    string dd = cc.ToString();
-                    string ee;
-                    if (dd.Length > 1)
+                    JSONObject contentsInfo = (JSONObject)jsonRes["result"]["contents_info"][0];
+                    int contentsSize = contentsInfo["contents_size"];
+                    string sizeDigits = contentsSize.ToString();
+                    string optionDigit;
+                    if (sizeDigits.Length > 1)
                     {
-                        ee = dd.Substring(1, 1);
+                        optionDigit = sizeDigits.Substring(1, 1);
                     }
                     else
                     {
-                        ee = dd;
+                        optionDigit = sizeDigits;
                     }
                     //コントローラーパネル表示選択
-                    if (ee == "1" || ee == "3")
+                    if (optionDigit == "1" || optionDigit == "3")
                     {
                         controller = true;
                     }
@@ -2866,7 +2853,7 @@ public class Generate : MonoBehaviour
                         controller = false;
                     }
                     //チャット有無選択
-                    if (ee == "2" || ee == "3")
+                    if (optionDigit == "2" || optionDigit == "3")
                     {
                         isChatFlagByContent = false;
                         if (ChatController.activeSelf)
@@ -2887,7 +2874,7 @@ public class Generate : MonoBehaviour
                     if (ContentController.fromURL != "0" || isTransition)
                     {
                         Debug.Log("Thumbnail loading");
-                        string cover = (string)tt["thumb_path"];
+                        string cover = contentsInfo["thumb_path"];
                         using (UnityWebRequest wwwPath = new UnityWebRequest(cover))
                         {
                             DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
@@ -2904,10 +2891,10 @@ public class Generate : MonoBehaviour
                             else
                             {
 
-                                Texture2D t = texDl.texture;
-                                loadUI.GetComponent<RawImage>().texture = t;
+                                Texture2D thumbnail = texDl.texture;
+                                loadUI.GetComponent<RawImage>().texture = thumbnail;
                                 if (isVR) {
-                                    LoadingVRImage.GetComponent<RawImage>().texture = t;
+                                    LoadingVRImage.GetComponent<RawImage>().texture = thumbnail;
                                 }
                             }
                        }
@@ -2918,13 +2905,13 @@ public class Generate : MonoBehaviour
                 }
                 else
                 {
-                    ErrorCode = (string)jsonRes["code"];
+                    ErrorCode = jsonRes["code"];
                     OnClick_toHome();
                 }
             }
             else
             {
-                ErrorCode = (string)jsonRes["code"];
+                ErrorCode = jsonRes["code"];
                 OnClick_toHome();
             }
 
