@@ -105,10 +105,10 @@ public class Item : UIBehaviour
                 switch (infoName)
                 {
                     case "contents_id":
-                        item2.name = (string)pair.Value;
+                        item2.name = pair.Value;
                         break;
                     case "thumb_path":
-                        thumbPath = (string)pair.Value;
+                        thumbPath = pair.Value;
                         using (UnityWebRequest wwwPath = new UnityWebRequest(thumbPath))
                         {
                             DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
@@ -133,23 +133,23 @@ public class Item : UIBehaviour
                         }
                         break;
                     case "contents_name":
-                        title.text = (string)pair.Value;
+                        title.text = pair.Value;
 
                         item2.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;
                         break;
                     case "creator_name":
-                        creator.text = (string)pair.Value;
+                        creator.text = pair.Value;
                         break;
                     case "view_num":
-                        N = (int)pair.Value;
+                        N = pair.Value;
                         views.text = N.ToString("N0");
                         break;
                     case "favorite_num":
-                        N = (int)pair.Value;
+                        N = pair.Value;
                         favos.text = N.ToString("N0");
                         break;
                     case "description":
-                        description.text = (string)pair.Value;
+                        description.text = pair.Value;
                         break;
                     case "post_date":
                         // An unparsable date throws and ends the coroutine, leaving the entry
@@ -165,7 +165,7 @@ public class Item : UIBehaviour
                         // The second digit is the content type and the digits from the third on
                         // are the size in hundredths of a MB. The first digit is not read.
                         // Example: 31234 gives type "1" and 2.34 MB.
-                        int contents_size = (int)pair.Value;
+                        int contents_size = pair.Value;
                         string contents_size_num = contents_size.ToString();
                         string contents_size_str;
 
