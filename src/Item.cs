@@ -167,16 +167,16 @@ public class Item : UIBehaviour
                         // Example: 31234 gives type "1" and 2.34 MB.
                         int contents_size = pair.Value;
                         string contents_size_num = contents_size.ToString();
-                        string contents_size_str;
+                        string contents_type;
 
                         if (contents_size_num.Length > 1)
                         {
-                            contents_size_str = contents_size_num.Substring(1, 1);
-                            string contents_size_int = contents_size_num.Substring(2);
+                            contents_type = contents_size_num.Substring(1, 1);
+                            string contents_size_text = contents_size_num.Substring(2);
 
                             // Example: 3100 leaves the tail "00", which is 0, so the label shows
                             // 0.01 MB instead of 0; a two-digit value, with no tail, shows the same.
-                            if (contents_size_int == "" || float.Parse(contents_size_int) == 0f)
+                            if (contents_size_text == "" || float.Parse(contents_size_text) == 0f)
                             {
                                 // 0埋めで0.01表示になってしまうため追加処理で判定
                                 contentsize.text = "サイズ：0.01 MB";
@@ -185,20 +185,20 @@ public class Item : UIBehaviour
                             {
                                 // The float-to-string conversion uses the current culture, so the
                                 // decimal mark may be a comma.
-                                contents_size_int = (float.Parse(contents_size_int) / 100).ToString();
-                                contentsize.text = "サイズ：" + contents_size_int + " MB";
+                                contents_size_text = (float.Parse(contents_size_text) / 100).ToString();
+                                contentsize.text = "サイズ：" + contents_size_text + " MB";
                             }
                         }
                         else
                         {
                             // A single-digit value is taken whole as the type, and no size is
                             // shown.
-                            contents_size_str = contents_size_num;
+                            contents_type = contents_size_num;
                             contentsize.text = "";
                         }
 
                         // コンテンツの種別判定（VRコンかその他か）処理
-                        if (contents_size_str == "1" || contents_size_str == "3")
+                        if (contents_type == "1" || contents_type == "3")
                         {
                             // Only type digits 1 and 3 mark controller support. Every other digit,
                             // 0 included, marks it unsupported.
