@@ -25,7 +25,7 @@ public class Item : UIBehaviour
 
     private JSONNode json;
 
-    private int CountN;
+    private int index;
 
     private GameObject ContentControllerObj;
 
@@ -62,7 +62,7 @@ public class Item : UIBehaviour
     /// </summary>
     public void UpdateItem(int count)
     {
-        CountN = count;
+        index = count;
         StartCoroutine(HomecontentsLoad());
     }
 
@@ -80,7 +80,7 @@ public class Item : UIBehaviour
 
 
             item2 = this.gameObject;
-            JSONNode job = (JSONObject)json["result"]["contents_info"][CountN];
+            JSONNode contentInfo = (JSONObject)json["result"]["contents_info"][index];
 
             item2.GetComponent<Button>().onClick.AddListener(Onclick_toSelect);
 
@@ -99,7 +99,7 @@ public class Item : UIBehaviour
 
             // Keys are handled in the order the object lists them. The thumb_path case waits for
             // its download, so any key listed after it is filled in only once the image arrives.
-            foreach (var pair in (JSONObject)job)
+            foreach (var pair in (JSONObject)contentInfo)
             {
                 infoName = pair.Key;
                 switch (infoName)
