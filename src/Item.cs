@@ -127,8 +127,7 @@ public class Item : UIBehaviour
                             }
                             else
                             {
-                                Texture2D imageData = texDl.texture;
-                                thumbnail.texture = imageData;
+                                thumbnail.texture = texDl.texture;
                             }
                         }
                         break;

@@ -219,8 +219,7 @@ public class LoginController : MonoBehaviour
         {
             TermPanel.SetActive(true);
             TextAsset textAsset = Resources.Load("CalbeLioTerm") as TextAsset;
-            string stream = textAsset.text;
-            Term.text = stream;
+            Term.text = textAsset.text;
         }
 
         PlayerPrefs.DeleteKey("VRMode");

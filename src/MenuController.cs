@@ -144,8 +144,7 @@ public class MenuController : MonoBehaviour
             }
             else
             {
-                Texture2D imageData = texDl.texture;
-                Usericon.texture = imageData;
+                Usericon.texture = texDl.texture;
             }
         }
     }
@@ -163,8 +162,7 @@ public class MenuController : MonoBehaviour
 
         // The text asset must sit in a Resources folder. If it is missing, the cast yields null
         // and this line throws.
-        string str = (Resources.Load("VRerTerm") as TextAsset).text;
-        Term.text = str;
+        Term.text = (Resources.Load("VRerTerm") as TextAsset).text;
     }
 
     public void OnClick_toAbout()
@@ -172,8 +170,7 @@ public class MenuController : MonoBehaviour
         AboutPanel.SetActive(true);
         AP_scrollRect.verticalNormalizedPosition = 1;
 
-        string str = (Resources.Load("AboutVRer") as TextAsset).text;
-        About.text = str;
+        About.text = (Resources.Load("AboutVRer") as TextAsset).text;
     }
 
     public void OnClick_toSetting()
