@@ -32,8 +32,8 @@ public class MenuController : MonoBehaviour
     /// The default toggles are resolved by path in Start. Renaming or moving these children makes
     /// Find return null and Start throw.
     /// </summary>
-    GameObject BC_1;                         // ブロック選択「処分したい」
-    GameObject RE_1;                         // 通報選択「スパム・宣伝」
+    GameObject BlockFirstChoice;             // ブロック選択「処分したい」
+    GameObject ReportFirstChoice;            // 通報選択「スパム・宣伝」
 
     // ブロック・通報選択ごとのそれぞれのトグルグループ
     public ToggleGroup BCtoggle;            // ブロック選択するやつ
@@ -107,8 +107,8 @@ public class MenuController : MonoBehaviour
         ReportConfirmationPanel.SetActive(false);
 
         // 各メニュー個別（ブロックメニュー、通報メニュー）
-        BC_1 = BlockMenu.transform.Find("ScrollArea/Toggle/Content").gameObject;
-        RE_1 = ReportMenu.transform.Find("ScrollArea/Toggle/Spam").gameObject;
+        BlockFirstChoice = BlockMenu.transform.Find("ScrollArea/Toggle/Content").gameObject;
+        ReportFirstChoice = ReportMenu.transform.Find("ScrollArea/Toggle/Spam").gameObject;
 
         // コントローラー設定
         ControllerName = PlayerPrefs.GetString(displayName + "ControllerSetting", "Xbox");
@@ -328,7 +328,7 @@ public class MenuController : MonoBehaviour
                 tgl.isOn = false;
             }
         }
-        BC_1.GetComponent<Toggle>().isOn = true;
+        BlockFirstChoice.GetComponent<Toggle>().isOn = true;
         ReportMenu.SetActive(false);
         ReportConfirmationPanel.SetActive(false);
         BlockMenu.SetActive(true);
@@ -356,7 +356,7 @@ public class MenuController : MonoBehaviour
                 tgl.isOn = false;
             }
         }
-        RE_1.GetComponent<Toggle>().isOn = true;
+        ReportFirstChoice.GetComponent<Toggle>().isOn = true;
         ReportMenu.SetActive(true);
         OnClick_ContentMenuClose();
     }
