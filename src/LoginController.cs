@@ -561,11 +561,11 @@ public class LoginController : MonoBehaviour
                     // ログイン成功
                     case "0000":
 
-                        token_val = (string)JsonObject["result"]["token"];
-                        displayName = (string)JsonObject["result"]["user_info"]["display_name"];
-                        usericonPath = (string)JsonObject["result"]["user_info"]["user_icon"];
+                        token_val = JsonObject["result"]["token"];
+                        displayName = JsonObject["result"]["user_info"]["display_name"];
+                        usericonPath = JsonObject["result"]["user_info"]["user_icon"];
                         Debug.Log(usericonPath);
-                        secretKey = (string)JsonObject["result"]["secret_key"];
+                        secretKey = JsonObject["result"]["secret_key"];
                         loadUICircle.SetActive(false);
                         loadUI.SetActive(true);
                         StartCoroutine("LoadData");
@@ -782,17 +782,17 @@ public class LoginController : MonoBehaviour
             var JsonResponse = JSON.Parse(UpdateInfo.downloadHandler.text);
 
             //バージョン情報
-            string versionData = (string)JsonResponse["Viewer"]["Version"]["Windows"]["ver"];
+            string versionData = JsonResponse["Viewer"]["Version"]["Windows"]["ver"];
 
             //ステータス
-            string maintenanceStatus = (string)JsonResponse["Viewer"]["Maintenance"]["OS"]["Windows"];
+            string maintenanceStatus = JsonResponse["Viewer"]["Maintenance"]["OS"]["Windows"];
 
-            isChatFlag = (string)JsonResponse["Viewer"]["OtherSettings"]["Chat"];
+            isChatFlag = JsonResponse["Viewer"]["OtherSettings"]["Chat"];
 
             //メンテナンス中の表示
             if (maintenanceStatus == "true")
             {
-                string messageText = (string)JsonResponse["Viewer"]["Maintenance"]["message"];
+                string messageText = JsonResponse["Viewer"]["Maintenance"]["message"];
 
                 MaintenanceNotificationPanel.transform.GetChild(0).gameObject.transform.GetChild(0).GetComponent<Text>().text = messageText;
                 MaintenanceNotificationPanel.SetActive(true);
