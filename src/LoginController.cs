@@ -44,7 +44,7 @@ public class LoginController : MonoBehaviour
     [SerializeField]
     Slider slider;
 
-    bool onoff; //  パスワード表示非表示切り替えフラグ
+    bool showPassword; //  パスワード表示非表示切り替えフラグ
     public GameObject loadUICircle;
 
     public InputField mail;
@@ -432,8 +432,8 @@ public class LoginController : MonoBehaviour
 
     public void OnClick_ShowPassword()//Show Passwordボタンを押した時に実行  
     {
-        onoff = !onoff;
-        if (onoff)
+        showPassword = !showPassword;
+        if (showPassword)
         {
             pass.contentType = InputField.ContentType.Standard;
             //カーソルが押せない現象の対応
