@@ -751,13 +751,13 @@ public class LoginController : MonoBehaviour
         var words = bundleVersion.Split(delimiterChars);
 
         // each part counts as a number below 1000, a missing part as 0
-        int int_words = 0;
+        int value = 0;
         for (int i = 0; i < 3; i++)
         {
-            int_words = int_words * 1000 + (i < words.Length ? int.Parse(words[i]) : 0);
+            value = value * 1000 + (i < words.Length ? int.Parse(words[i]) : 0);
         }
 
-        return int_words;
+        return value;
 
     }
 
