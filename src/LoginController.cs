@@ -761,7 +761,7 @@ public class LoginController : MonoBehaviour
 
     }
 
-    private System.Collections.IEnumerator CheckAppVersion(System.Action<string> errorCallback, System.Action<bool> checkedCallback)
+    private IEnumerator CheckAppVersion(Action<string> errorCallback, Action<bool> checkedCallback)
     {
 
         //Probier mal auf bestimmte Seite zuzugreifen und seine Informationen zu holen
