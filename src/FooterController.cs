@@ -169,7 +169,6 @@ public class FooterController : MonoBehaviour
         if (!isVR) {
             HomeContent.SetActive(true);
             bool HasChild = this.HomeContent.HasChild();
-            int ChildCount = this.HomeContent.transform.childCount;
             
             // The error panel shows whenever the home list has no child.
             if (HasChild == true){
@@ -234,7 +233,6 @@ public class FooterController : MonoBehaviour
 
         if (!isVR) {
             bool HasChild = this.FavoContent.HasChild();
-            int ChildCount = this.FavoContent.transform.childCount;
             
             // Stays hidden while the loading error panel is up, so the two panels never show
             // together.
@@ -282,7 +280,6 @@ public class FooterController : MonoBehaviour
         VRCheck();
         if (!isVR) {
             bool HasChild = this.HistoryContent.HasChild();
-            int ChildCount = this.HistoryContent.transform.childCount;
             
             if ((HasChild == false) && (LoadingErrorPanel.activeSelf == false)){
                 ErrorPanel.SetActive(true);
