@@ -29,8 +29,8 @@ public class TextController : BaseMeshEffect
     {
         for (int i = 0; i < vertices.Count; i += 6)
         {
-            float random = Random.Range(0, 360) * Mathf.Deg2Rad;//360度回転する
-            Vector3 pos = new Vector3(radius * Mathf.Cos(random), radius * Mathf.Sin(random), 0);
+            float angle = Random.Range(0, 360) * Mathf.Deg2Rad;//360度回転する
+            Vector3 pos = new Vector3(radius * Mathf.Cos(angle), radius * Mathf.Sin(angle), 0);
             for (int j = 0; j < 6; j++)
             {
                 UIVertex v = vertices[i + j];
