@@ -4,16 +4,16 @@ using UnityEngine;
 [ExecuteAlways]
 public class SafeAreaPadding : MonoBehaviour
 {
-    DeviceOrientation postOrientation;
+    DeviceOrientation lastOrientation;
 
     void Update()
     {
         if (Input.deviceOrientation != DeviceOrientation.Unknown &&
-            postOrientation == Input.deviceOrientation)
+            lastOrientation == Input.deviceOrientation)
         {
             return;
         }
-        postOrientation = Input.deviceOrientation;
+        lastOrientation = Input.deviceOrientation;
 
         var rectTransform = GetComponent<RectTransform>();
         var safeArea = Screen.safeArea;
