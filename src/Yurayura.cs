@@ -6,12 +6,12 @@ public class Yurayura : MonoBehaviour
     public float range;
     public float elapsed;
     public float speed;
-    private Vector3 ini;
+    private Vector3 initialPosition;
 
     // Start is called before the first frame update
     void Start()
     {
-        ini=transform.position;
+        initialPosition=transform.position;
         
     }
 
@@ -19,7 +19,7 @@ public class Yurayura : MonoBehaviour
     void Update()
     {
         elapsed=elapsed+Time.deltaTime*speed;
-        var newPos= new Vector3(ini.x,ini.y+Mathf.Sin(elapsed)*range,ini.z);
+        var newPos= new Vector3(initialPosition.x,initialPosition.y+Mathf.Sin(elapsed)*range,initialPosition.z);
         transform.position=newPos;
         
     }
