@@ -13,8 +13,8 @@ public class TapEffect : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))//タップ感知
         {
-            Vector3 _tapPoint = _camera.ScreenToWorldPoint(Input.mousePosition + Vector3.forward * 10f);
-            tapEffect.transform.position = _tapPoint;
+            Vector3 tapPoint = _camera.ScreenToWorldPoint(Input.mousePosition + Vector3.forward * 10f);
+            tapEffect.transform.position = tapPoint;
             tapEffect.Emit(1); 
         }
     }
