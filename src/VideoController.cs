@@ -6,8 +6,8 @@ public class VideoController : MonoBehaviour
 
     void OnEnable()
     {
-        GameObject Videoobj = gameObject.transform.Find("Plane").gameObject;
-        VideoPlayer video = Videoobj.GetComponent<VideoPlayer>();
+        GameObject videoObject = gameObject.transform.Find("Plane").gameObject;
+        VideoPlayer video = videoObject.GetComponent<VideoPlayer>();
         video.Play();
     }
 
