@@ -86,7 +86,7 @@ public class FooterController : MonoBehaviour
     /// True while no pull-to-refresh is pending; it keeps a second pull from starting another
     /// reload before the first ends.
     /// </summary>
-    private bool DraggingFlag;
+    private bool CanRefresh;
     public GameObject DetailedPanelVR;
     public GameObject CCHome;
 
@@ -133,7 +133,7 @@ public class FooterController : MonoBehaviour
         m_control3.OnRefresh.AddListener(OnDaragRefreshHistory);
         m_control4.OnRefresh.AddListener(OnDaragRefreshSearch);
 
-        DraggingFlag = true;
+        CanRefresh = true;
 
         CCHome.SetActive(true);
 
@@ -747,37 +747,37 @@ public class FooterController : MonoBehaviour
     }
     
     /// <summary>
-    /// Starts at most one refresh until its coroutine sets DraggingFlag back to true.
+    /// Starts at most one refresh until its coroutine sets CanRefresh back to true.
     /// </summary>
     public void OnDaragRefresh()
     {
-        if (DraggingFlag){     
+        if (CanRefresh){     
             Debug.Log("Beforeclick");
             StartCoroutine(DragRefresh());
-            DraggingFlag = false;
+            CanRefresh = false;
         }
     }
 
     public void OnDaragRefreshFavo()
     {
-        if (DraggingFlag){     
+        if (CanRefresh){     
             Debug.Log("Beforeclick");
             StartCoroutine(DragRefreshFavo());
-            DraggingFlag = false;
+            CanRefresh = false;
         }
     }
     public void OnDaragRefreshHistory()
     {
-        if (DraggingFlag){     
+        if (CanRefresh){     
             Debug.Log("Beforeclick");
             StartCoroutine(DragRefreshHistory());
-            DraggingFlag = false;
+            CanRefresh = false;
         }
     }
 
     public void OnDaragRefreshSearch()
     {
-        if (DraggingFlag){     
+        if (CanRefresh){     
             Debug.Log("Beforeclick");
         }
     }
@@ -793,7 +793,7 @@ public class FooterController : MonoBehaviour
         OnClick_Reload();
         m_control.EndRefreshing();
         // Reset only after EndRefreshing, so the next pull starts a new reload.
-        DraggingFlag = true;
+        CanRefresh = true;
         ContentController.GetComponent<ContentController>().HeaderWClick();
     }
 
@@ -804,7 +804,7 @@ public class FooterController : MonoBehaviour
         yield return null;
         OnClick_Reload();
         m_control2.EndRefreshing();
-        DraggingFlag = true;
+        CanRefresh = true;
         ContentController.GetComponent<ContentController>().HeaderWClick();
     }
 
@@ -815,7 +815,7 @@ public class FooterController : MonoBehaviour
         yield return null;
         OnClick_Reload();
         m_control3.EndRefreshing();
-        DraggingFlag = true;
+        CanRefresh = true;
         ContentController.GetComponent<ContentController>().HeaderWClick();
     }
 
@@ -826,7 +826,7 @@ public class FooterController : MonoBehaviour
         yield return null;
         OnClick_Search();
         m_control4.EndRefreshing();
-        DraggingFlag = true;
+        CanRefresh = true;
         ContentController.GetComponent<ContentController>().HeaderWClick();
     }
 
