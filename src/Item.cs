@@ -25,7 +25,7 @@ public class Item : UIBehaviour
 
     private JSONNode json;
 
-    private int CountN;
+    private int index;
 
     private GameObject ContentControllerObj;
 
@@ -62,7 +62,7 @@ public class Item : UIBehaviour
     /// </summary>
     public void UpdateItem(int count)
     {
-        CountN = count;
+        index = count;
         StartCoroutine(HomecontentsLoad());
     }
 
@@ -80,7 +80,7 @@ public class Item : UIBehaviour
 
 
             item2 = this.gameObject;
-            JSONNode job = (JSONObject)json["result"]["contents_info"][CountN];
+            JSONNode contentInfo = (JSONObject)json["result"]["contents_info"][index];
 
             item2.GetComponent<Button>().onClick.AddListener(Onclick_toSelect);
 
@@ -99,16 +99,16 @@ public class Item : UIBehaviour
 
             // Keys are handled in the order the object lists them. The thumb_path case waits for
             // its download, so any key listed after it is filled in only once the image arrives.
-            foreach (var pair in (JSONObject)job)
+            foreach (var pair in (JSONObject)contentInfo)
             {
                 infoName = pair.Key;
                 switch (infoName)
                 {
                     case "contents_id":
-                        item2.name = (string)pair.Value;
+                        item2.name = pair.Value;
                         break;
                     case "thumb_path":
-                        thumbPath = (string)pair.Value;
+                        thumbPath = pair.Value;
                         using (UnityWebRequest wwwPath = new UnityWebRequest(thumbPath))
                         {
                             DownloadHandlerTexture texDl = new DownloadHandlerTexture(true);
@@ -127,29 +127,28 @@ public class Item : UIBehaviour
                             }
                             else
                             {
-                                Texture2D imageData = texDl.texture;
-                                thumbnail.texture = imageData;
+                                thumbnail.texture = texDl.texture;
                             }
                         }
                         break;
                     case "contents_name":
-                        title.text = (string)pair.Value;
+                        title.text = pair.Value;
 
                         item2.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;
                         break;
                     case "creator_name":
-                        creator.text = (string)pair.Value;
+                        creator.text = pair.Value;
                         break;
                     case "view_num":
-                        N = (int)pair.Value;
+                        N = pair.Value;
                         views.text = N.ToString("N0");
                         break;
                     case "favorite_num":
-                        N = (int)pair.Value;
+                        N = pair.Value;
                         favos.text = N.ToString("N0");
                         break;
                     case "description":
-                        description.text = (string)pair.Value;
+                        description.text = pair.Value;
                         break;
                     case "post_date":
                         // An unparsable date throws and ends the coroutine, leaving the entry
@@ -165,18 +164,18 @@ public class Item : UIBehaviour
                         // The second digit is the content type and the digits from the third on
                         // are the size in hundredths of a MB. The first digit is not read.
                         // Example: 31234 gives type "1" and 2.34 MB.
-                        int contents_size = (int)pair.Value;
+                        int contents_size = pair.Value;
                         string contents_size_num = contents_size.ToString();
-                        string contents_size_str;
+                        string contents_type;
 
                         if (contents_size_num.Length > 1)
                         {
-                            contents_size_str = contents_size_num.Substring(1, 1);
-                            string contents_size_int = contents_size_num.Substring(2);
+                            contents_type = contents_size_num.Substring(1, 1);
+                            string contents_size_text = contents_size_num.Substring(2);
 
                             // Example: 3100 leaves the tail "00", which is 0, so the label shows
                             // 0.01 MB instead of 0; a two-digit value, with no tail, shows the same.
-                            if (contents_size_int == "" || float.Parse(contents_size_int) == 0f)
+                            if (contents_size_text == "" || float.Parse(contents_size_text) == 0f)
                             {
                                 // 0埋めで0.01表示になってしまうため追加処理で判定
                                 contentsize.text = "サイズ：0.01 MB";
@@ -185,20 +184,20 @@ public class Item : UIBehaviour
                             {
                                 // The float-to-string conversion uses the current culture, so the
                                 // decimal mark may be a comma.
-                                contents_size_int = (float.Parse(contents_size_int) / 100).ToString();
-                                contentsize.text = "サイズ：" + contents_size_int + " MB";
+                                contents_size_text = (float.Parse(contents_size_text) / 100).ToString();
+                                contentsize.text = "サイズ：" + contents_size_text + " MB";
                             }
                         }
                         else
                         {
                             // A single-digit value is taken whole as the type, and no size is
                             // shown.
-                            contents_size_str = contents_size_num;
+                            contents_type = contents_size_num;
                             contentsize.text = "";
                         }
 
                         // コンテンツの種別判定（VRコンかその他か）処理
-                        if (contents_size_str == "1" || contents_size_str == "3")
+                        if (contents_type == "1" || contents_type == "3")
                         {
                             // Only type digits 1 and 3 mark controller support. Every other digit,
                             // 0 included, marks it unsupported.

@@ -44,7 +44,7 @@ public class LoginController : MonoBehaviour
     [SerializeField]
     Slider slider;
 
-    bool onoff; //  パスワード表示非表示切り替えフラグ
+    bool showPassword; //  パスワード表示非表示切り替えフラグ
     public GameObject loadUICircle;
 
     public InputField mail;
@@ -219,8 +219,7 @@ public class LoginController : MonoBehaviour
         {
             TermPanel.SetActive(true);
             TextAsset textAsset = Resources.Load("CalbeLioTerm") as TextAsset;
-            string stream = textAsset.text;
-            Term.text = stream;
+            Term.text = textAsset.text;
         }
 
         PlayerPrefs.DeleteKey("VRMode");
@@ -433,8 +432,8 @@ public class LoginController : MonoBehaviour
 
     public void OnClick_ShowPassword()//Show Passwordボタンを押した時に実行  
     {
-        onoff = !onoff;
-        if (onoff)
+        showPassword = !showPassword;
+        if (showPassword)
         {
             pass.contentType = InputField.ContentType.Standard;
             //カーソルが押せない現象の対応
@@ -562,11 +561,11 @@ public class LoginController : MonoBehaviour
                     // ログイン成功
                     case "0000":
 
-                        token_val = (string)JsonObject["result"]["token"];
-                        displayName = (string)JsonObject["result"]["user_info"]["display_name"];
-                        usericonPath = (string)JsonObject["result"]["user_info"]["user_icon"];
+                        token_val = JsonObject["result"]["token"];
+                        displayName = JsonObject["result"]["user_info"]["display_name"];
+                        usericonPath = JsonObject["result"]["user_info"]["user_icon"];
                         Debug.Log(usericonPath);
-                        secretKey = (string)JsonObject["result"]["secret_key"];
+                        secretKey = JsonObject["result"]["secret_key"];
                         loadUICircle.SetActive(false);
                         loadUI.SetActive(true);
                         StartCoroutine("LoadData");
@@ -752,17 +751,17 @@ public class LoginController : MonoBehaviour
         var words = bundleVersion.Split(delimiterChars);
 
         // each part counts as a number below 1000, a missing part as 0
-        int int_words = 0;
+        int value = 0;
         for (int i = 0; i < 3; i++)
         {
-            int_words = int_words * 1000 + (i < words.Length ? int.Parse(words[i]) : 0);
+            value = value * 1000 + (i < words.Length ? int.Parse(words[i]) : 0);
         }
 
-        return int_words;
+        return value;
 
     }
 
-    private System.Collections.IEnumerator CheckAppVersion(System.Action<string> errorCallback, System.Action<bool> checkedCallback)
+    private IEnumerator CheckAppVersion(Action<string> errorCallback, Action<bool> checkedCallback)
     {
 
         //Probier mal auf bestimmte Seite zuzugreifen und seine Informationen zu holen
@@ -783,17 +782,17 @@ public class LoginController : MonoBehaviour
             var JsonResponse = JSON.Parse(UpdateInfo.downloadHandler.text);
 
             //バージョン情報
-            string versionData = (string)JsonResponse["Viewer"]["Version"]["Windows"]["ver"];
+            string versionData = JsonResponse["Viewer"]["Version"]["Windows"]["ver"];
 
             //ステータス
-            string maintenanceStatus = (string)JsonResponse["Viewer"]["Maintenance"]["OS"]["Windows"];
+            string maintenanceStatus = JsonResponse["Viewer"]["Maintenance"]["OS"]["Windows"];
 
-            isChatFlag = (string)JsonResponse["Viewer"]["OtherSettings"]["Chat"];
+            isChatFlag = JsonResponse["Viewer"]["OtherSettings"]["Chat"];
 
             //メンテナンス中の表示
             if (maintenanceStatus == "true")
             {
-                string messageText = (string)JsonResponse["Viewer"]["Maintenance"]["message"];
+                string messageText = JsonResponse["Viewer"]["Maintenance"]["message"];
 
                 MaintenanceNotificationPanel.transform.GetChild(0).gameObject.transform.GetChild(0).GetComponent<Text>().text = messageText;
                 MaintenanceNotificationPanel.SetActive(true);
