@@ -3,7 +3,7 @@ using UnityEngine;
 public class LookAtSetting : MonoBehaviour
 {
     GameObject mainCamera;
-    Vector3 p;
+    Vector3 lookAtPos;
 
     // Start is called before the first frame update
     void Start()
@@ -15,9 +15,9 @@ public class LookAtSetting : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        p = mainCamera.transform.position;
+        lookAtPos = mainCamera.transform.position;
 
-        this.transform.LookAt(p);
+        this.transform.LookAt(lookAtPos);
 
     }
 }
