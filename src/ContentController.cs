@@ -705,8 +705,8 @@ public class ContentController : MonoBehaviour
             Debug.Log(jsonHome);
             if (((string)jsonHome["code"]) == "0000")
             {
-                JSONArray kvp = jsonHome["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonHome["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -719,7 +719,7 @@ public class ContentController : MonoBehaviour
                         {
                             Debug.Log(Array_BlockCount.Count);
                             int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            contentsInfo.Remove(Remove - i);
                         }
                     }
                     else
@@ -729,9 +729,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonHome);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1102,8 +1102,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonFavo["code"]) == "0000")
             {
-                JSONArray kvp = jsonFavo["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonFavo["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1116,7 +1116,7 @@ public class ContentController : MonoBehaviour
                         {
                             Debug.Log(Array_BlockCount.Count);
                             int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            contentsInfo.Remove(Remove - i);
                         }
                     }
                     else
@@ -1126,9 +1126,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonFavo);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1491,8 +1491,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonHis["code"]) == "0000")
             {
-                JSONArray kvp = jsonHis["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonHis["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1505,7 +1505,7 @@ public class ContentController : MonoBehaviour
                         {
                             Debug.Log(Array_BlockCount.Count);
                             int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            contentsInfo.Remove(Remove - i);
                         }
                     }
                     else
@@ -1515,9 +1515,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonHis);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1889,8 +1889,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonSear["code"]) == "0000")
             {
-                JSONArray kvp = jsonSear["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonSear["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1903,7 +1903,7 @@ public class ContentController : MonoBehaviour
                         {
                             Debug.Log(Array_BlockCount.Count);
                             int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            contentsInfo.Remove(Remove - i);
                         }
                     }
                     else
@@ -1913,9 +1913,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonSear);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -2860,8 +2860,8 @@ public class ContentController : MonoBehaviour
                 if (((string)json["code"]) == "0000")
                 {
                     // 成功
-                    JSONArray kvp = json["result"]["contents_info"].AsArray;    // 配列
-                    int count = kvp.Count;             // 配列の数
+                    JSONArray contentsInfo = json["result"]["contents_info"].AsArray;    // 配列
+                    int count = contentsInfo.Count;             // 配列の数
 
                     if (count == 0)
                     {//表示できるコンテンツがない場合
@@ -2870,7 +2870,7 @@ public class ContentController : MonoBehaviour
                     // 追加部分
                     for (int i = 0; i < count; i++)
                     {
-                        SimpleJSON.JSONNode content_info = (JSONObject)kvp[i];
+                        SimpleJSON.JSONNode content_info = (JSONObject)contentsInfo[i];
                         regFavocontentId = (string)content_info["contents_id"];
                         Debug.Log(regFavocontentId);
                         Favocontentlist.Add(regFavocontentId);
@@ -3363,12 +3363,12 @@ public class ContentController : MonoBehaviour
                 if (((string)json["code"]) == "0000")
                 {
                     // 成功
-                    JSONArray json_c = json["result"]["contents_info"].AsArray;
-                    int count = json_c.Count;
+                    JSONArray contentsInfo = json["result"]["contents_info"].AsArray;
+                    int count = contentsInfo.Count;
 
                     for (int i = 0; i < count; i++)
                     {
-                        string UserId = ((JSONObject)json_c[i])["contents_id"].Value;
+                        string UserId = ((JSONObject)contentsInfo[i])["contents_id"].Value;
                         BlockUserList_Id.Add(UserId);
                     }
                 }
