@@ -718,8 +718,7 @@ public class ContentController : MonoBehaviour
                         for (int i = 0; i < Array_BlockCount.Count; i++)
                         {
                             Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            contentsInfo.Remove(Remove - i);
+                            contentsInfo.Remove(Array_BlockCount[i] - i);
                         }
                     }
                     else
@@ -1115,8 +1114,7 @@ public class ContentController : MonoBehaviour
                         for (int i = 0; i < Array_BlockCount.Count; i++)
                         {
                             Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            contentsInfo.Remove(Remove - i);
+                            contentsInfo.Remove(Array_BlockCount[i] - i);
                         }
                     }
                     else
@@ -1504,8 +1502,7 @@ public class ContentController : MonoBehaviour
                         for (int i = 0; i < Array_BlockCount.Count; i++)
                         {
                             Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            contentsInfo.Remove(Remove - i);
+                            contentsInfo.Remove(Array_BlockCount[i] - i);
                         }
                     }
                     else
@@ -1902,8 +1899,7 @@ public class ContentController : MonoBehaviour
                         for (int i = 0; i < Array_BlockCount.Count; i++)
                         {
                             Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            contentsInfo.Remove(Remove - i);
+                            contentsInfo.Remove(Array_BlockCount[i] - i);
                         }
                     }
                     else
