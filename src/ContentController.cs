@@ -188,7 +188,7 @@ public class ContentController : MonoBehaviour
     /*個別のブロック*/
     public ToggleGroup BlockToggle;
     private List<string> BlockList = new List<string>();
-    private List<int> Array_BlockCount = new List<int>();                      //削除番号いれる配列(VR)
+    private List<int> BlockIndexList = new List<int>();                      //削除番号いれる配列(VR)
     public GameObject BlockContents_ConfirmPanel;
 
     /*ブロッコリー*/
@@ -715,10 +715,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonHome, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            contentsInfo.Remove(Array_BlockCount[i] - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1111,10 +1111,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonFavo, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            contentsInfo.Remove(Array_BlockCount[i] - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1499,10 +1499,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonHis, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            contentsInfo.Remove(Array_BlockCount[i] - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1896,10 +1896,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonSear, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            contentsInfo.Remove(Array_BlockCount[i] - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -3374,7 +3374,7 @@ public class ContentController : MonoBehaviour
 
     private IEnumerator proceedBlockProcess(JSONNode json, int count)
     {
-        Array_BlockCount.Clear();
+        BlockIndexList.Clear();
         BlockUserList_Id.Clear();
 
         if (PlayerPrefs.HasKey(displayName + "BlockContentIds"))
@@ -3404,7 +3404,7 @@ public class ContentController : MonoBehaviour
 
             if (BlockList.Contains(Bid) || BlockUserList_Id.Contains(Bid))
             {
-                Array_BlockCount.Add(i);
+                BlockIndexList.Add(i);
             }
             
         }
