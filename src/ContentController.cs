@@ -3364,8 +3364,7 @@ public class ContentController : MonoBehaviour
 
                     for (int i = 0; i < count; i++)
                     {
-                        string UserId = ((JSONObject)contentsInfo[i])["contents_id"].Value;
-                        BlockUserList_Id.Add(UserId);
+                        BlockUserList_Id.Add(((JSONObject)contentsInfo[i])["contents_id"].Value);
                     }
                 }
             }
@@ -3389,8 +3388,7 @@ public class ContentController : MonoBehaviour
             //--------
             for (int i = 0; i < BlockUserList.Count; i++)
             {
-                string index_name = BlockUserList[i];
-                yield return StartCoroutine(getContentsIdByUserName(index_name));
+                yield return StartCoroutine(getContentsIdByUserName(BlockUserList[i]));
             }
             //--------
 
