@@ -201,7 +201,7 @@ public class ContentController : MonoBehaviour
     public Text SettingTitle;
     public GameObject SettingReturnButton;    //戻るボタン 
 
-    private List<string> BlockUserList_Id = new List<string>();//ブロック：ユーザー名により削除
+    private List<string> BlockUserContentIds = new List<string>();//ブロック：ユーザー名により削除
     public static string displayName;
 
     /*通報*/
@@ -3364,7 +3364,7 @@ public class ContentController : MonoBehaviour
 
                     for (int i = 0; i < count; i++)
                     {
-                        BlockUserList_Id.Add(((JSONObject)contentsInfo[i])["contents_id"].Value);
+                        BlockUserContentIds.Add(((JSONObject)contentsInfo[i])["contents_id"].Value);
                     }
                 }
             }
@@ -3374,7 +3374,7 @@ public class ContentController : MonoBehaviour
     private IEnumerator proceedBlockProcess(JSONNode json, int count)
     {
         BlockIndexList.Clear();
-        BlockUserList_Id.Clear();
+        BlockUserContentIds.Clear();
 
         if (PlayerPrefs.HasKey(displayName + "BlockContentIds"))
         {
@@ -3398,9 +3398,9 @@ public class ContentController : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            string Bid = ((JSONObject)json["result"]["contents_info"][i])["contents_id"].Value;
+            string contentsId = ((JSONObject)json["result"]["contents_info"][i])["contents_id"].Value;
 
-            if (BlockList.Contains(Bid) || BlockUserList_Id.Contains(Bid))
+            if (BlockList.Contains(contentsId) || BlockUserContentIds.Contains(contentsId))
             {
                 BlockIndexList.Add(i);
             }
