@@ -57,7 +57,7 @@ public class ContentController : MonoBehaviour
     GameObject Pcontent;
 
     /*変数*/
-    private DateTime d1;
+    private DateTime postDate;
 
     /*詳細パネル*/
     public RawImage detailedThumbnail;
@@ -1013,9 +1013,9 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
@@ -1400,9 +1400,9 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
@@ -1789,9 +1789,9 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
@@ -2042,9 +2042,9 @@ public class ContentController : MonoBehaviour
 
                                             case "post_date":
 
-                                                d1 = DateTime.Parse((string)data.Value);
-                                                date.text = d1.ToString("yyyy/MM/dd");
-                                                date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                postDate = DateTime.Parse((string)data.Value);
+                                                date.text = postDate.ToString("yyyy/MM/dd");
+                                                date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                 break;
 
                                             case "contents_size":
