@@ -868,8 +868,7 @@ public class ContentController : MonoBehaviour
                                         }                                                               // Nodeプレハブカード生成
 
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // CollumnItemの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // CollumnItemの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -915,8 +914,7 @@ public class ContentController : MonoBehaviour
                                         }
                                         
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if(countOri < 9)
                                         {
@@ -1263,8 +1261,7 @@ public class ContentController : MonoBehaviour
                                         }          // Nodeプレハブカード生成
 
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // CollumnItemの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // CollumnItemの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -1310,8 +1307,7 @@ public class ContentController : MonoBehaviour
                                         }
                                         
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if (countOri < 9)
                                         {
@@ -1652,8 +1648,7 @@ public class ContentController : MonoBehaviour
                                         }
                                             
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // Collumn_Alphaの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // Collumn_Alphaの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -1699,8 +1694,7 @@ public class ContentController : MonoBehaviour
                                         }
                                            
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if (countOri < 9)
                                         {
