@@ -3678,36 +3678,36 @@ public class ContentController : MonoBehaviour
     /*XRControllerの接続状況を取得*/
     IEnumerator CheckForControllers()
     {
-        bool OK = false;
+        bool notified = false;
         while (true)
         {
-            string[] temp = Input.GetJoystickNames();
-            if (temp.Length > 0)
+            string[] joystickNames = Input.GetJoystickNames();
+            if (joystickNames.Length > 0)
             {//接続時の処理
               
                 connected = true;
-                if (OK == false)
+                if (notified == false)
                 {
 
                     CNPOpen();
 
-                    OK = true;
+                    notified = true;
                 }
 
 
                 Debug.Log("Connected");
             }
-            else if (connected == true && temp.Length == 0)
+            else if (connected == true && joystickNames.Length == 0)
             {//切断時の処理
                 connected = false;
-                OK = false;
+                notified = false;
                 CNPClose();
                 Debug.Log("Disconnected");
             }
             else
             {//接続されていないまま
                 connected = false;
-                OK = false;
+                notified = false;
                 CNPClose();
                 Debug.Log("None");
             }
