@@ -3742,14 +3742,14 @@ public class ContentController : MonoBehaviour
             return str;
 
         byte[] bytes = enc.GetBytes(str);
-        string temp = enc.GetString(bytes, 0, byteCount); //単純にByteCount分切り取る
+        string cut = enc.GetString(bytes, 0, byteCount); //単純にByteCount分切り取る
 
-        string temp2 = enc.GetString(bytes, 0, byteCount + 1);//切られた文字を見つける
+        string cutOneMore = enc.GetString(bytes, 0, byteCount + 1);//切られた文字を見つける
 
-        if (temp.Length == temp2.Length)
-            return str.Substring(0, temp.Length - 1); //2byte文字だったら1文字無くす
+        if (cut.Length == cutOneMore.Length)
+            return str.Substring(0, cut.Length - 1); //2byte文字だったら1文字無くす
 
-        return str.Substring(0, temp.Length);
+        return str.Substring(0, cut.Length);
     }
 
 }
