@@ -2443,10 +2443,10 @@ public class ContentController : MonoBehaviour
                 break;
 
         }
-        ScrollRect ss = Pcontent.GetComponent<ScrollRect>();  //ScrollRectコンポーネントを取得。
+        ScrollRect scrollRect = Pcontent.GetComponent<ScrollRect>();  //ScrollRectコンポーネントを取得。
 
         // 最上部へスクロール
-        ss.verticalNormalizedPosition = Mathf.Lerp(ss.verticalNormalizedPosition, 1, 1.5f);    //垂直スクロール位置
+        scrollRect.verticalNormalizedPosition = Mathf.Lerp(scrollRect.verticalNormalizedPosition, 1, 1.5f);    //垂直スクロール位置
     }
     /// -------------- 
 
