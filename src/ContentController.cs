@@ -2430,7 +2430,7 @@ public class ContentController : MonoBehaviour
                 Pcontent = HomeContent;
                 break;
             case "Favo":
-                Pcontent = FavoContent; ;
+                Pcontent = FavoContent;
                 break;
             case "History":
                 Pcontent = HistoryContent;
