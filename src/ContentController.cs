@@ -2723,7 +2723,6 @@ public class ContentController : MonoBehaviour
         {
             Debug.Log("エラー処理入ってます");
 
-            GameObject RootVR = GameObject.Find("ROOT");
             GameObject ContentErrorPanelVR = Root.transform.Find("02_ROOT/VRModeRoot/VRCanavas/Menu/ContentErrorPanelVR").gameObject;
 
             Text ShowErrorCodeVR = ContentErrorPanelVR.transform.Find("ErrorCode").gameObject.GetComponent<Text>();
