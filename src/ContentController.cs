@@ -2773,11 +2773,11 @@ public class ContentController : MonoBehaviour
     {
         VRCheck();
 
-        GameObject Text = ContentErrorPanel.transform.Find("CPanel/Text").gameObject;
-        GameObject Text2 = ContentErrorPanelVR.transform.Find("Message").gameObject;
+        GameObject message = ContentErrorPanel.transform.Find("CPanel/Text").gameObject;
+        GameObject messageVR = ContentErrorPanelVR.transform.Find("Message").gameObject;
 
-        Text.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
-        Text2.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
+        message.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
+        messageVR.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
 
         if (isVR == false)
             ContentErrorPanel.SetActive(true);
