@@ -2675,8 +2675,8 @@ public class ContentController : MonoBehaviour
         }
         else if (PlayerPrefs.GetInt("VRMode") == 1)
         {
-            GameObject VRODel = Root.transform.Find("02_ROOT/VRModeRoot").gameObject;
-            VRODel.SetActive(true);
+            GameObject VRModel = Root.transform.Find("02_ROOT/VRModeRoot").gameObject;
+            VRModel.SetActive(true);
 
             GameObject RayController = Root.transform.Find("02_ROOT/RayController").gameObject;
             RayController.SetActive(true);
