@@ -2966,9 +2966,7 @@ public class ContentController : MonoBehaviour
             Mode = RayController.ModeVR;
         }
 
-        string s = Mode;
-
-        switch (s)
+        switch (Mode)
         {
             case "Home":
                 StartCoroutine(Homecoroutine);
