@@ -3042,11 +3042,11 @@ public class ContentController : MonoBehaviour
                                 break;
                             }
 
-                            GameObject Tag2 = UnityEngine.Object.Instantiate(Tag);
-                            RectTransform TagRectTransform = Tag2.GetComponent<RectTransform>();
+                            GameObject tagButton = UnityEngine.Object.Instantiate(Tag);
+                            RectTransform TagRectTransform = tagButton.GetComponent<RectTransform>();
                             TagRectTransform.SetParent(TagArea.transform, false);        //コンテンツビューのコンテントへ追加
-                            Tag2.transform.Find("Text").gameObject.GetComponent<Text>().text = "#" + TagName;
-                            Tag2.GetComponent<Button>().onClick.AddListener(OnClick_Tag);
+                            tagButton.transform.Find("Text").gameObject.GetComponent<Text>().text = "#" + TagName;
+                            tagButton.GetComponent<Button>().onClick.AddListener(OnClick_Tag);
                             /*表示できるだけ表示、表示不可はエラーを高さ制限*/
                             Debug.Log("tags" + TagName);
                         }
