@@ -950,12 +950,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -980,7 +980,7 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;
                                                         int byteCountT = System.Text.Encoding.GetEncoding("Shift-JIS").GetByteCount(title.text);
                                                         string title_VR = title.text;
@@ -993,21 +993,21 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
@@ -1017,7 +1017,7 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
                                                         string token1;
 
@@ -1343,12 +1343,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -1373,26 +1373,26 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;     //タイトル
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
@@ -1402,7 +1402,7 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
                                                         string token1;
 
@@ -1730,12 +1730,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -1760,26 +1760,26 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;     //タイトル
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
@@ -1789,7 +1789,7 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
                                                         string token1;
 
@@ -1983,12 +1983,12 @@ public class ContentController : MonoBehaviour
                                         switch (info) // 変数：info
                                         {
                                             case "contents_id":
-                                                item.name = (string)data.Value;
+                                                item.name = data.Value;
                                                 break;
 
                                             case "thumb_path":
                                                 // サムネイルの表示
-                                                string urlPath = (string)data.Value;
+                                                string urlPath = data.Value;
 
                                                 using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                 {
@@ -2013,25 +2013,25 @@ public class ContentController : MonoBehaviour
                                                 break;
 
                                             case "contents_name":
-                                                title.text = (string)data.Value;
+                                                title.text = data.Value;
                                                 break;
 
                                             case "creator_name":
-                                                creator.text = (string)data.Value;
+                                                creator.text = data.Value;
                                                 break;
 
                                             case "view_num":
-                                                int view_num = (int)data.Value;
+                                                int view_num = data.Value;
                                                 views.text = (view_num).ToString("N0");
                                                 break;
 
                                             case "favorite_num":
-                                                int favorite_num = (int)data.Value;
+                                                int favorite_num = data.Value;
                                                 favos.text = (favorite_num).ToString("N0");
                                                 break;
 
                                             case "description":
-                                                description.text = (string)data.Value;
+                                                description.text = data.Value;
                                                 break;
 
                                             case "post_date":
@@ -2042,7 +2042,7 @@ public class ContentController : MonoBehaviour
                                                 break;
 
                                             case "contents_size":
-                                                int size = (int)data.Value;
+                                                int size = data.Value;
                                                 string s = size.ToString();
                                                 string token1;
 
@@ -2540,7 +2540,7 @@ public class ContentController : MonoBehaviour
                 if (count != 0)
                 {
                     JSONNode content_info = json["result"]["contents_info"][0];
-                    contentName = (string)content_info["contents_name"];
+                    contentName = content_info["contents_name"];
                     Debug.Log(contentName);
 
                     Onclick_toNext();
@@ -2860,7 +2860,7 @@ public class ContentController : MonoBehaviour
                     for (int i = 0; i < count; i++)
                     {
                         SimpleJSON.JSONNode content_info = (JSONObject)contentsInfo[i];
-                        regFavocontentId = (string)content_info["contents_id"];
+                        regFavocontentId = content_info["contents_id"];
                         Debug.Log(regFavocontentId);
                         Favocontentlist.Add(regFavocontentId);
                     }
@@ -3035,7 +3035,7 @@ public class ContentController : MonoBehaviour
 
                         for (int i = 0; i < Tags.Count; i++)
                         {
-                            TagName = (string)content_info["tag_info"][i];
+                            TagName = content_info["tag_info"][i];
 
                             if (TagName == null)
                             {
@@ -3480,7 +3480,7 @@ public class ContentController : MonoBehaviour
                             if (count != 0)
                             {
                                 JSONNode content_info = json["result"]["contents_info"][0];
-                                Block_contentName = (string)content_info["contents_name"];
+                                Block_contentName = content_info["contents_name"];
                                 Debug.Log(Block_contentName);
                             }
                         }
