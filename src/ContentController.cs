@@ -1019,11 +1019,11 @@ public class ContentController : MonoBehaviour
                                                     case "contents_size":
                                                         int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1042,11 +1042,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -1404,11 +1404,11 @@ public class ContentController : MonoBehaviour
                                                     case "contents_size":
                                                         int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1427,11 +1427,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -1791,11 +1791,11 @@ public class ContentController : MonoBehaviour
                                                     case "contents_size":
                                                         int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1814,11 +1814,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -2044,11 +2044,11 @@ public class ContentController : MonoBehaviour
                                             case "contents_size":
                                                 int size = data.Value;
                                                 string s = size.ToString();
-                                                string token1;
+                                                string controllerDigit;
 
                                                 if(s.Length > 1)
                                                 {
-                                                    token1 = s.Substring(1, 1);
+                                                    controllerDigit = s.Substring(1, 1);
 
                                                     string order = s.Substring(2);
                                                     if(float.Parse(order) == 0)
@@ -2067,11 +2067,11 @@ public class ContentController : MonoBehaviour
                                                 }
                                                 else
                                                 {
-                                                    token1 = s;
+                                                    controllerDigit = s;
                                                     contentsize.text = "";
                                                 }
 
-                                                if (token1 == "1" || token1 == "3")
+                                                if (controllerDigit == "1" || controllerDigit == "3")
                                                 {
                                                     controller.text = "使用可能";
                                                 }
