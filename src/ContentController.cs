@@ -2685,7 +2685,7 @@ public class ContentController : MonoBehaviour
     }
 
     /*[ErrorCode]2289:削除対象が見つからない, [1969]:想定外のエラー, [2003]:認証エラー, [Network Error]:ネットワークエラー*/
-    public void ShowErrorPanel(string N)
+    public void ShowErrorPanel(string errorCode)
     {
         GameObject Root = GameObject.Find("ROOT");
         GameObject ContentErrorPanel = Root.transform.Find("02_ROOT/NormalMode/ContentErrorPanel").gameObject;
@@ -2693,21 +2693,21 @@ public class ContentController : MonoBehaviour
         Text ShowErrorCode = ContentErrorPanel.transform.Find("CPanel/ErrorCode").gameObject.GetComponent<Text>();
         Text ErrorMessage = ContentErrorPanel.transform.Find("CPanel/Text").gameObject.GetComponent<Text>();
 
-        ShowErrorCode.text = "Error code: " + N;
+        ShowErrorCode.text = "Error code: " + errorCode;
 
-        if (N == "1969")
+        if (errorCode == "1969")
         {
             ErrorMessage.text = "予期せぬエラーが発生しました。\nアプリを再起動してください。";
         }
-        else if (N == "Network Error")
+        else if (errorCode == "Network Error")
         {
             ErrorMessage.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
         }
-        else if (N == "Network Error(1)" || N == "s_ID error")
+        else if (errorCode == "Network Error(1)" || errorCode == "s_ID error")
         {
             ErrorMessage.text = "ダウンロードに失敗しました。\nネットワーク接続を確認してください。";
         }
-        else if (N == "Network Error(2)")
+        else if (errorCode == "Network Error(2)")
         {
             ErrorMessage.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
         }
@@ -2728,17 +2728,17 @@ public class ContentController : MonoBehaviour
             Text ShowErrorCodeVR = ContentErrorPanelVR.transform.Find("ErrorCode").gameObject.GetComponent<Text>();
             Text ErrorMessageVR = ContentErrorPanelVR.transform.Find("Message").gameObject.GetComponent<Text>();
 
-            ShowErrorCodeVR.text = "Error code: " + N;
+            ShowErrorCodeVR.text = "Error code: " + errorCode;
 
-            if (N == "1969")
+            if (errorCode == "1969")
             {
                 ErrorMessageVR.text = "予期せぬエラーが発生しました。\nアプリを再起動してください。";
             }
-            else if (N == "Network Error")
+            else if (errorCode == "Network Error")
             {
                 ErrorMessageVR.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
             }
-            else if (N == "Network Error(1)")
+            else if (errorCode == "Network Error(1)")
             {
                 ErrorMessageVR.text = "ダウンロードに失敗しました。\nネットワーク接続を確認してください。";
             }
