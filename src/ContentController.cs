@@ -774,9 +774,9 @@ public class ContentController : MonoBehaviour
 
                             if (isVR == true)//1行24枚を計算、あまり分はダミー生成
                             {
-                                int reminder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
@@ -1167,9 +1167,9 @@ public class ContentController : MonoBehaviour
                             ContentsCount = countOri;
                             if (isVR == true && count % 8 != 0)//1行24枚を計算、あまり分はダミー生成
                             {
-                                int reminder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
@@ -1556,9 +1556,9 @@ public class ContentController : MonoBehaviour
                             if (isVR == true && count % 8 != 0)//1行24枚を計算、あまり分はダミー生成
                             {
 
-                                int reminder = count % 8; // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8; // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
