@@ -57,7 +57,7 @@ public class ContentController : MonoBehaviour
     GameObject Pcontent;
 
     /*変数*/
-    private DateTime d1;
+    private DateTime postDate;
 
     /*詳細パネル*/
     public RawImage detailedThumbnail;
@@ -188,7 +188,7 @@ public class ContentController : MonoBehaviour
     /*個別のブロック*/
     public ToggleGroup BlockToggle;
     private List<string> BlockList = new List<string>();
-    private List<int> Array_BlockCount = new List<int>();                      //削除番号いれる配列(VR)
+    private List<int> BlockIndexList = new List<int>();                      //削除番号いれる配列(VR)
     public GameObject BlockContents_ConfirmPanel;
 
     /*ブロッコリー*/
@@ -201,7 +201,7 @@ public class ContentController : MonoBehaviour
     public Text SettingTitle;
     public GameObject SettingReturnButton;    //戻るボタン 
 
-    private List<string> BlockUserList_Id = new List<string>();//ブロック：ユーザー名により削除
+    private List<string> BlockUserContentIds = new List<string>();//ブロック：ユーザー名により削除
     public static string displayName;
 
     /*通報*/
@@ -705,8 +705,8 @@ public class ContentController : MonoBehaviour
             Debug.Log(jsonHome);
             if (((string)jsonHome["code"]) == "0000")
             {
-                JSONArray kvp = jsonHome["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonHome["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -715,11 +715,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonHome, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -729,9 +728,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonHome);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -775,9 +774,9 @@ public class ContentController : MonoBehaviour
 
                             if (isVR == true)//1行24枚を計算、あまり分はダミー生成
                             {
-                                int reminder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
@@ -869,8 +868,7 @@ public class ContentController : MonoBehaviour
                                         }                                                               // Nodeプレハブカード生成
 
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // CollumnItemの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // CollumnItemの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -916,8 +914,7 @@ public class ContentController : MonoBehaviour
                                         }
                                         
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if(countOri < 9)
                                         {
@@ -953,12 +950,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -983,7 +980,7 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;
                                                         int byteCountT = System.Text.Encoding.GetEncoding("Shift-JIS").GetByteCount(title.text);
                                                         string title_VR = title.text;
@@ -996,37 +993,37 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1045,11 +1042,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -1102,8 +1099,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonFavo["code"]) == "0000")
             {
-                JSONArray kvp = jsonFavo["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonFavo["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1112,11 +1109,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonFavo, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1126,9 +1122,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonFavo);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1171,9 +1167,9 @@ public class ContentController : MonoBehaviour
                             ContentsCount = countOri;
                             if (isVR == true && count % 8 != 0)//1行24枚を計算、あまり分はダミー生成
                             {
-                                int reminder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8;   // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
@@ -1265,8 +1261,7 @@ public class ContentController : MonoBehaviour
                                         }          // Nodeプレハブカード生成
 
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // CollumnItemの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // CollumnItemの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -1312,8 +1307,7 @@ public class ContentController : MonoBehaviour
                                         }
                                         
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if (countOri < 9)
                                         {
@@ -1349,12 +1343,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -1379,42 +1373,42 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;     //タイトル
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1433,11 +1427,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -1491,8 +1485,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonHis["code"]) == "0000")
             {
-                JSONArray kvp = jsonHis["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonHis["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1501,11 +1495,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonHis, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1515,9 +1508,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonHis);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1563,9 +1556,9 @@ public class ContentController : MonoBehaviour
                             if (isVR == true && count % 8 != 0)//1行24枚を計算、あまり分はダミー生成
                             {
 
-                                int reminder = count % 8; // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
-                                Debug.Log("reminder" + reminder);
-                                switch (reminder)
+                                int remainder = count % 8; // 8で割ったときの余りを求める（最後の1行のコンテンツ数）
+                                Debug.Log("remainder" + remainder);
+                                switch (remainder)
                                 {
                                     case 1:
                                         count += 7;
@@ -1655,8 +1648,7 @@ public class ContentController : MonoBehaviour
                                         }
                                             
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject End = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(End.transform, false);          // Collumn_Alphaの子へ配置
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);          // Collumn_Alphaの子へ配置
                                         Collumn.name = (Mod).ToString();
                                     }
                                     else
@@ -1702,8 +1694,7 @@ public class ContentController : MonoBehaviour
                                         }
                                            
                                         RectTransform itemRectTransform = item.GetComponent<RectTransform>();
-                                        GameObject Collumns_Alpah = Collumn.transform.GetChild(0).gameObject;
-                                        itemRectTransform.SetParent(Collumns_Alpah.transform, false);
+                                        itemRectTransform.SetParent(Collumn.transform.GetChild(0), false);
 
                                         if (countOri < 9)
                                         {
@@ -1739,12 +1730,12 @@ public class ContentController : MonoBehaviour
                                                 switch (info) // 変数：info
                                                 {
                                                     case "contents_id":
-                                                        item.name = (string)data.Value;
+                                                        item.name = data.Value;
                                                         break;
 
                                                     case "thumb_path":
                                                         // サムネイルの表示
-                                                        string urlPath = (string)data.Value;
+                                                        string urlPath = data.Value;
 
                                                         using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                         {
@@ -1769,42 +1760,42 @@ public class ContentController : MonoBehaviour
                                                         break;
 
                                                     case "contents_name":
-                                                        title.text = (string)data.Value;
+                                                        title.text = data.Value;
                                                         item.transform.GetChild(13).gameObject.transform.GetChild(0).gameObject.GetComponent<Text>().text = title.text;     //タイトル
                                                         break;
 
                                                     case "creator_name":
-                                                        creator.text = (string)data.Value;
+                                                        creator.text = data.Value;
                                                         break;
 
                                                     case "view_num":
-                                                        int view_num = (int)data.Value;
+                                                        int view_num = data.Value;
                                                         views.text = (view_num).ToString("N0");
                                                         break;
 
                                                     case "favorite_num":
-                                                        int favorite_num = (int)data.Value;
+                                                        int favorite_num = data.Value;
                                                         favos.text = (favorite_num).ToString("N0");
                                                         break;
 
                                                     case "description":
-                                                        description.text = (string)data.Value;
+                                                        description.text = data.Value;
                                                         break;
 
                                                     case "post_date":
-                                                        d1 = DateTime.Parse((string)data.Value);
-                                                        date.text = d1.ToString("yyyy/MM/dd");
-                                                        date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                        postDate = DateTime.Parse((string)data.Value);
+                                                        date.text = postDate.ToString("yyyy/MM/dd");
+                                                        date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                         break;
 
                                                     case "contents_size":
-                                                        int size = (int)data.Value;
+                                                        int size = data.Value;
                                                         string s = size.ToString();
-                                                        string token1;
+                                                        string controllerDigit;
 
                                                         if (s.Length > 1)
                                                         {
-                                                            token1 = s.Substring(1, 1);
+                                                            controllerDigit = s.Substring(1, 1);
 
                                                             string order = s.Substring(2);
                                                             if (float.Parse(order) == 0)
@@ -1823,11 +1814,11 @@ public class ContentController : MonoBehaviour
                                                         }
                                                         else
                                                         {
-                                                            token1 = s;
+                                                            controllerDigit = s;
                                                             contentsize.text = "";
                                                         }
 
-                                                        if (token1 == "1" || token1 == "3")
+                                                        if (controllerDigit == "1" || controllerDigit == "3")
                                                         {
                                                             controller.text = "使用可能";
                                                         }
@@ -1889,8 +1880,8 @@ public class ContentController : MonoBehaviour
 
             if (((string)jsonSear["code"]) == "0000")
             {
-                JSONArray kvp = jsonSear["result"]["contents_info"].AsArray;    // 配列
-                int count = kvp.Count;             // 配列の数
+                JSONArray contentsInfo = jsonSear["result"]["contents_info"].AsArray;    // 配列
+                int count = contentsInfo.Count;             // 配列の数
 
                 // ブロックリスト
                 if (token_val != null)
@@ -1899,11 +1890,10 @@ public class ContentController : MonoBehaviour
                     {
                         yield return StartCoroutine(proceedBlockProcess(jsonSear, count));
 
-                        for (int i = 0; i < Array_BlockCount.Count; i++)
+                        for (int i = 0; i < BlockIndexList.Count; i++)
                         {
-                            Debug.Log(Array_BlockCount.Count);
-                            int Remove = Array_BlockCount[i];
-                            kvp.Remove(Remove - i);
+                            Debug.Log(BlockIndexList.Count);
+                            contentsInfo.Remove(BlockIndexList[i] - i);
                         }
                     }
                     else
@@ -1913,9 +1903,9 @@ public class ContentController : MonoBehaviour
                     /*ここまで*/
 
                     Debug.Log(jsonSear);
-                    count = kvp.Count;
+                    count = contentsInfo.Count;
                 }
-                /* kvp.Remove()で削除*/
+                /* contentsInfo.Remove()で削除*/
 
                 if (count == 0)//表示できるコンテンツがない場合
                 {
@@ -1993,12 +1983,12 @@ public class ContentController : MonoBehaviour
                                         switch (info) // 変数：info
                                         {
                                             case "contents_id":
-                                                item.name = (string)data.Value;
+                                                item.name = data.Value;
                                                 break;
 
                                             case "thumb_path":
                                                 // サムネイルの表示
-                                                string urlPath = (string)data.Value;
+                                                string urlPath = data.Value;
 
                                                 using (UnityWebRequest wwwPath = new UnityWebRequest(urlPath))
                                                 {
@@ -2023,42 +2013,42 @@ public class ContentController : MonoBehaviour
                                                 break;
 
                                             case "contents_name":
-                                                title.text = (string)data.Value;
+                                                title.text = data.Value;
                                                 break;
 
                                             case "creator_name":
-                                                creator.text = (string)data.Value;
+                                                creator.text = data.Value;
                                                 break;
 
                                             case "view_num":
-                                                int view_num = (int)data.Value;
+                                                int view_num = data.Value;
                                                 views.text = (view_num).ToString("N0");
                                                 break;
 
                                             case "favorite_num":
-                                                int favorite_num = (int)data.Value;
+                                                int favorite_num = data.Value;
                                                 favos.text = (favorite_num).ToString("N0");
                                                 break;
 
                                             case "description":
-                                                description.text = (string)data.Value;
+                                                description.text = data.Value;
                                                 break;
 
                                             case "post_date":
 
-                                                d1 = DateTime.Parse((string)data.Value);
-                                                date.text = d1.ToString("yyyy/MM/dd");
-                                                date_detailed.text = d1.ToString("yyyy/MM/dd HH:mm");
+                                                postDate = DateTime.Parse((string)data.Value);
+                                                date.text = postDate.ToString("yyyy/MM/dd");
+                                                date_detailed.text = postDate.ToString("yyyy/MM/dd HH:mm");
                                                 break;
 
                                             case "contents_size":
-                                                int size = (int)data.Value;
+                                                int size = data.Value;
                                                 string s = size.ToString();
-                                                string token1;
+                                                string controllerDigit;
 
                                                 if(s.Length > 1)
                                                 {
-                                                    token1 = s.Substring(1, 1);
+                                                    controllerDigit = s.Substring(1, 1);
 
                                                     string order = s.Substring(2);
                                                     if(float.Parse(order) == 0)
@@ -2077,11 +2067,11 @@ public class ContentController : MonoBehaviour
                                                 }
                                                 else
                                                 {
-                                                    token1 = s;
+                                                    controllerDigit = s;
                                                     contentsize.text = "";
                                                 }
 
-                                                if (token1 == "1" || token1 == "3")
+                                                if (controllerDigit == "1" || controllerDigit == "3")
                                                 {
                                                     controller.text = "使用可能";
                                                 }
@@ -2440,7 +2430,7 @@ public class ContentController : MonoBehaviour
                 Pcontent = HomeContent;
                 break;
             case "Favo":
-                Pcontent = FavoContent; ;
+                Pcontent = FavoContent;
                 break;
             case "History":
                 Pcontent = HistoryContent;
@@ -2453,10 +2443,10 @@ public class ContentController : MonoBehaviour
                 break;
 
         }
-        ScrollRect ss = Pcontent.GetComponent<ScrollRect>();  //ScrollRectコンポーネントを取得。
+        ScrollRect scrollRect = Pcontent.GetComponent<ScrollRect>();  //ScrollRectコンポーネントを取得。
 
         // 最上部へスクロール
-        ss.verticalNormalizedPosition = Mathf.Lerp(ss.verticalNormalizedPosition, 1, 1.5f);    //垂直スクロール位置
+        scrollRect.verticalNormalizedPosition = Mathf.Lerp(scrollRect.verticalNormalizedPosition, 1, 1.5f);    //垂直スクロール位置
     }
     /// -------------- 
 
@@ -2550,7 +2540,7 @@ public class ContentController : MonoBehaviour
                 if (count != 0)
                 {
                     JSONNode content_info = json["result"]["contents_info"][0];
-                    contentName = (string)content_info["contents_name"];
+                    contentName = content_info["contents_name"];
                     Debug.Log(contentName);
 
                     Onclick_toNext();
@@ -2685,8 +2675,8 @@ public class ContentController : MonoBehaviour
         }
         else if (PlayerPrefs.GetInt("VRMode") == 1)
         {
-            GameObject VRODel = Root.transform.Find("02_ROOT/VRModeRoot").gameObject;
-            VRODel.SetActive(true);
+            GameObject VRModel = Root.transform.Find("02_ROOT/VRModeRoot").gameObject;
+            VRModel.SetActive(true);
 
             GameObject RayController = Root.transform.Find("02_ROOT/RayController").gameObject;
             RayController.SetActive(true);
@@ -2695,7 +2685,7 @@ public class ContentController : MonoBehaviour
     }
 
     /*[ErrorCode]2289:削除対象が見つからない, [1969]:想定外のエラー, [2003]:認証エラー, [Network Error]:ネットワークエラー*/
-    public void ShowErrorPanel(string N)
+    public void ShowErrorPanel(string errorCode)
     {
         GameObject Root = GameObject.Find("ROOT");
         GameObject ContentErrorPanel = Root.transform.Find("02_ROOT/NormalMode/ContentErrorPanel").gameObject;
@@ -2703,21 +2693,21 @@ public class ContentController : MonoBehaviour
         Text ShowErrorCode = ContentErrorPanel.transform.Find("CPanel/ErrorCode").gameObject.GetComponent<Text>();
         Text ErrorMessage = ContentErrorPanel.transform.Find("CPanel/Text").gameObject.GetComponent<Text>();
 
-        ShowErrorCode.text = "Error code: " + N;
+        ShowErrorCode.text = "Error code: " + errorCode;
 
-        if (N == "1969")
+        if (errorCode == "1969")
         {
             ErrorMessage.text = "予期せぬエラーが発生しました。\nアプリを再起動してください。";
         }
-        else if (N == "Network Error")
+        else if (errorCode == "Network Error")
         {
             ErrorMessage.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
         }
-        else if (N == "Network Error(1)" || N == "s_ID error")
+        else if (errorCode == "Network Error(1)" || errorCode == "s_ID error")
         {
             ErrorMessage.text = "ダウンロードに失敗しました。\nネットワーク接続を確認してください。";
         }
-        else if (N == "Network Error(2)")
+        else if (errorCode == "Network Error(2)")
         {
             ErrorMessage.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
         }
@@ -2733,23 +2723,22 @@ public class ContentController : MonoBehaviour
         {
             Debug.Log("エラー処理入ってます");
 
-            GameObject RootVR = GameObject.Find("ROOT");
             GameObject ContentErrorPanelVR = Root.transform.Find("02_ROOT/VRModeRoot/VRCanavas/Menu/ContentErrorPanelVR").gameObject;
 
             Text ShowErrorCodeVR = ContentErrorPanelVR.transform.Find("ErrorCode").gameObject.GetComponent<Text>();
             Text ErrorMessageVR = ContentErrorPanelVR.transform.Find("Message").gameObject.GetComponent<Text>();
 
-            ShowErrorCodeVR.text = "Error code: " + N;
+            ShowErrorCodeVR.text = "Error code: " + errorCode;
 
-            if (N == "1969")
+            if (errorCode == "1969")
             {
                 ErrorMessageVR.text = "予期せぬエラーが発生しました。\nアプリを再起動してください。";
             }
-            else if (N == "Network Error")
+            else if (errorCode == "Network Error")
             {
                 ErrorMessageVR.text = "ネットワーク接続ができません。\nネットワーク接続を確認してください。";
             }
-            else if (N == "Network Error(1)")
+            else if (errorCode == "Network Error(1)")
             {
                 ErrorMessageVR.text = "ダウンロードに失敗しました。\nネットワーク接続を確認してください。";
             }
@@ -2784,11 +2773,11 @@ public class ContentController : MonoBehaviour
     {
         VRCheck();
 
-        GameObject Text = ContentErrorPanel.transform.Find("CPanel/Text").gameObject;
-        GameObject Text2 = ContentErrorPanelVR.transform.Find("Message").gameObject;
+        GameObject message = ContentErrorPanel.transform.Find("CPanel/Text").gameObject;
+        GameObject messageVR = ContentErrorPanelVR.transform.Find("Message").gameObject;
 
-        Text.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
-        Text2.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
+        message.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
+        messageVR.GetComponent<Text>().text = "このコンテンツは削除されているか、\nまたは、コンテンツを閲覧する権限がありません。\n詳細については、お問い合わせください。";
 
         if (isVR == false)
             ContentErrorPanel.SetActive(true);
@@ -2860,8 +2849,8 @@ public class ContentController : MonoBehaviour
                 if (((string)json["code"]) == "0000")
                 {
                     // 成功
-                    JSONArray kvp = json["result"]["contents_info"].AsArray;    // 配列
-                    int count = kvp.Count;             // 配列の数
+                    JSONArray contentsInfo = json["result"]["contents_info"].AsArray;    // 配列
+                    int count = contentsInfo.Count;             // 配列の数
 
                     if (count == 0)
                     {//表示できるコンテンツがない場合
@@ -2870,8 +2859,8 @@ public class ContentController : MonoBehaviour
                     // 追加部分
                     for (int i = 0; i < count; i++)
                     {
-                        SimpleJSON.JSONNode content_info = (JSONObject)kvp[i];
-                        regFavocontentId = (string)content_info["contents_id"];
+                        SimpleJSON.JSONNode content_info = (JSONObject)contentsInfo[i];
+                        regFavocontentId = content_info["contents_id"];
                         Debug.Log(regFavocontentId);
                         Favocontentlist.Add(regFavocontentId);
                     }
@@ -2977,9 +2966,7 @@ public class ContentController : MonoBehaviour
             Mode = RayController.ModeVR;
         }
 
-        string s = Mode;
-
-        switch (s)
+        switch (Mode)
         {
             case "Home":
                 StartCoroutine(Homecoroutine);
@@ -3048,18 +3035,18 @@ public class ContentController : MonoBehaviour
 
                         for (int i = 0; i < Tags.Count; i++)
                         {
-                            TagName = (string)content_info["tag_info"][i];
+                            TagName = content_info["tag_info"][i];
 
                             if (TagName == null)
                             {
                                 break;
                             }
 
-                            GameObject Tag2 = UnityEngine.Object.Instantiate(Tag);
-                            RectTransform TagRectTransform = Tag2.GetComponent<RectTransform>();
+                            GameObject tagButton = UnityEngine.Object.Instantiate(Tag);
+                            RectTransform TagRectTransform = tagButton.GetComponent<RectTransform>();
                             TagRectTransform.SetParent(TagArea.transform, false);        //コンテンツビューのコンテントへ追加
-                            Tag2.transform.Find("Text").gameObject.GetComponent<Text>().text = "#" + TagName;
-                            Tag2.GetComponent<Button>().onClick.AddListener(OnClick_Tag);
+                            tagButton.transform.Find("Text").gameObject.GetComponent<Text>().text = "#" + TagName;
+                            tagButton.GetComponent<Button>().onClick.AddListener(OnClick_Tag);
                             /*表示できるだけ表示、表示不可はエラーを高さ制限*/
                             Debug.Log("tags" + TagName);
                         }
@@ -3363,13 +3350,12 @@ public class ContentController : MonoBehaviour
                 if (((string)json["code"]) == "0000")
                 {
                     // 成功
-                    JSONArray json_c = json["result"]["contents_info"].AsArray;
-                    int count = json_c.Count;
+                    JSONArray contentsInfo = json["result"]["contents_info"].AsArray;
+                    int count = contentsInfo.Count;
 
                     for (int i = 0; i < count; i++)
                     {
-                        string UserId = ((JSONObject)json_c[i])["contents_id"].Value;
-                        BlockUserList_Id.Add(UserId);
+                        BlockUserContentIds.Add(((JSONObject)contentsInfo[i])["contents_id"].Value);
                     }
                 }
             }
@@ -3378,8 +3364,8 @@ public class ContentController : MonoBehaviour
 
     private IEnumerator proceedBlockProcess(JSONNode json, int count)
     {
-        Array_BlockCount.Clear();
-        BlockUserList_Id.Clear();
+        BlockIndexList.Clear();
+        BlockUserContentIds.Clear();
 
         if (PlayerPrefs.HasKey(displayName + "BlockContentIds"))
         {
@@ -3393,8 +3379,7 @@ public class ContentController : MonoBehaviour
             //--------
             for (int i = 0; i < BlockUserList.Count; i++)
             {
-                string index_name = BlockUserList[i];
-                yield return StartCoroutine(getContentsIdByUserName(index_name));
+                yield return StartCoroutine(getContentsIdByUserName(BlockUserList[i]));
             }
             //--------
 
@@ -3404,11 +3389,11 @@ public class ContentController : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            string Bid = ((JSONObject)json["result"]["contents_info"][i])["contents_id"].Value;
+            string contentsId = ((JSONObject)json["result"]["contents_info"][i])["contents_id"].Value;
 
-            if (BlockList.Contains(Bid) || BlockUserList_Id.Contains(Bid))
+            if (BlockList.Contains(contentsId) || BlockUserContentIds.Contains(contentsId))
             {
-                Array_BlockCount.Add(i);
+                BlockIndexList.Add(i);
             }
             
         }
@@ -3495,7 +3480,7 @@ public class ContentController : MonoBehaviour
                             if (count != 0)
                             {
                                 JSONNode content_info = json["result"]["contents_info"][0];
-                                Block_contentName = (string)content_info["contents_name"];
+                                Block_contentName = content_info["contents_name"];
                                 Debug.Log(Block_contentName);
                             }
                         }
@@ -3690,36 +3675,36 @@ public class ContentController : MonoBehaviour
     /*XRControllerの接続状況を取得*/
     IEnumerator CheckForControllers()
     {
-        bool OK = false;
+        bool notified = false;
         while (true)
         {
-            string[] temp = Input.GetJoystickNames();
-            if (temp.Length > 0)
+            string[] joystickNames = Input.GetJoystickNames();
+            if (joystickNames.Length > 0)
             {//接続時の処理
               
                 connected = true;
-                if (OK == false)
+                if (notified == false)
                 {
 
                     CNPOpen();
 
-                    OK = true;
+                    notified = true;
                 }
 
 
                 Debug.Log("Connected");
             }
-            else if (connected == true && temp.Length == 0)
+            else if (connected == true && joystickNames.Length == 0)
             {//切断時の処理
                 connected = false;
-                OK = false;
+                notified = false;
                 CNPClose();
                 Debug.Log("Disconnected");
             }
             else
             {//接続されていないまま
                 connected = false;
-                OK = false;
+                notified = false;
                 CNPClose();
                 Debug.Log("None");
             }
@@ -3754,14 +3739,14 @@ public class ContentController : MonoBehaviour
             return str;
 
         byte[] bytes = enc.GetBytes(str);
-        string temp = enc.GetString(bytes, 0, byteCount); //単純にByteCount分切り取る
+        string cut = enc.GetString(bytes, 0, byteCount); //単純にByteCount分切り取る
 
-        string temp2 = enc.GetString(bytes, 0, byteCount + 1);//切られた文字を見つける
+        string cutOneMore = enc.GetString(bytes, 0, byteCount + 1);//切られた文字を見つける
 
-        if (temp.Length == temp2.Length)
-            return str.Substring(0, temp.Length - 1); //2byte文字だったら1文字無くす
+        if (cut.Length == cutOneMore.Length)
+            return str.Substring(0, cut.Length - 1); //2byte文字だったら1文字無くす
 
-        return str.Substring(0, temp.Length);
+        return str.Substring(0, cut.Length);
     }
 
 }
