@@ -29,7 +29,7 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Rect safeArea => new Rect(0, 0, width, height);
         // the display's mode: a windowed SetResolution sizes the window alone
-        public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = fullScreen ? width : 1920, height = fullScreen ? height : 1080, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen, 0);
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate)
         {
